@@ -1,0 +1,12 @@
+using System;
+
+namespace Vulcan.Internal
+{
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class IsVOInstanceAttribute : Attribute
+	{
+		public IsVOInstanceAttribute()
+		{
+		}
+	}
+}
