@@ -65,7 +65,7 @@ public abstract class Codeblock : ICodeblock
         __Usual[] cbArgs = new __Usual[nCount];
         for (int i = 1; i <= nCount; i++)
         {
-            cbArgs[i-1] = args[i-1];
+            cbArgs[i-1] = __Usual.op_Implicit(args[i-1]);
         }
         object oRet = __Usual.ToObject(Eval(cbArgs));
         return oRet;
@@ -84,6 +84,11 @@ public partial class _Codeblock : Codeblock
 {
     protected ICodeblock iInnerBlock;		// Reference to normal (machine) codeblock
     protected String cMacro;		        // The original source code of the Codeblock
+    public _Codeblock(ICodeblock innerBlock, string cMacro) : base(innerBlock.PCount())
+    {
+        this.iInnerBlock = innerBlock;
+        this.cMacro = cMacro;
+    }
     /// <inheritdoc />
     public override string ToString()
     {
@@ -98,7 +103,7 @@ public partial class _Codeblock : Codeblock
         {
             cbArgs[i-1] = __Usual.ToObject(args[i-1]);
         }
-        return iInnerBlock.EvalBlock(cbArgs);
+        return __Usual.op_Implicit(iInnerBlock.EvalBlock(cbArgs));
     }
 
     /// <inheritdoc />

@@ -155,7 +155,7 @@ public class OleAutoObject
             throw Error.NullArgumentError( cMsg, nameof(oComObject), 1 );
         }
         oComObject = OleUnWrapObject(oComObject, oType);
-        uValue = OleUnWrapObject(__Usual.ToObject(uValue));
+        uValue = __Usual.op_Implicit(OleUnWrapObject(__Usual.ToObject(uValue)));
         Type oCurrentType= oType;
         bool fDimensionalIVar = dims !=null;
         var fieldInfo = oCurrentType.GetField(cName, System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.Instance| System.Reflection.BindingFlags.IgnoreCase);
@@ -248,16 +248,16 @@ public class OleAutoObject
                 {
                     var oDateTime = new OleDateTime(new __Usual[0]);
                     oDateTime.DateTime = (DateTime)oObject;
-                    uRetVal = (object)oDateTime;
+                    uRetVal = __Usual.op_Implicit((object)oDateTime);
                 }
             }
             else if (oType.IsCOMObject)
             {
-                uRetVal = (object)new OleAutoObject(oObject, oType);
+                uRetVal = __Usual.op_Implicit((object)new OleAutoObject(oObject, oType));
             }
             else
             {
-                uRetVal = oObject;
+                uRetVal = __Usual.op_Implicit(oObject);
             }
         }
         return uRetVal;
@@ -385,9 +385,9 @@ public class OleAutoObject
                         object oVar;
                         oVar = OleAutoObject.OleUnWrapObject(__Usual.ToObject(args[i-1]));
                         Type oCurType = oVar.GetType();
-                        if (VulcanRTFuncs.Functions.IsPtr(oVar))
+                        if (VulcanRTFuncs.Functions.IsPtr(__Usual.op_Implicit(oVar)))
                         {
-                            __Usual uPtr = oVar;
+                            __Usual uPtr = __Usual.op_Implicit(oVar);
                             __Usual* pArg;
                             pArg = (__Usual*) (IntPtr) uPtr;
                             oArg[i-1] = __Usual.ToObject(*pArg);
@@ -410,7 +410,7 @@ public class OleAutoObject
                             }
                             if (!fFound)
                             {
-                                throw Error.VOError( 1u, cMsg, namedParameter, (uint)i, new __Array(new __Usual[] { (object)oNamed }) );
+                                throw Error.VOError( 1u, cMsg, namedParameter, (uint)i, new __Array(new __Usual[] { __Usual.op_Implicit((object)oNamed) }) );
                             }
                         }
                         else
@@ -441,7 +441,7 @@ public class OleAutoObject
                                 {
                                     __Usual* pArg;
                                     pArg = (__Usual*) (IntPtr) args[i-1];
-                                    *pArg = oArg[i-1];
+                                    *pArg = __Usual.op_Implicit(oArg[i-1]);
                                 }
                             }
                         }

@@ -17,6 +17,11 @@ namespace Vulcan
 	{
 		protected string _cFileName;
 
+		public OleAutoObjectFromFile(string cFileName) : base(Marshal.BindToMoniker(cFileName))
+		{
+			_cFileName = cFileName;
+		}
+
 		public string cFileName
 		{ get { return _cFileName; } }
 	}

@@ -14,7 +14,7 @@ namespace Vulcan
     private byte* m_value;
     
     public unsafe override string ToString()
-    { return VulcanRTFuncs.Functions.Mem2String(m_value,this.Length); }
+    { return VulcanRTFuncs.Functions.__Mem2StringNoEncoding(m_value,this.Length); }
     
     #region Operators
     public unsafe bool IsEmpty
@@ -119,6 +119,15 @@ namespace Vulcan
     
     public static bool operator < (PszPointer lhs, PszPointer rhs)
     { return lhs.LessThan(rhs); }
+    
+    public bool Equals(PszPointer rhs)
+    { return this.m_value == rhs.m_value; }
+    
+    public bool LessThan(PszPointer rhs)
+    { return VulcanRTFuncs.Functions.__StringCompare(this.ToString(), rhs.ToString()) < 0; }
+    
+    public bool GreaterThan(PszPointer rhs)
+    { return VulcanRTFuncs.Functions.__StringCompare(this.ToString(), rhs.ToString()) > 0; }
     
     public override bool Equals(object o)
     {

@@ -12,6 +12,10 @@ using Vulcan.Internal;
 
 #region Delegates
 
+internal delegate Vulcan.__Usual __IVarGetDelegate(object oObject, Type oRetType);
+internal delegate Vulcan.__Usual __SendClipConvDelegate(object oObject, Vulcan.__Usual[] args, Type oRetType);
+internal delegate Vulcan.__Usual __SendAsUsualDelegate(object oObject);
+
 [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 internal class __IVarGetInfo
 {
@@ -1242,10 +1246,10 @@ namespace Codeblocks
     [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
     internal sealed class FieldNameMatchBlock : Vulcan.Codeblock
     {
-        private VulcanRTFuncs.av _scope;
+        private VulcanRTFuncs.FieldNameContext _scope;
 
         [DebuggerNonUserCode]
-        internal FieldNameMatchBlock(VulcanRTFuncs.av scope)
+        internal FieldNameMatchBlock(VulcanRTFuncs.FieldNameContext scope)
             : base(1)
         {
             this._scope = scope;
@@ -1265,10 +1269,10 @@ namespace Codeblocks
     [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
     internal sealed class NameMatchBlock : Vulcan.Codeblock
     {
-        private VulcanRTFuncs.au _scope;
+        private VulcanRTFuncs.FieldNameContext _scope;
 
         [DebuggerNonUserCode]
-        internal NameMatchBlock(VulcanRTFuncs.au scope)
+        internal NameMatchBlock(VulcanRTFuncs.FieldNameContext scope)
             : base(1)
         {
             this._scope = scope;
@@ -1288,10 +1292,10 @@ namespace Codeblocks
     [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
     internal sealed class FieldArrayMatchBlock : Vulcan.Codeblock
     {
-        private VulcanRTFuncs.au _scope;
+        private VulcanRTFuncs.FieldNameContext _scope;
 
         [DebuggerNonUserCode]
-        internal FieldArrayMatchBlock(VulcanRTFuncs.au scope)
+        internal FieldArrayMatchBlock(VulcanRTFuncs.FieldNameContext scope)
             : base(1)
         {
             this._scope = scope;
@@ -1311,10 +1315,10 @@ namespace Codeblocks
     [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
     internal sealed class ArrayNameMatchBlock : Vulcan.Codeblock
     {
-        private VulcanRTFuncs.au _scope;
+        private VulcanRTFuncs.FieldNameContext _scope;
 
         [DebuggerNonUserCode]
-        internal ArrayNameMatchBlock(VulcanRTFuncs.au scope)
+        internal ArrayNameMatchBlock(VulcanRTFuncs.FieldNameContext scope)
             : base(1)
         {
             this._scope = scope;

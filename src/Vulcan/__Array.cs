@@ -58,7 +58,7 @@ namespace Vulcan
 		{
 			_array = new ArrayList( capacity );
 		}
-		public  __Array( __Usual[] elements )
+		public  __Array( params __Usual[] elements )
 		{
 			// Count equals elements.Length; the ArrayList takes the values of the passed array in
 			// order.
@@ -231,6 +231,16 @@ namespace Vulcan
 		    return array;
 		}
 		// Public Instance Methods
+		// Zero-based element access, as __GetElement and __SetElement.
+		public __Usual this[int index]
+		{
+			get { return __GetElement(index); }
+			set { __SetElement(value, index); }
+		}
+		public __Usual this[int index, int index2]
+		{
+			get { return __GetElement(new int[] { index, index2 }); }
+		}
 		public __Usual __GetElement( int index)
 		{
 			// index goes straight to the ArrayList, so it is zero-based; an index outside 0 to

@@ -192,7 +192,7 @@ namespace VulcanRTFuncs
 					// Each pass of the outer loop handles one run of consecutive records sharing a
 					// key value. It stops at end of file, when the NEXT count reaches 0, or when
 					// WHILE turns false.
-					while (!(EOF() || nNext == (__Usual)0 || !((bool)Eval((Codeblock)uCobWhile))))
+					while (!(VODBEof() || nNext == (__Usual)0 || !((bool)Eval((Codeblock)uCobWhile))))
 					{
 						// Records whether this group already has a target record; the first
 						// FOR-matching record creates it, and later matches only add to the
@@ -1110,7 +1110,7 @@ namespace VulcanRTFuncs
 					aStruct = DBStruct();
 					// The target is created with the source's structure and the source's driver
 					// name.
-					rddName = RDDName();
+					rddName = VODBRDDName();
 					fnTarget = _allocFieldNames(aStruct);
 					// fields specified ?
 					if (Empty(aFields))

@@ -355,7 +355,7 @@ namespace VulcanRTFuncs
                 PropertyInfo propinfo = null;
                 while (T != null)
                 {
-                    propinfo = T.GetProperty(cName, BindingFlags.Instance | BindingFlags.NonPublic |BindingFlags.Public | BindingFlags.IgnoreCase | (isSelf ? BindingFlags.NonPublic : BindingFlags.Default), null, null, Type.EmptyTypes, null);
+                    propinfo = T.GetProperty(cName, BindingFlags.Instance | BindingFlags.NonPublic |BindingFlags.Public | BindingFlags.IgnoreCase | (isSelf ? BindingFlags.NonPublic : BindingFlags.Default), null, null, System.Type.EmptyTypes, null);
                     if (propinfo == null || !propinfo.CanWrite)
                     {
                         T = T.BaseType;
@@ -610,7 +610,7 @@ namespace VulcanRTFuncs
             return __Usual._NIL;
         }
         [DebuggerStepThrough]
-        [Obsolete("__GetFParam__ is for internal use only, use _GetFParam()", true)]
+        [Obsolete("__GetFParam__ is for internal use only, use _GetFParam()")]
         public static __Usual __GetFParam__(uint argnum, __Usual[] args)
         {
             if (argnum == 0)
@@ -815,7 +815,7 @@ namespace VulcanRTFuncs
         {
             __Usual uRet = default(__Usual);
             if( !IsArray(aLookupTable)
-                    || !IsArray(aLookupTable[1])
+                    || !IsArray(aLookupTable[0])
                     )
                 {
                 throw new Error(1u, "aLookupTable", SR.GetString("ATranslate1"));
@@ -825,9 +825,9 @@ namespace VulcanRTFuncs
             {
                 for(int i = 1; i <= nLen; i++)
                 {
-                    if (__Usual.__InexactEquals(aLookupTable[i, 1], uValue))
+                    if (__Usual.__InexactEquals(aLookupTable[i - 1, 0], uValue))
                     {
-                        uRet = aLookupTable[i, 2];
+                        uRet = aLookupTable[i - 1, 1];
                         break;
                     }
                 }
@@ -836,9 +836,9 @@ namespace VulcanRTFuncs
             {
                 for(int i = 1; i <= nLen; i++)
                 {
-                    if(aLookupTable[i, 1] >= uValue)
+                    if(aLookupTable[i - 1, 0] >= uValue)
                     {
-                        uRet = aLookupTable[i, 2];
+                        uRet = aLookupTable[i - 1, 1];
                         break;
                     }
                 }

@@ -196,7 +196,7 @@ public static String CurDir( )
 {
     String cPath = "";
 
-    cPath = Directory.GetCurrentDirectory();
+    cPath = System.IO.Directory.GetCurrentDirectory();
 
     var pos = cPath.IndexOf(Path.VolumeSeparatorChar);
     if (pos >= 0)
@@ -617,7 +617,7 @@ public static uint MLPos2(string cMemo, uint nLineNum)
 public static string CurDrive()
 {
     var cPath = "";
-    cPath = Directory.GetCurrentDirectory();
+    cPath = System.IO.Directory.GetCurrentDirectory();
     var pos = cPath.IndexOf(Path.VolumeSeparatorChar);
     if (pos >= 0 )
         cPath = cPath.Substring(0,pos) ;
@@ -709,7 +709,7 @@ public static Boolean VODBInfo(uint kInfoType, ref __Usual retVal)
             else
             {
                 result= work.Info((Vulcan.RDD.DBInfo) kInfoType, ref data);
-                retVal = data;
+                retVal = __Usual.op_Implicit(data);
             }
 
         }
@@ -840,7 +840,7 @@ public static Boolean VODBFieldInfo(uint kInfoType, uint wFieldPos, ref __Usual 
         if (ret == null)
             uRetVal = __Usual._NIL;
         else
-            uRetVal = ret;
+            uRetVal = __Usual.op_Implicit(ret);
     }
     return res;
 }

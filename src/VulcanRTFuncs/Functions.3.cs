@@ -1,4 +1,5 @@
 using System;
+using Vulcan;
 
 namespace VulcanRTFuncs {
     public sealed partial class Functions {
@@ -211,7 +212,7 @@ namespace VulcanRTFuncs {
 					Vulcan.__Usual[] a1 = new Vulcan.__Usual[args.Count];
 					for (i = 1; i <= args.Count; i++)
 						a1[i - 1] = args.__GetElement(i - 1);
-					funcret = meth.Invoke(null, new object[] { a1 });
+					funcret = __Usual.op_Implicit(meth.Invoke(null, new object[] { a1 }));
 				}
 			}
 			return found;
@@ -677,13 +678,13 @@ namespace VulcanRTFuncs {
 				if (nCount > 0) {
 					nEnd = Math.Min(nStart + (nCount - 1), nLen);
 					for (i = nStart; i <= nEnd; i++) {
-						Eval(cbBlock, new Vulcan.__Usual[] { (object)cString[i - 1], i });
+						Eval(cbBlock, new Vulcan.__Usual[] { __Usual.op_Implicit((object)cString[i - 1]), i });
 						cRetVal += cString[i - 1].ToString();
 					}
 				} else {
 					nEnd = Math.Max(1, nStart + nCount + 1);
 					for (i = nStart; i >= nEnd; i--) {
-						Eval(cbBlock, new Vulcan.__Usual[] { (object)cString[i - 1], i });
+						Eval(cbBlock, new Vulcan.__Usual[] { __Usual.op_Implicit((object)cString[i - 1]), i });
 						cRetVal += cString[i - 1].ToString();
 					}
 				}

@@ -11,12 +11,7 @@ using System.Windows.Forms;
 using Vulcan;
 using Vulcan.Internal;
 using Vulcan.Runtime;
-using Vulcan.Collections;
-using Vulcan.Windows.Forms;
-using Vulcan.VObjects;
 using Vulcan.RDD;
-using Vulcan.Internal.Reports;
-using Vulcan.Sql;
 using System.Runtime.CompilerServices;
 
 
@@ -283,12 +278,12 @@ namespace VulcanRTFuncs
 			if (IsNil(uRecID)) {
 				object rec = null;
 				rdd.Recno(ref rec);
-				uRecID = rec;
+				uRecID = __Usual.op_Implicit(rec);
 			}
 			if (!IsNil(uValue)) {
 				object dummy = __Usual.ToObject(uValue);
 				bool ret = rdd.RecInfo(__Usual.ToObject(uRecID), (DBRecordInfo)nOrdinal, ref dummy);
-				uValue = dummy;
+				uValue = __Usual.op_Implicit(dummy);
 				return ret;
 			}
 			else {
@@ -297,7 +292,7 @@ namespace VulcanRTFuncs
 			  (DBRecordInfo)nOrdinal,						// info slot
 			  ref dummy
 			  );
-				uValue = dummy;
+				uValue = __Usual.op_Implicit(dummy);
 				return res;
 			}
 		}
@@ -667,7 +662,7 @@ namespace VulcanRTFuncs
 			for (Int32 i = 1; i <= nArgs; i++) {
 				evalArgs[i - 1] = __Usual.ToObject(args[i - 1]);
 			}
-			return cbCodeBlock.EvalBlock(evalArgs);
+			return __Usual.op_Implicit(cbCodeBlock.EvalBlock(evalArgs));
 		}
 
 		public static __Usual Eval(__Usual uCodeBlock, params __Usual[] args) {
@@ -703,7 +698,7 @@ namespace VulcanRTFuncs
 				// a method has been found. Use it
 				return (__Usual)(mi.Invoke(mi.IsStatic ? null : obj, args1));
 			}
-			throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:EVAL", "obj", 1, SR.GetString("ArgNotCodeBlock"), new __Array(new __Usual[] { obj }));
+			throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:EVAL", "obj", 1, SR.GetString("ArgNotCodeBlock"), new __Array(new __Usual[] { __Usual.op_Implicit(obj) }));
 		}
 
 		public static uint MBAtC(string cSearch, string cTarget) {
@@ -739,7 +734,7 @@ namespace VulcanRTFuncs
 		}
 
 		public static unsafe bool StretchBitmap(void* hWnd, string cFileName, string cTitle) {
-			return DisplayBitmap(hWnd, cFileName, cTitle, true);
+			return ShowBitmapCore(hWnd, cFileName, cTitle, true);
 		}
 
 		public static uint GetDOSError() {

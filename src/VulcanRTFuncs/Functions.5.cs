@@ -569,7 +569,7 @@ namespace VulcanRTFuncs
 		public static System.UInt32 VODBSymSelect(Vulcan.__Symbol symAlias)
 		{
 			System.UInt32 nResult;
-			if (symAlias == 0)
+			if (symAlias == 0u)
 				nResult = Vulcan.Runtime.State.CurrentWorkarea;
 			else
 			{
@@ -684,7 +684,7 @@ namespace VulcanRTFuncs
 		internal static Vulcan.Codeblock __ErrorBlockNoWarning()
 		{
 			if (Functions.ActiveMacro == null)
-				Functions.ActiveMacro = new Codeblocks.NoWarningCodeblock();
+				Functions.ActiveMacro = new Codeblocks.DefaultErrorBlock();
 			return Functions.ActiveMacro;
 		}
 		

@@ -17,6 +17,7 @@ using Vulcan;
 using Vulcan.Internal;
 using Vulcan.RDD;
 using VulcanRTFuncs;
+using Runtime = Vulcan.Runtime;
 
 namespace VulcanRTFuncs
 {
@@ -188,7 +189,7 @@ namespace VulcanRTFuncs
 						VODBGoTop();
 						for (;;)
 						{
-							if (EOF())
+							if (VODBEof())
 							{
 								break;
 							}
@@ -1125,7 +1126,7 @@ namespace VulcanRTFuncs
 		public unsafe static string FreadStr(void* pHandle, uint dwCount)
 		{
 			string result = "";
-			Functions.ReadFileString(pHandle, ref result, dwCount, false);
+			Functions.ReadFileText(pHandle, ref result, dwCount, false);
 			return result;
 		}
 

@@ -89,7 +89,7 @@ public sealed partial class Functions {
 				}
 			}
 			bool setAnsi = SetAnsi();
-			__Usual e = (__Usual) __ErrorBlockNoWarning((Codeblock) new Codeblocks.ad());
+			__Usual e = (__Usual) __ErrorBlockNoWarning((Codeblock) new Codeblocks.BreakArgBlock());
 			try {
 				IL.CompilerServices.EnterBeginSequence();
 				try {

@@ -3,33 +3,15 @@ using System.Collections;
 using System.Data;
 
 using Vulcan;
-using Vulcan.Developer;
-using Vulcan.Windows;
-using Vulcan.Data;
-using Vulcan.Scripting;
 
 namespace VulcanRTFuncs
 {
 	/// <summary>
 	/// vulcanrtfuncs Functions
 	/// </summary>
-	[System.Runtime.CompilerServices.CompilerGlobalScope()]
-		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-		public sealed class Functions
+	public sealed partial class Functions
 	{
 
-
-		#region DLL Functions
-
-		[System.Runtime.InteropServices.DllImport(@"kernel32.dll", EntryPoint = "SetEndOfFile", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true, ExactSpelling = true)]
-		[System.Security.SuppressUnmanagedCodeSecurity()]
-			internal static extern   bool SetEndOfFile(IntPtr hFile);
-
-		[System.Runtime.InteropServices.DllImport(@"kernel32.dll", EntryPoint = "SetFilePointer", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true, ExactSpelling = true)]
-		[System.Security.SuppressUnmanagedCodeSecurity()]
-			internal static extern   UInt32 SetFilePointer(IntPtr fFile, Int32 lDistanceToMove, IntPtr lpDistanceToMoveHigh, UInt32 dwMoveMethod);
-
-		#endregion
 
 		#region Fields
 
@@ -196,7 +178,7 @@ namespace VulcanRTFuncs
 			bool scoreBoard = SetAnsi();
 			UInt32 num = VODBGetSelect();
 			bool success = false;
-			Vulcan.__Usual oldBlock = (Vulcan.__Usual)__ErrorBlockNoWarning((Vulcan.Codeblock)new SilentErrorBlock2());
+			Vulcan.__Usual oldBlock = (Vulcan.__Usual)__ErrorBlockNoWarning((Vulcan.Codeblock)new Codeblocks.SilentErrorBlock2());
 			Vulcan.__Array tt;
 			UInt32 nInNumber = 0u;
 			try {

@@ -138,7 +138,7 @@ public sealed partial class Functions {
     return new Vulcan.__VOFloat(0d, 0, 0);
   }
   public static unsafe uint FRead( void * pHandle, ref string refC, uint dwCount) {
-    return ___FRead(pHandle,ref refC,dwCount,false);
+    return ReadFileText(pHandle,ref refC,dwCount,false);
   }
   public static uint SetDecimal( uint n) {
     uint result;
@@ -201,7 +201,7 @@ public sealed partial class Functions {
     return FWrite(pHandle,c,(uint)c.Length);
   }
   public static unsafe uint FWrite( void * pHandle, string c, uint dwCount) {
-    return ___FWrite(pHandle,c,dwCount,false);
+    return FWriteCore(pHandle,c,dwCount,false);
   }
   public static bool VODBBuffRefresh() {
     Vulcan.RDD.RDDBase oRDD = GetCurrentWorkarea("VULCANRTFUNCS.FUNCTIONS:VODBBUFFREFRESH");
@@ -489,8 +489,8 @@ public sealed partial class Functions {
       }
     }
     if (IsNil(uCobFor))
-      uCobFor = (Vulcan.__Usual)(Vulcan.Codeblock)new Codeblocks.ak();
-    Vulcan.__Usual cbOldError = (Vulcan.__Usual)__ErrorBlockNoWarning((Vulcan.Codeblock)new Codeblocks.al());
+      uCobFor = (Vulcan.__Usual)(Vulcan.Codeblock)new Codeblocks.TrueBlock();
+    Vulcan.__Usual cbOldError = (Vulcan.__Usual)__ErrorBlockNoWarning((Vulcan.Codeblock)new Codeblocks.BreakArgBlock2());
     uint nSelect = 0;
     uint nFrom;
     Vulcan._JOINLIST joinList = default(Vulcan._JOINLIST);
@@ -524,10 +524,10 @@ public sealed partial class Functions {
         VODBSelect(nSelect,ref nDestSel);
         joinList.uiDestSel = nDestSel;
         result = DBGoTop();
-        while ((!(EOF()))) {
+        while ((!(VODBEof()))) {
           VODBSetSelect((int)nFrom);
           result = DBGoTop();
-          while ((!(EOF()))) {
+          while ((!(VODBEof()))) {
             VODBSetSelect((int)nSelect);
             if ((bool)Eval(uCobFor,new Vulcan.__Usual[0]))
               DBJoinAppend(nDestSel,joinList);

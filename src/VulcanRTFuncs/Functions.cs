@@ -877,7 +877,7 @@ namespace VulcanRTFuncs
             try
             {
                 pReturnValue = 0;
-                if (isOK(pBuffer, ref pBlock))
+                if (GetMemBlockStart(pBuffer, ref pBlock))
                     pReturnValue = pBlock->dwSize;
             }
             catch

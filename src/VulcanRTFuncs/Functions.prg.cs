@@ -93,7 +93,7 @@ namespace VulcanRTFuncs
             bool result = State.SetRddInfo(nOrdinal, ref o);
             if (o != null)
             {
-                ptrRet = o;
+                ptrRet = __Usual.op_Implicit(o);
             }
             else
             {
@@ -347,7 +347,7 @@ namespace VulcanRTFuncs
                 err = new Vulcan.Error(1u);
                 err.SubSystem = "DBCMD";
                 err.GenCode = 21u;
-                err.OsCode = DOSError();
+                err.OsCode = GetDOSError();
                 err.FuncSym = new __Symbol("DBCOPY");
                 err.FileName = FPathName();
                 err.Throw();
@@ -533,7 +533,7 @@ namespace VulcanRTFuncs
             }
 
             String cMsg = "";
-            if (!(IsObject((__Usual) oObject)))
+            if (!(((__Usual) oObject).IsObject))
                 throw Vulcan.Error.VOError(33u, "Send", "oObject", 1u, new __Array((__Usual) oObject));
             if (!(IsString((__Usual) cName) || IsSymbol((__Usual) cName)))
                 throw Vulcan.Error.VOError(33u, "Send", "cName", 2u, new __Array((__Usual) cName));
@@ -591,7 +591,7 @@ namespace VulcanRTFuncs
             Boolean result = default;
             try
             {
-                File.Delete(cFile);
+                System.IO.File.Delete(cFile);
                 result = true;
             }
             catch
@@ -605,7 +605,7 @@ namespace VulcanRTFuncs
         public static Int32 Header()
         {
             __Usual headerSize;
-            headerSize = DBInfo((Object) Vulcan.RDD.DBInfo.DBI_GETHEADERSIZE);
+            headerSize = DBInfo(__Usual.op_Implicit((Object) Vulcan.RDD.DBInfo.DBI_GETHEADERSIZE));
             return (Int32) headerSize;
         }
 

@@ -22,39 +22,26 @@ namespace VulcanRTFuncs
 		protected internal static ushort offBits;
 		protected internal static unsafe void* hOldBitmap;
 		protected internal static unsafe void* hMemDC;
-		protected internal static bool DictionaryEnabled, IsDisabled;
-		protected internal static string DefaultPath;
-		protected internal static string BlankText;
 		protected internal static ushort MaxRecordLength;
-		protected internal static string DateFormatString;
 		protected internal static ushort FirstFieldPosition;
 		protected internal static bool IsShared;
 		protected internal static ushort LastFieldPosition;
-		protected internal static string ErrorText;
 		protected internal static ushort BufferSize;
 		protected internal static bool IsCaseSensitive;
 		protected internal static Random RandomSource;
-		protected internal static uint LastErrorCode;
 		protected internal static uint LastFileError;
 		protected internal static Codeblock ActiveMacro;
 		protected internal static uint CurrentErrorLevel;
 		protected internal static uint gDOSErrorCode;
-		protected internal static char[] TrimChars;
 		protected internal static Regex _ValRegex;
 		protected internal static bool ImplicitSymbolUppercase;
 
 		internal static bool _StaticLocal_VulcanRTFuncs_Functions_OleDateTimeAsDate_5_12_lAsDate;
-		internal static StaticLocalInitFlag SortInitFlag;
 		internal static Hashtable _StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache;
-		internal static StaticLocalInitFlag CopyInitFlag;
 		internal static Hashtable IVarCache;
-		internal static StaticLocalInitFlag IVarCacheInitFlag;
 		internal static Hashtable MemberCache;
-		internal static StaticLocalInitFlag InitFlag;
 		internal static __Array _StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral;
-		internal static StaticLocalInitFlag FieldInitFlag;
 		internal static bool _StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1111_9_lInit;
-		internal static StaticLocalInitFlag LiteralLoadedInitFlag;
 		internal static bool _StaticLocal_VulcanRTFuncs_Functions_SetColor_316_17_exitHandlerInstalled;
 		internal static NumberFormatInfo EnUsNumberFormat;
 
@@ -472,7 +459,7 @@ namespace VulcanRTFuncs
             __Usual uMacroRetVal;
             if (macro.PCount() == -1)
             {
-                uMacroRetVal = macro.EvalBlock();
+                uMacroRetVal = __Usual.op_Implicit(macro.EvalBlock());
             }
             else
             {

@@ -13,10 +13,11 @@ using Vulcan.RDD;
 
 using System.Runtime.CompilerServices;
 using VulcanRTFuncs;
+using Runtime = Vulcan.Runtime;
 
 namespace VulcanRTFuncs
 {
-	static public partial class Functions
+	public sealed partial class Functions
 	{
 
 		static internal __Usual GetInstanceVariable(object oObject,string cName,bool isSelf)
@@ -1269,7 +1270,7 @@ namespace VulcanRTFuncs
 
 		static public string DBDriver()
 		{
-			return RDDName();
+			return VODBRDDName();
 		}
 
 		public static string Logic2Bin(bool l)
@@ -1399,7 +1400,7 @@ namespace VulcanRTFuncs
 						case true :
 						{
 							oInfo.uiFlags = oInfo.uiFlags | ((uint)(1));
-							switch (rdd.Info(DBInfo.DBI_CANPUTREC,ref oValue))
+							switch (rdd.Info(Vulcan.RDD.DBInfo.DBI_CANPUTREC,ref oValue))
 							{
 								case true :
 								{
@@ -1407,7 +1408,7 @@ namespace VulcanRTFuncs
 									{
 										case true :
 										{
-											switch (RDDBase.GetArea(nDest).Info(DBInfo.DBI_CANPUTREC,ref oValue))
+											switch (RDDBase.GetArea(nDest).Info(Vulcan.RDD.DBInfo.DBI_CANPUTREC,ref oValue))
 											{
 												case true :
 												{

@@ -2,7 +2,6 @@ using System;
 using IntPtr = System.IntPtr;
 using Vulcan;
 using Vulcan.Internal;
-using Vulcan.Contracts;
 using Vulcan.RDD;
 using System.Linq;
 
@@ -583,7 +582,7 @@ if (a!=null && a.Length > 0)
 } } } } } }
 
 bool lOldAnsi = SetAnsi();
-__Codeblock error = (__Codeblock)__ErrorBlockNoWarning(new Codeblocks.SilentErrorBlock());
+Codeblock error = (Codeblock)__ErrorBlockNoWarning(new Codeblocks.SilentErrorBlock());
 
 var lRetVal = false;
 uint nFromArea;

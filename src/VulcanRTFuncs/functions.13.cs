@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using Vulcan.Internal;
 using Vulcan.Runtime;
 using Vulcan;
-using Vulcan.Rdd;
+using DefaultParameterValueAttribute = Vulcan.Internal.DefaultParameterValueAttribute;
 
 namespace VulcanRTFuncs
 {

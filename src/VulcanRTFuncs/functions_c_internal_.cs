@@ -123,7 +123,7 @@ namespace VulcanRTFuncs
                     }
                 }
             }
-            return ASort(new __Usual[] { (__Usual)aRet, (__Usual)1, (__Usual)aRet.Length, (__Usual)(Codeblock)new ArrayFirstLessBlock() });
+            return ASort(new __Usual[] { (__Usual)aRet, (__Usual)1, (__Usual)aRet.Length, (__Usual)(Codeblock)new Codeblocks.ArrayFirstLessBlock() });
         }
 
         public static string __Str(__Usual nNumber)
@@ -240,7 +240,7 @@ namespace VulcanRTFuncs
                     FSeek((void*)hFile, 0, 0u);                    //	--> move back to start of file
                     mRead_B = MemAlloc(dwFileSize);                //	--> alloc buffer
                     FRead3((void*)hFile, mRead_B, dwFileSize);
-                    cText = Mem2String(mRead_B, dwFileSize);
+                    cText = __Mem2StringNoEncoding(mRead_B, dwFileSize);
                 }
             }
             finally
@@ -536,7 +536,7 @@ namespace VulcanRTFuncs
         {
             if (IsCodeBlock(oBlock))
                 return true;
-            if (IsObject(oBlock))
+            if (oBlock.IsObject)
             {
                 if (IsMethod(__Usual.ToObject(oBlock), "EVAL"))
                     return true;

@@ -37,6 +37,9 @@ namespace BrateRa.Exe {
                 Console.WriteLine("WederNoch {0}", e.Message);
             }
         }
+		[STAThread]
+		static int Main(string[] args) => Start(args);
+
 		// Einstieg
 		[STAThread]
 		public static int Start(string[] asCmdLine) {

@@ -7,7 +7,7 @@ namespace Vulcan.Internal
 	{
 		private string[] _parameterNames;
 		
-		public ClipperCallingConventionAttribute(string[] parameterNames){ _parameterNames = parameterNames; }	
+		public ClipperCallingConventionAttribute(params string[] parameterNames){ _parameterNames = parameterNames; }	
 	
 		public string[] ParameterNames{ get{ return _parameterNames;} }
 	}

@@ -3,7 +3,6 @@
 using System;
 using System.Runtime;
 using Vulcan.Runtime;
-using Vulcan.Runtime.Internal;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Security;

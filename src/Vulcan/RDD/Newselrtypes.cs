@@ -2,7 +2,6 @@
 
 using System;
 using Vulcan.Runtime;
-using Vulcan.Runtime.Internal;
 
 namespace Vulcan.RDD
 		{
@@ -146,7 +145,7 @@ public struct DBFFIELD {
 		public RDDBase lpaSource;
 		public RDDBase lpaDest;
 		public DBSCOPEINFO dbsci;
-		public int uiFlags;
+		public uint uiFlags;
 		public UInt32 uiItemCount;
 		public DBTRANSITEM[] lpTransItems;
 		public DBTRANSINFO(UInt32 itemCount)

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Collections.Generic;
 
 using System.IO;
-using Vulcan.IO;
 using System.Text;
 
 using System.Globalization;
@@ -152,7 +151,6 @@ namespace Vulcan.Runtime
 		static extern int CompareString_WinA(SDWORD LCID, SDWORD cmpFlags, byte[] bString1, SDWORD chCount1,
 			byte[] bString2, SDWORD chCount2);
 
-		[System.Reflection.Obfuscation( Exclude=true, ApplyToMembers=false )]
 		[System.Security.SecuritySafeCritical]
 		static unsafe State()
 		{
