@@ -4,6 +4,9 @@ using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
+// The runtime's settings and work areas are process-wide: the test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BrateRa.Tests
 {
 	public class ProgramTests
