@@ -342,7 +342,7 @@ namespace VulcanRTFuncs
             void* hTarget = FCreate((String) cFile);
             Vulcan.Error err;
             Boolean result;
-            if (hTarget == (void*) 0xFFFFFFFF)
+            if ((IntPtr) hTarget == (IntPtr) (-1))
             {
                 err = new Vulcan.Error(1u);
                 err.SubSystem = "DBCMD";
@@ -468,12 +468,11 @@ namespace VulcanRTFuncs
         [SuppressUnmanagedCodeSecurity]
         public static unsafe String Ansi2Oem(String s)
         {
-            UInt32 length = (UInt32) s.Length;
-            PszPointer buffer = (PszPointer) StringAlloc(s);
-            CharToOemBuffA((void*) buffer, (void*) buffer, length);
-            s = Psz2String(buffer);
-            MemFree((void*) buffer);
-            return s;
+            System.Text.Encoding oLatin1 = System.Text.Encoding.GetEncoding(28591);
+            byte[] aBytes = oLatin1.GetBytes(s);
+            fixed (byte* p = aBytes)
+                CharToOemBuffA((void*) p, (void*) p, (UInt32) aBytes.Length);
+            return oLatin1.GetString(aBytes);
         } // Ansi2Oem
 
         public static UInt32 AtC(String cSearch, String cTarget)
