@@ -61,7 +61,7 @@ internal class FileFinder
 	bool
 	FNext()
 	{
-		while ((++curFile) <= aFiles.Length)
+		while (aFiles != null && (++curFile) <= aFiles.Length)
 		{ // find first 'acceptable' file...
 			if (__CheckAttribs())
 				break;

@@ -938,8 +938,8 @@ namespace Vulcan
             }
             else if (n.IsInteger)
             {
-                _value -= (int)n;
                 retVal = this;
+                retVal._value -= (long)n;
             }
             else
             {
@@ -1181,8 +1181,8 @@ namespace Vulcan
             }
             else if (n.IsInteger)
             {
-                _value += (int)n;
                 retVal = this;
+                retVal._value += (long)n;
             }
             else
             {

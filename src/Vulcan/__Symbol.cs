@@ -402,7 +402,7 @@ namespace Vulcan
         public string AsSymString()
         {
             // Index 0 shows as NULL_SYMBOL; other indexes show as # followed by the stored text.
-            return _index != 0 ? (_index <= (uint)_list.Count ? "#" + _list[(int)_index] : "<invalid symbol>") : "NULL_SYMBOL";
+            return _index != 0 ? (_index < (uint)_list.Count ? "#" + _list[(int)_index] : "<invalid symbol>") : "NULL_SYMBOL";
         }
 
         public static bool operator ==(__Symbol leftOperand, __Symbol rightOperand)
@@ -491,7 +491,7 @@ namespace Vulcan
             {
                 try
                 {
-                    VulcanRTFuncs.Functions.MemFree((void*)(IntPtr)x2.Value);
+                    ((PszPointer)x2.Value).Free();
                 }
                 catch
                 {

@@ -1505,7 +1505,7 @@ namespace Vulcan
                         _usualType = UsualType.ARRAY;
                         _value = v;
                     }
-                    else if (tType == typeof(Codeblock))
+                    else if (typeof(Codeblock).IsAssignableFrom(tType))
                     {
                         if (v == null)
                             _usualType = UsualType.OBJECT;
@@ -1674,7 +1674,7 @@ namespace Vulcan
                         _usualType = UsualType.ARRAY;
                         _value = v;
                     }
-                    else if (t == typeof(Codeblock))
+                    else if (typeof(Codeblock).IsAssignableFrom(t))
                     {
                         _value = v;
                         if (v == null)
@@ -1684,7 +1684,7 @@ namespace Vulcan
                     }
                     else if (t == typeof(RuntimeCodeblock))
                     {
-                        _value = v;
+                        _value = v == null ? null : new _Codeblock((RuntimeCodeblock)v, "");
                         if (v == null)
                             _usualType = UsualType.OBJECT;
                         else
@@ -1875,7 +1875,7 @@ namespace Vulcan
         }
 
 
-        public static int operator ~(__Usual u)
+        public static __Usual operator ~(__Usual u)
         {
             var uType = u.UsualType;
             __Usual uReturn;

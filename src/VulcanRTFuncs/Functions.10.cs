@@ -1412,15 +1412,15 @@ namespace VulcanRTFuncs
 		/// <seealso cref="GetWinDir"/>
 		public static bool SetEnv(string cVar, string cValue, bool lAppend)
 		{
-			// In append mode the new value follows the current one after a ';' separator. Example:
-			// "C:\a" plus "C:\b" gives "C:\a;C:\b", and an empty or unset variable just receives
+			// In append mode the new value follows the current one after the system's path separator
+			// (';' on Windows, ':' on Unix), and an empty or unset variable just receives
 			// cValue.
 			string s = "";
 			if (lAppend)
 			{
 				s = GetEnv(cVar);
 				if (!string.IsNullOrEmpty(s))
-					s += ";";
+					s += System.IO.Path.PathSeparator;
 			}
 			else
 				s = "";

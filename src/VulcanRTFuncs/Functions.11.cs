@@ -146,7 +146,7 @@ namespace VulcanRTFuncs
 			uint dwLines = 1u;
 			for (int i = 0; i <= iLen; i++)
 			{
-				if (cMemo[i] == '\r')
+				if (cMemo[i] == '\r' || cMemo[i] == '\n' && (i == 0 || cMemo[i - 1] != '\r' && cMemo[i - 1] != (char)141))
 					dwLines++;
 			}
 
@@ -840,11 +840,12 @@ namespace VulcanRTFuncs
 				}
 				else if (IsLineBreak(cMemo, nLoopCounter, ref nLineBreak))
 				{
-					if (nLineBreak == 0x0D0A)
+					if (nLineBreak != 0x8D0A)
 						lStop = false;
 					else if (!lWrap)
 						lStop = false;
-					nLoopCounter++;
+					if (nLineBreak != 0x0A)
+						nLoopCounter++;
 				}
 				else
 				{

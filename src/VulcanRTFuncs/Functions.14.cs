@@ -35,7 +35,7 @@ namespace VulcanRTFuncs
 				return 0;
 			if (c[0] < 128)
 				return c[0];
-			byte[] b = (State.Ansi ? Encoding.Default : Encoding.GetEncoding((int)State.DosCodePage)).GetBytes(c.Substring(0, 1));
+			byte[] b = Encoding.GetEncoding((int)(State.Ansi ? State.WinCodePage : State.DosCodePage)).GetBytes(c.Substring(0, 1));
 			return b.Length > 0 ? b[0] : 0u;
 		}
 

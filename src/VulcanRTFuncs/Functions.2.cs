@@ -89,7 +89,7 @@ public static string Transform(string c, string cPicture)
             else
             {
                 cbuff += cp;
-                if ((func != TransformFunc.NonTemplate))
+                if ((func & TransformFunc.NonTemplate) == 0)
                     nPos++;
             }
         }
@@ -198,9 +198,7 @@ public static String CurDir( )
 
     cPath = System.IO.Directory.GetCurrentDirectory();
 
-    var pos = cPath.IndexOf(Path.VolumeSeparatorChar);
-    if (pos >= 0)
-        cPath = cPath.Substring(pos+2) ;
+    cPath = cPath.Substring(Path.GetPathRoot(cPath).Length) ;
 
     return cPath;
 }

@@ -25,7 +25,6 @@ namespace VulcanRTFuncs {
 				sLine = Trim(GetMemoLine(sMemo, nLn, 79, 4, true, false, ref nIndex));
 			else
 				sLine = "";
-			nIndex = (uint)sLine.Length;
 
 			return sLine;
 		}
@@ -360,7 +359,7 @@ namespace VulcanRTFuncs {
 						lError = true;
 						break;
 					}
-					int n = cRetVal.IndexOf("%" + format[3].ToString());
+					int n = cRetVal.IndexOf("%" + cRetVal[3].ToString());
 					if (n == -1) {
 						lError = true;
 						break;

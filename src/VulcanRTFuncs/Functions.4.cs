@@ -666,7 +666,7 @@ namespace VulcanRTFuncs
 		}
 
 		public static __Usual Eval(__Usual uCodeBlock, params __Usual[] args) {
-			if (uCodeBlock == (__Usual)(object)null) {
+			if (uCodeBlock.IsNil) {
 				throw Error.NullArgumentError("VULCANRTFUNCS.FUNCTIONS:EVAL", "uCodeBlock", 1);
 			}
 			if (!(uCodeBlock.IsCodeBlock)) {

@@ -32,7 +32,7 @@ namespace VulcanRTFuncs
 			{
 				Encoding ecEncoding;
 				if (Vulcan.Runtime.State.Ansi)
-					ecEncoding = Encoding.Default;
+					ecEncoding = Encoding.GetEncoding((int)Vulcan.Runtime.State.WinCodePage);
 				else
 					ecEncoding = Encoding.GetEncoding((int)Vulcan.Runtime.State.DosCodePage);
 				var ch = new Char[1];
@@ -53,7 +53,7 @@ namespace VulcanRTFuncs
 		/// </returns>
 		public static System.Int64 DiskSpace()
 		{
-			return Functions.DiskSpace(Functions.CurDrive());
+			return Functions.DiskSpace(System.IO.Path.GetPathRoot(System.IO.Directory.GetCurrentDirectory()));
 		}
 		
 		/// <summary>
@@ -81,7 +81,7 @@ namespace VulcanRTFuncs
 		{
 			var oDriveInfo = new System.IO.DriveInfo(cDrive);
 			
-			return oDriveInfo.TotalSize;
+			return oDriveInfo.AvailableFreeSpace;
 		}
 		
 		/// <summary>
@@ -554,9 +554,9 @@ namespace VulcanRTFuncs
 		public static System.UInt32 AtLine(System.String cSearch, System.String cTarget)
 		{
 			var nOccurs = Functions.At(cSearch, cTarget);
-			cTarget = Functions.Left(cTarget, nOccurs - 1);
-			
-			return Functions.MemLines(cTarget);
+			if (nOccurs == 0)
+				return 0;
+			return Math.Max(1u, Functions.MemLines(Functions.Left(cTarget, nOccurs - 1)));
 		}
 		
 		/// <summary>
@@ -697,7 +697,7 @@ namespace VulcanRTFuncs
 		/// </returns>
 		internal static Vulcan.Codeblock __ErrorBlockNoWarning(Vulcan.Codeblock cbNew)
 		{
-			Vulcan.Codeblock cbRet = Functions.ErrorBlock();
+			Vulcan.Codeblock cbRet = Functions.__ErrorBlockNoWarning();
 			Functions.ActiveMacro = cbNew;
 			return cbRet;
 		}

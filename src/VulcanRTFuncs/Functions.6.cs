@@ -82,11 +82,11 @@ namespace VulcanRTFuncs
 						{
 							decs = (int)SetDecimal();
 						}
-						return (__Usual)new __VOFloat(double.Parse(str), decs);
+						return (__Usual)new __VOFloat(double.Parse(str.Replace((char)sep, '.'), System.Globalization.CultureInfo.InvariantCulture), decs);
 					}
 					if (match.Groups["hex"].Success)
 					{
-						str = match.Groups[0].Value;
+						str = match.Groups["hex"].Value;
 						return (__Usual)Convert.ToUInt32(str, 16);
 					}
 					else
@@ -500,7 +500,7 @@ namespace VulcanRTFuncs
 		/// <remarks>This is an internal library function that is used to return an  arccotangent.</remarks>
 		public static double ACot(double n)
 		{
-			return 2.0 * ATan(1.0) + ATan(n);
+			return 2.0 * ATan(1.0) - ATan(n);
 		}
 
 		/// <summary>Implements the VO string compare. (null-safe and taking Exact-setting into account)</summary>
@@ -937,7 +937,7 @@ namespace VulcanRTFuncs
 			{
 				return 0;
 			}
-			uint PCount2 = (uint)uiLen;
+			uint PCount2 = (uint)Math.Max(0, uiLen - c1.Length + 1);
 			bool hit;
 			for (;;)
 			{
@@ -1042,17 +1042,11 @@ namespace VulcanRTFuncs
 			string cAlias = "";
 			cAlias = Upper(Path.GetFileNameWithoutExtension(cDbfName));
 			uint i = 1u;
+			string cBase = Functions.SubStr(cAlias, 1, 8);
 			uint uiRes = Select(cAlias);
 			while (uiRes != 0u)
 			{
-				if (Len(cAlias) < 9u)
-				{
-					cAlias += AllTrim(Str((int)i));
-				}
-				else
-				{
-					cAlias = Functions.SubStr(cAlias, 1, 8) + AllTrim(Str((int)i));
-				}
+				cAlias = cBase + AllTrim(Str((int)i));
 				i += 1u;
 				uiRes = Select(cAlias);
 			}

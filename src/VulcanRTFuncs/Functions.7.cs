@@ -410,9 +410,7 @@ public sealed partial class Functions {
 				lastRun=middle;
 				if (blockIsPassed) {
 					aResult = Eval(seekVal, new __Usual[] { a[(int) middle-1] });
-					if (((bool) IsNumeric(aResult) == false)) {
-						QOut((__Usual)"error");
-					} else
+					if (IsNumeric(aResult))
 						retVal = (int) aResult;
 				} else {
 					if (lExact) retVal = (seekVal != a[(int) middle-1]) ? ((seekVal < a[(int) middle-1]) ? -1 : 1) : 0; else retVal = (!__Usual.__InexactEquals((__Usual) seekVal, (__Usual) a[(int) middle-1])) ? ((seekVal < a[(int) middle-1]) ? -1 : 1) : 0;
@@ -429,9 +427,7 @@ public sealed partial class Functions {
 						}
 						if (blockIsPassed) {
 							aResult = Eval(seekVal, new __Usual[] { a[(int) middle-1] });
-							if (((bool) IsNumeric(aResult) == false)) {
-								QOut((__Usual)"error");
-							} else
+							if (IsNumeric(aResult))
 								retVal = (int) aResult;
 						} else {
 							if (lExact) retVal = (seekVal != a[(int) middle-1]) ? ((seekVal < a[(int) middle-1]) ? -1 : 1) : 0; else retVal = (!__Usual.__InexactEquals((__Usual) seekVal, (__Usual) a[(int) middle-1])) ? ((seekVal < a[(int) middle-1]) ? -1 : 1) : 0;

@@ -70,12 +70,12 @@ namespace VulcanRTFuncs
 					}
 				}
 			}
-			Default(ref startIndex, (Vulcan.__Usual)1);
-			Default(ref nCount, (Vulcan.__Usual)ALen((Vulcan.__Array)aArray) - startIndex + (Vulcan.__Usual)1);
 			if (!aArray.IsArray)
 				throw Vulcan.Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:ASORT", "aArray", 1u, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  aArray
 							  }));
+			Default(ref startIndex, (Vulcan.__Usual)1);
+			Default(ref nCount, (Vulcan.__Usual)ALen((Vulcan.__Array)aArray) - startIndex + (Vulcan.__Usual)1);
 			if (Vulcan.__Usual.__InexactNotEquals(cbOrder, Vulcan.__Usual._NIL) && (!cbOrder.IsCodeBlock || ((Vulcan.Codeblock)cbOrder).PCount() != 2))
 				throw Vulcan.Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:ASORT", "cbOrder", 4u, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  cbOrder
@@ -480,7 +480,7 @@ namespace VulcanRTFuncs
 						flag3 = s[iStartPos];
 					else
 						flag3 = (char)26;
-					if (wordLen == 0x8d0a || wordLen == 0xd0a || flag3 == (char)0x1a)
+					if (IsLineBreak(s, iStartPos, ref wordLen) || flag3 == (char)0x1a)
 					{
 						pos3 = num3;
 					}
@@ -733,8 +733,7 @@ namespace VulcanRTFuncs
 		internal static __Usual DefError(Vulcan.Error oError)
 		{
 			if (oError.CanDefault)
-				if (oError.GenCode == 21u)
-					if (oError.OsCode == 32 || oError.OsCode == 33 || oError.GenCode == 40u)
+				if (oError.GenCode == 21u && (oError.OsCode == 32 || oError.OsCode == 33) || oError.GenCode == 40u)
 					{
 						NetErr(true);	// We don't want to error on shared net file conditions, just return false
 						return false;
@@ -922,8 +921,9 @@ namespace VulcanRTFuncs
 		public static UInt32 RAtLine(string cSearch, string cTarget)
 		{
 			UInt32 pos2 = RAt(cSearch, cTarget);
-			cTarget = Left(cTarget, pos2-1);
-			return MemLines(cTarget);
+			if (pos2 == 0)
+				return 0;
+			return Math.Max(1u, MemLines(Left(cTarget, pos2 - 1)));
 		}
 
 		[CLSCompliant(false)]

@@ -27,7 +27,7 @@ public sealed partial class Functions {
             cRoot = System.Environment.GetEnvironmentVariable("PATH");
             if ((cRoot != null)) {
               cRoot = cRoot.Replace(@"""","");
-              saPaths = cRoot.Split(new Char[] {';'}, System.StringSplitOptions.RemoveEmptyEntries);
+              saPaths = cRoot.Split(new Char[] {System.IO.Path.PathSeparator}, System.StringSplitOptions.RemoveEmptyEntries);
               nPaths = saPaths.Length;}}
           if (((nPaths > 0) && (State.FPathName == "")))
             State.FPathName = System.IO.Path.Combine(saPaths[0],cFileSpec);
@@ -76,7 +76,7 @@ public sealed partial class Functions {
             cRoot = System.Environment.GetEnvironmentVariable("PATH");
             if ((cRoot != null)) {
               cRoot = cRoot.Replace(@"""","");
-              saPaths = cRoot.Split(new Char[] {';'}, System.StringSplitOptions.RemoveEmptyEntries);
+              saPaths = cRoot.Split(new Char[] {System.IO.Path.PathSeparator}, System.StringSplitOptions.RemoveEmptyEntries);
               nPaths = saPaths.Length;}}
           if (((nPaths > 0) && (State.FPathName == "")))
             State.FPathName = System.IO.Path.Combine(saPaths[0],cFileSpec);
@@ -185,7 +185,7 @@ public sealed partial class Functions {
     return result;
   }
   internal static unsafe Vulcan.PszPointer ToPsz( string s) {
-    System.Text.Encoding oEncoding = System.Text.Encoding.Default;
+    System.Text.Encoding oEncoding = System.Text.Encoding.GetEncoding((int)Vulcan.Runtime.State.WinCodePage);
     byte[] aBytes = oEncoding.GetBytes(s);
     int nLen = aBytes.Length;
     State.ScratchDataSize = nLen + 1;

@@ -469,7 +469,7 @@ namespace VulcanRTFuncs
                         int c = (int)cMemo[iBytesUsed + iOffset];
                         if (IsLineBreak(cMemo, iBytesUsed + iOffset, ref dByte))
                         {
-                            iBytesUsed += 2;
+                            iBytesUsed += dByte == 0x0A ? 1 : 2;
                             continue;
                         }
                         if (c == 9)
@@ -706,7 +706,7 @@ namespace VulcanRTFuncs
                     uRet = new Vulcan.__Usual((object)false);
                     break;
                 case 6:     // OBJECT
-                    uRet = new Vulcan.__Usual((Vulcan.__Usual)(object)null, true);
+                    uRet = Vulcan.__Usual.op_Implicit((object)null);
                     break;
                 case 17:    // PSZ
                     uRet = Vulcan.__Usual.Psz2Usual(new Vulcan.PszPointer((String)null));
@@ -1175,7 +1175,7 @@ namespace VulcanRTFuncs
 
             // Drive: get colon
             uint uiPos;
-            uiPos = At(System.IO.Path.VolumeSeparatorChar.ToString(), cPath);
+            uiPos = (uint)(System.IO.Path.GetPathRoot(cPath).IndexOf(':') + 1);
             if (uiPos != 0)
             {
                 cDrive = Left(cPath, uiPos);

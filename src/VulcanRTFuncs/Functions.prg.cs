@@ -432,7 +432,7 @@ namespace VulcanRTFuncs
 
         public static Boolean IndexHPLock(Boolean lNewSetting)
         {
-            Boolean result = NewIndexLock();
+            Boolean result = IndexHPLock();
             __Usual lSetthis = (__Usual) lNewSetting;
             VODBRDDInfo(106, ref lSetthis);
             return result;

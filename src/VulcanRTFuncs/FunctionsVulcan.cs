@@ -869,7 +869,7 @@ namespace VulcanRTFuncs
 							{
 								case true :
 								{
-									_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral.__SetElement(cNew,nIndex-1);
+									_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral.__SetElement(_GetStringDXAX((VOStringResources)(int)nOrdinal),nIndex-1);
 									break;
 								}
 
@@ -1080,7 +1080,7 @@ namespace VulcanRTFuncs
 				}
 
 			}
-			return (((string)(cTarget))).Replace("\r\n",(string)cReplaceHardCR).Replace(Chr(141) + "\n",(string)cReplaceSoftCR);
+			return (((string)(cTarget))).Replace("\r\n",(string)cReplaceHardCR).Replace(Chr(141) + "\n",(string)cReplaceSoftCR).Replace("\n",(string)cReplaceHardCR);
 		}
 
 		public static string Repli(string c,uint n)
@@ -1230,7 +1230,7 @@ namespace VulcanRTFuncs
 			ushort wKeyRest = 0;
 			byte ubTmp = 0;
 
-			for(ushort ui = 0; ui < uiSourceLen; ui++, wKeyRest--, psz++, pszKey++)
+			for(uint ui = 0; ui < uiSourceLen; ui++, wKeyRest--, psz++, pszKey++)
 			{
 				if(wKeyRest == 0)
 				{

@@ -50,7 +50,7 @@ return cTarget;
 if (uReplace.IsString) cReplace = (string) uReplace; else if (uReplace.IsNil ) cReplace = ""; else throw Error.DataTypeError("StrTran", "cReplace", 3, new __Array(new __Usual[] { uReplace }));
 if ((a!=null?a.Length:0) > 3)
 { if (uStart.IsNumeric) nStart = (int) uStart; else if (uStart.IsNil ) nStart = 0; else throw Error.DataTypeError("StrTran", "nStart", 4, new __Array(new __Usual[] { uStart }));
-if ((a!=null?a.Length:0) > 4) if (uCount.IsNumeric) nCount = (int) uCount; else if (uCount.IsNil )  nCount = 0; else throw Error.DataTypeError("StrTran", "nCount", 5, new __Array(new __Usual[] { uCount }));}
+if ((a!=null?a.Length:0) > 4) if (uCount.IsNumeric) nCount = (int) uCount; else if (uCount.IsNil )  nCount = 65528; else throw Error.DataTypeError("StrTran", "nCount", 5, new __Array(new __Usual[] { uCount }));}
  
 int nTargetLen = (int) cTarget.Length ;
 int nSearchLen = (int) cSearch.Length;
@@ -245,7 +245,7 @@ if (cAnsi <= 127)
 	r=Convert.ToChar(cAnsi).ToString();
 else
 {
-	System.Text.Encoding encoding1252 = System.Text.Encoding.Default;
+	System.Text.Encoding encoding1252 = System.Text.Encoding.GetEncoding((int)Vulcan.Runtime.State.WinCodePage);
 	byte[] ch = new byte[1];
 	char[] str = new char[1];
 	System.Text.Decoder d = encoding1252.GetDecoder();

@@ -514,12 +514,12 @@ namespace VulcanRTFuncs
 		#endregion
 		#region String2Psz
 		/// <summary>
-        /// No-op voor beschikbaar maken Vulcan.String2Psz VOSDK symbool
+        /// Kopieert een tekenreeks naar een nieuwe PSZ (ANSI-codetabel)
 		/// </summary>
 		/// <param name="s">Tekenreeksparameter</param>
-		/// <returns>Een lege PszPointer</returns>
+		/// <returns>Een PszPointer naar de kopie</returns>
 		public static PszPointer String2Psz(string s)
-		{ return new PszPointer((string) null); }
+		{ return new PszPointer(s); }
 		#endregion
         #region DBSetOrder
         /// <summary>

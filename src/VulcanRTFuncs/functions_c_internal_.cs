@@ -744,7 +744,7 @@ namespace VulcanRTFuncs
 
         public static PszPointer Cast2Psz(string s)
         {
-            return new PszPointer((string)null);
+            return new PszPointer(s);
         }
 
         [ClipperCallingConvention(new string[] { "uOrder", "cOrdBag" })]
@@ -1009,7 +1009,7 @@ namespace VulcanRTFuncs
             void* bData = null;
             if (s != null)
             {
-                Encoding encCodePage = Encoding.Default;
+                Encoding encCodePage = Encoding.GetEncoding((int)Vulcan.Runtime.State.WinCodePage);
                 byte[] byteData = encCodePage.GetBytes(s);
                 int dwTmpLen = byteData.Length;
                 bData = MemAlloc((uint)(dwTmpLen + 1));
@@ -1119,6 +1119,8 @@ namespace VulcanRTFuncs
                 else if (X == 141)
                     nCrLf = 0x8D0A;
             }
+            if (nCrLf == 0 && nPos < cMemo.Length && cMemo[nPos] == '\n' && (nPos == 0 || cMemo[nPos - 1] != '\r' && cMemo[nPos - 1] != (char)141))
+                nCrLf = 0x0A;   // a line feed alone, as Unix text ends its lines
             return nCrLf != 0;
         }
 

@@ -85,7 +85,7 @@ namespace Vulcan.Internal
 			}
 			else
 			{
-				System.Text.Encoding sysenc = System.Text.Encoding.Default;
+				System.Text.Encoding sysenc = System.Text.Encoding.GetEncoding((int)Vulcan.Runtime.State.WinCodePage);
 				byte[] encodedBytes = sysenc.GetBytes(s);
 				len = encodedBytes.Length;
 				psz = Marshal.AllocHGlobal(len+1);

@@ -122,6 +122,7 @@ namespace Vulcan.Runtime {
 			errInfo.SubCode = (uint) errCode;
 			errInfo.GenCode = 32u;
 			errInfo.raise();
+			throw new Error(errInfo);
 		}
 
 	} // ErrorInfo

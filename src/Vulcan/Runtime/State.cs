@@ -390,7 +390,7 @@ namespace Vulcan.Runtime
 			}
 			set
 			{
-				value = value.Replace('/', '\\');
+				value = value.Replace('/', System.IO.Path.DirectorySeparatorChar);
 				int iSize = 0;
 				foreach (string lptstrPath in value.Split(new char[] { ',', ';' }))
 					if (!String.IsNullOrEmpty(lptstrPath))
@@ -452,15 +452,15 @@ namespace Vulcan.Runtime
 				path = null;
 			else
 			{
-				path = path.Replace('/', '\\');
-				if (path.EndsWith(":") || path.EndsWith("\\"))
+				path = path.Replace('/', System.IO.Path.DirectorySeparatorChar);
+				if (path.EndsWith(":") || path[path.Length - 1] == System.IO.Path.DirectorySeparatorChar)
 				{
 					// OK
 				}
-				else if (path.Length == 1)
+				else if (path.Length == 1 && System.IO.Path.VolumeSeparatorChar == ':')
 					path += ':';
 				else
-					path += '\\';
+					path += System.IO.Path.DirectorySeparatorChar;
 			}
 			return path;
 		}
