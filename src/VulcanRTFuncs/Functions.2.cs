@@ -1337,7 +1337,7 @@ public static Codeblock FieldBlock(string cFieldName)
     uint fieldpos = 0;
     if (!String.IsNullOrEmpty( cFieldName ) && ((fieldpos = FieldPos(cFieldName)) != 0))
     {
-        return MCompile(string.Format("{{|SetVal| IIF( SetVal == NIL, __FieldGetNum({0}), __FieldSetNum({0},SetVal) ) }}", fieldpos.ToString()));
+        return MCompile(string.Format("{{|SetVal| IIF( SetVal == NIL, __FieldGetNum({0}), __FieldSetWaNum(VODBGetSelect(),{0},SetVal) ) }}", fieldpos.ToString()));
     }
 return null;
 }

@@ -35,7 +35,7 @@ namespace Vulcan.Runtime
 			{
 				// Guess the name
 				string s = typeof(MacroCompilerWrapper).Assembly.FullName;
-				s = s.Replace("VulcanRT", "VulcanMacroCompiler");
+				s = "VulcanMacroCompiler" + s.Substring(s.IndexOf(','));
 				// Now load the assembly
 				try
 				{
