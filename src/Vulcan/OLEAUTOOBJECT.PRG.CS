@@ -164,7 +164,7 @@ public class OleAutoObject
         else
         {
             System.Reflection.BindingFlags BindingFlags;
-            BindingFlags =  System.Reflection.BindingFlags.SetField | System.Reflection.BindingFlags.SetProperty | System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.FlattenHierarchy;
+            BindingFlags =  System.Reflection.BindingFlags.SetField | System.Reflection.BindingFlags.SetProperty | System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.FlattenHierarchy | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public;
             object[] args;
             if (fDimensionalIVar)
             {

@@ -17,9 +17,22 @@ namespace Vulcan
 	{
 		protected string _cFileName;
 
-		public OleAutoObjectFromFile(string cFileName) : base(Marshal.BindToMoniker(cFileName))
+		public OleAutoObjectFromFile(string cFileName) : base(BindToFile(cFileName))
 		{
 			_cFileName = cFileName;
+		}
+
+		// Without monikers (Mono throws NotImplementedException) the object is not initialised, as with an unknown ProgID.
+		private static object BindToFile(string cFileName)
+		{
+			try
+			{
+				return Marshal.BindToMoniker(cFileName);
+			}
+			catch (Exception)
+			{
+				return null;
+			}
 		}
 
 		public string cFileName

@@ -1068,6 +1068,8 @@ namespace VulcanRTFuncs
 			Console.Write(prompt);
 			try
 			{
+				if (Console.IsInputRedirected)	// Mono answers an empty key here where .NET throws
+					throw new InvalidOperationException();
 				result = Console.ReadKey().KeyChar.ToString();
 			}
 			catch (InvalidOperationException)
