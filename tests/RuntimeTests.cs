@@ -40,6 +40,7 @@ namespace BrateRa.Tests
 			Assert.Equal("C", F.ValType("x"));
 			Assert.Equal("L", F.ValType(true));
 			Assert.Equal("U", F.ValType(__Usual._NIL));
+			Assert.Equal("D", F.ValType(DateTime.Today));
 			Assert.Equal(-4294967297L, (long)~(__Usual)0x100000000L);
 			Assert.Equal("O", F.ValType(F.EmptyUsual(6)));
 			Assert.Throws<Error>(() => (__Usual)true + (__Usual)new __VODate(2020, 1, 2));
@@ -68,6 +69,10 @@ namespace BrateRa.Tests
 			Assert.Equal(5, (int)c[0]);
 			F.ACopy(c, t, 2, 2);
 			Assert.Equal(4, (int)t[0]);
+			F.AFill(t, 7, 1, 0);
+			Assert.Equal(4, (int)t[0]);
+			__Usual[] dims = { 2, 3 };
+			Assert.Equal(1u, F.ALen(F.ArrayInit(1, ref dims)));
 			Error e = Assert.Throws<Error>(() => F.ACopy(1, t));
 			Assert.Equal(1, (int)e.Args[0]);
 		}
@@ -78,6 +83,7 @@ namespace BrateRa.Tests
 			Assert.Equal("a-b-c", F.StrTran("a b c", " ", "-", __Usual._NIL, __Usual._NIL));
 			Assert.Equal("a b-c", F.StrTran("a b c", " ", "-", 2, 1));
 			Assert.Equal("two one", F.VO_Sprintf("%V21%V12%%1 %2", "one", "two"));
+			Assert.StartsWith("<error", F.VO_Sprintf("%V01%1", "x"));
 			Assert.Equal("AB-12", F.Transform("ab12", "@R! XX-XX"));
 			Assert.Equal(2u, F.Occurs("ab", "abcab"));
 			Assert.Equal("HELLO", F.Upper("hello"));
@@ -133,6 +139,7 @@ namespace BrateRa.Tests
 			Assert.Equal("24.12.2021", F.DToC(d));
 			Assert.Equal("20211224", F.DToS(d));
 			Assert.Equal(d, F.SToD("20211224"));
+			Assert.Equal("24/12/2021", F.Transform(d, "@EZ"));
 			F.SetDateFormat("DD.MM.YY");
 			uint old = F.SetEpoch(1950);
 			Assert.Equal("20490101", F.DToS(F.CToD("01.01.49")));
@@ -140,6 +147,10 @@ namespace BrateRa.Tests
 			Assert.Equal("01:01:01", F.TString(3661));
 			Assert.Matches("^\\d\\d:\\d\\d:\\d\\d$", F.Time());
 			Assert.Equal("", F.DToS(F.CToD("31.02.21")).Trim());
+			Assert.Equal("", F.ConvertTimeToAmPm("10:60:00"));
+			F.SetDateCountry(4);
+			Assert.Equal(4u, F.SetDateCountry(0));
+			Assert.Equal(4u, F.SetDateCountry());
 			F.SetDateFormat("MM/DD/YYYY");
 		}
 
@@ -175,10 +186,11 @@ namespace BrateRa.Tests
 			try
 			{
 				__Usual got = __Usual._NIL;
-				try { F.Eval(F.ErrorBlock(), U(F.ErrorBuild(new ErrorInfo { GenCode = 5, SubCode = 77 }))); }
+				try { F.Eval(F.ErrorBlock(), U(F.ErrorBuild(new ErrorInfo { GenCode = 5, SubCode = 77, Cargo = 3 }))); }
 				catch (Error e) { got = U(e); }
 				Error r = (Error)__Usual.ToObject(got);
 				Assert.Equal(77u, r.SubCode);
+				Assert.Equal(3, (int)r.Cargo);
 				Assert.Throws<Error>(() => ErrorInfo.Throw(1234));
 				Assert.Throws<Error>(() => F.DoError("RTTEST"));
 			}
@@ -189,6 +201,7 @@ namespace BrateRa.Tests
 		public void SettingsChangeComparisons()
 		{
 			F.SetInternational("CLIPPER");
+			Assert.False(F.SetCentury());
 			F.SetCollation("CLIPPER");
 			bool exact = F.SetExact(false);
 			Assert.True((__Usual)"abc" == (__Usual)"abc");
@@ -232,6 +245,10 @@ namespace BrateRa.Tests
 			Assert.True(F.IsMethod(o, "Greet"));
 			Assert.False(F.IsMethod(o, "Fly"));
 			Assert.True(F.AScan(F.MethodList(o), "GREET") > 0);
+			__Array ml = F.MethodList(new System.Text.StringBuilder());
+			uint g = F.AScan(ml, "APPEND");
+			Assert.True(g > 0);
+			Assert.Equal(0u, F.AScan(ml, "APPEND", g + 1));
 			Assert.True(F.ALen(F.ClassList()) > 0);
 			Assert.Throws<Error>(() => F.CreateInstance("NoSuchClassAnywhere"));
 		}
@@ -246,6 +263,10 @@ namespace BrateRa.Tests
 			Assert.Equal(5u, F.PszLen(z));
 			Assert.Equal("hello", F.Psz2String(z));
 			Assert.True(z == z);
+			PszPointer y = F.PszAlloc(z);
+			Assert.NotEqual(z.Address, y.Address);
+			Assert.Equal("hello", F.Psz2String(y));
+			y.Free();
 			Assert.Equal("abc", F.Psz2String(F.Cast2Psz("abc")));
 			z.Free();
 			Assert.Equal((ushort)65535, F.MemFree(null));
@@ -269,6 +290,8 @@ namespace BrateRa.Tests
 				Assert.True(F.FNext());
 				Assert.NotEqual(n1, F.FName());
 				Assert.False(F.FNext());
+				unsafe { void* h = F.FCreate("c.log"); F.FWriteLine(h, "abc", 1); F.FClose(h); }
+				Assert.Equal("a\r\n", File.ReadAllText("c.log"));
 				string dr = null, di = null, fi = null, ex = null;
 				F.SplitPath("/data/x/file.dbf", ref dr, ref di, ref fi, ref ex);
 				Assert.Equal(new[] { "", "/data/x/", "file", ".dbf" }, new[] { dr, di, fi, ex });

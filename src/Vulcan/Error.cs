@@ -450,6 +450,8 @@ namespace Vulcan {
             MaxSize = pErrInfo.MaxSize;
             SubstituteType = pErrInfo.SubstituteType;
             Choice = pErrInfo.Choice;
+            MethodSelf = pErrInfo.MethodSelf;
+            Cargo = __Usual.op_Implicit(pErrInfo.Cargo);
 
 			if (pErrInfo.Args != null) {
 				// Args is built only when the record has arguments; each one is wrapped in a

@@ -282,7 +282,7 @@ namespace Vulcan
         }
         public static implicit operator __Usual(DateTime dt)
         {
-            return new __Usual(dt);
+            return new __Usual((object)dt);
         }
         public static implicit operator __Usual(string s)
         {

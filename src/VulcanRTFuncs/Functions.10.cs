@@ -1161,7 +1161,7 @@ namespace VulcanRTFuncs
 		internal static bool CompareValues(__Usual x, __Usual y)
 		{
 			// Returns whether x orders before y. Strings compare case-insensitively. For two
-			// logicals the result is true exactly when x is false, whatever y is. Across types,
+			// logicals false orders before true. Across types,
 			// numbers and dates come before everything else, strings come before logicals, and
 			// logicals come before nothing.
 			string lType = "";
@@ -1173,7 +1173,7 @@ namespace VulcanRTFuncs
 				if (lType == "C")
 					bResult = ((int)__StringCompare(Upper((string)x), Upper((string)y))) < 0;
 				else if (lType == "L")
-					bResult = !( (bool)x );
+					bResult = !( (bool)x ) && (bool)y;
 				else
 					bResult = x < y;
 			else if (lType == "N" || lType == "D")
@@ -1220,9 +1220,9 @@ namespace VulcanRTFuncs
 			if (h < 0 || h > 23)
 				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:_TIMESTRING", "h", 1u, SR.GetString("InvalidArgValue"), new __Array(new __Usual[] {h}));
 			if (m < 0 || m > 59)
-				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:_TIMESTRING", "m", 1u, SR.GetString("InvalidArgValue"), new __Array(new __Usual[] {m}));
+				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:_TIMESTRING", "m", 2u, SR.GetString("InvalidArgValue"), new __Array(new __Usual[] {m}));
 			if (s < 0 || s > 59)
-				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:_TIMESTRING", "s", 1u, SR.GetString("InvalidArgValue"), new __Array(new __Usual[] {s}));
+				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:_TIMESTRING", "s", 3u, SR.GetString("InvalidArgValue"), new __Array(new __Usual[] {s}));
 			if (s == 60)
 			{
 				s = 0;

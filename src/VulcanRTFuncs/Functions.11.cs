@@ -639,7 +639,7 @@ namespace VulcanRTFuncs
 				throw Vulcan.Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:ARRAYINIT", "dwElement", 1u, SR.GetString("ArrayBounds"), new __Array(new __Usual[] { dwElement }));
 			__Array aTemplate = new __Array(new __Usual[0]);
 
-			for (int i = 1; i <= aDim.Length; i++)
+			for (int i = 1; i <= dwElement; i++)
 			{
 				AAdd(aTemplate, aDim[i - 1]);
 			}

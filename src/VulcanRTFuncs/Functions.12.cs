@@ -443,7 +443,7 @@ namespace VulcanRTFuncs
             uint uValue = 0;
             if (c == null)
             {
-                throw Error.NullArgumentError("VULCANRTFUNCS.FUNCTIONS:ASCW",  "dwChar", 1u);
+                throw Error.NullArgumentError("VULCANRTFUNCS.FUNCTIONS:ASCW",  "c", 1u);
             }
             if (c.Length > 0)
             {
@@ -676,7 +676,7 @@ namespace VulcanRTFuncs
         {
             if (c[c.Length - 1] == Path.VolumeSeparatorChar)
                 c += Path.DirectorySeparatorChar;
-            if (c[c.Length - 1] != Path.DirectorySeparatorChar)
+            if (c.Length == 1)
                 c +=  Path.VolumeSeparatorChar.ToString() + Path.DirectorySeparatorChar.ToString();
             return DirChange(c) == 0;
         }

@@ -774,10 +774,7 @@ public static __Array AFill(params __Usual[] a)
         {
             nStop = (uint) nArg4;
 
-            if (nStop != 0)
-                nLen = Math.Min(nLen, nStart + nStop - 1);
-            else
-                nLen = Math.Max(1u, nStart + nStop - 1);
+            nLen = Math.Min(nLen, nStart + nStop - 1);
 
         }
 

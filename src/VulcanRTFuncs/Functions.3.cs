@@ -150,7 +150,7 @@ namespace VulcanRTFuncs {
 			aMethods = t.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public);
 			iLen = aMethods.Length;
 			for (i = 1; i <= iLen; i++) {
-				if (AScanExact(new Vulcan.__Usual[] { aList, aMethods[i - 1].Name }) == 0u)
+				if (AScanExact(new Vulcan.__Usual[] { aList, (Vulcan.__Symbol)aMethods[i - 1].Name }) == 0u)
 					AAdd(aList, (Vulcan.__Symbol)aMethods[i - 1].Name);
 			}
 
@@ -348,12 +348,12 @@ namespace VulcanRTFuncs {
 				for (int i = 1; i <= nArgs; i++)
 					cRetVal = string.Concat(cRetVal, " | ", args[i - 1]);
 			} else if (format.StartsWith("%V")) {
-				object[] newargs = (object[])args.Clone();
+				object[] newargs = args; args = (object[])args.Clone();
 				cRetVal = format;
 				int nArg = 1;
 				while (cRetVal.StartsWith("%V") && nArg <= nArgs) {
 					char cDigit = cRetVal[2];
-					if (char.IsDigit(cDigit)) {
+					if (cDigit > '0' && cDigit - '0' <= nArgs) {
 						args[nArg - 1] = newargs[cDigit - '0' - 1];
 					} else {
 						lError = true;

@@ -121,9 +121,9 @@ namespace VulcanRTFuncs
 				if ((Hour >= 0 )) {
 					if ((Hour <= 23 )) {
 						if ((Minute >= 0 )) {
-							if ((Minute <= 60)) {
+							if ((Minute <= 59)) {
 								if ((Second >= 0 )) {
-									if ((Second <= 60)) {
+									if ((Second <= 59)) {
 										ret = _TimeString(Hour, Minute, Second, true, GetAMExt(), GetPMExt());
 									}
 								}
@@ -680,7 +680,7 @@ namespace VulcanRTFuncs
 
 		public static unsafe UInt32 FWriteLine(void* pHandle, string c, UInt32 dwCount )
 		{
-			return FWrite(pHandle, c + "\r" + "\n", (dwCount + 2));
+			return FWriteLine(pHandle, Left(c, dwCount));
 		}
 
 		public static unsafe int FTell(void* pHandle)

@@ -239,21 +239,21 @@ namespace VulcanRTFuncs
                     MemberInfo member = members[index - 1];
                     if (member.MemberType == MemberTypes.Field)
                     {
-                        if ((AScanExact((__Usual) fields, (__Usual) member.Name) == 0) && ((FieldInfo) member).IsPublic)
+                        if ((AScanExact((__Usual) fields, (__Usual)(__Symbol) member.Name) == 0) && ((FieldInfo) member).IsPublic)
                         {
                             AAdd(fields, (__Symbol) member.Name);
                         }
                     }
                     else if (member.MemberType == MemberTypes.Property)
                     {
-                        if (AScanExact((__Usual) fields, (__Usual) member.Name) == 0)
+                        if (AScanExact((__Usual) fields, (__Usual)(__Symbol) member.Name) == 0)
                         {
                             AAdd(fields, (__Symbol) member.Name);
                         }
                     }
                     else if ((member.MemberType == MemberTypes.Method) && !((MethodInfo) member).IsSpecialName)
                     {
-                        if (AScanExact((__Usual) methods, (__Usual) member.Name) == 0)
+                        if (AScanExact((__Usual) methods, (__Usual)(__Symbol) member.Name) == 0)
                         {
                             AAdd(methods, (__Symbol) member.Name);
                         }
@@ -770,9 +770,9 @@ namespace VulcanRTFuncs
             String format = "";
             TransformFunc funcs = default;
             ParsePictureFunctions(cPicture, ref funcs);
-            if (funcs == TransformFunc.Date)
+            if ((funcs & TransformFunc.Date) != 0)
                 result = DToC(dValue);
-            else if (funcs == TransformFunc.British)
+            else if ((funcs & TransformFunc.British) != 0)
             {
                 System.DateTime date = dValue.ToDateTime();
                 if (SetCentury())
@@ -930,7 +930,7 @@ namespace VulcanRTFuncs
             {
                 if (nValue == new __VOFloat(0.0, 0, 0))
                 {
-                    // Transform(0,"@B") --> ""
+                    // Transform(0,"@Z") --> blanks
                     result = new String(' ', result.Length);
                 }
                 else if ((__VOFloat)Math.Abs(nValue.Value) < new __VOFloat(1.0, 0, 1))

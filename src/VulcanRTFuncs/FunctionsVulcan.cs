@@ -1057,7 +1057,7 @@ namespace VulcanRTFuncs
 							,
 						"cReplaceHardCR"
 							,
-						1
+						2
 							,
 						new __Array(new __Usual[]{cReplaceHardCR}))
 						; 
@@ -1073,7 +1073,7 @@ namespace VulcanRTFuncs
 							,
 						"cReplaceSoftCR"
 							,
-						1
+						3
 							,
 						new __Array(new __Usual[]{cReplaceSoftCR}))
 						; 
@@ -1222,7 +1222,7 @@ namespace VulcanRTFuncs
 			if(uiSourceLen < 2 || uiKeyLen < 2)
 				return;
 
-			ushort	uiSum = (ushort)(*(uint*)cKey ^ uiKeyLen);
+			ushort	uiSum = (ushort)(*(ushort*)cKey ^ uiKeyLen);
 			ushort	uiInit = 0xAAAA;
 
 			byte* psz = cSource;

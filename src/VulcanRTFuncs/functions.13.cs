@@ -655,10 +655,9 @@ namespace VulcanRTFuncs
 		{
 			uint old = State.DateCountry;
 			string y = "";
-			if ((n != old) && (n < 9))
+			if ((n != old) && (n > 0) && (n < 9))
 			{
 				string f = "";
-				State.DateCountry = n;
 				if (State.Century)
 				{
 					y = "YYYY";
@@ -683,6 +682,7 @@ namespace VulcanRTFuncs
 					f = "MM-DD-" + y;
 
 				SetDateFormat(f);
+				State.DateCountry = n;
 			}
 			return old;
 		}

@@ -999,7 +999,7 @@ namespace VulcanRTFuncs
 
         public static unsafe PszPointer PszAlloc(PszPointer p)
         {
-            return new PszPointer((IntPtr)(void*)p);
+            return p.IsNull ? p : new PszPointer((IntPtr)MemCopy(MemAlloc(p.Length + 1), p, p.Length + 1));
         }
 
         /// <exclude/>

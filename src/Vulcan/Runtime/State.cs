@@ -515,7 +515,7 @@ namespace Vulcan.Runtime
 
 			try
 			{
-				if (bData.Length >= 255)
+				if (bData.Length >= 256)
 				{
 					CharWeight = bData;
 					_NationDLL = cNewDLL;
@@ -748,7 +748,7 @@ namespace Vulcan.Runtime
 						Decimals = 2;
 						DecimalSep = (uint)'.';
 						ThousandSep = (uint)',';
-						DateFormat = "MM/DD/YYYY";
+						DateFormat = "MM/DD/YY";
 						_Collation = CollationMode.CLIPPER;
 					}
 					else
