@@ -38,5 +38,35 @@ namespace BrateRa.Tests
 			Error e = Assert.Throws<Error>(() => Functions.Evaluate("1 +"));
 			Assert.Equal(1u, e.GenCode);
 		}
+
+		[Fact]
+		public void FieldBlockAndTextFilterWorkOnAnOpenTable()
+		{
+			string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "brmc" + System.Guid.NewGuid().ToString("N"));
+			System.IO.Directory.CreateDirectory(dir);
+			string file = System.IO.Path.Combine(dir, "names");
+			try {
+				Assert.True(Functions.DBCreate(file, new __Array(new __Usual[] { new __Array(new __Usual[] { "NAME", "C", 10, 0 }) })));
+				Assert.True(Functions.DBUseArea(true, __Usual._NIL, file));
+				foreach (string name in new[] { "Anna", "Bert", "Carl" }) {
+					Functions.DBAppend();
+					Functions.FieldPut(1, name);
+				}
+				Functions.DBGoTop();
+				Codeblock cb = Functions.FieldBlock("NAME");
+				Assert.Equal("Anna", ((string)Functions.Eval(cb)).Trim());
+				Functions.Eval(cb, "Abel");
+				Assert.Equal("Abel", ((string)Functions.FieldGet(1)).Trim());
+				Assert.True(Functions.DBSetFilter(__Usual._NIL, "NAME = 'B'"));
+				Functions.DBGoTop();
+				Assert.Equal("Bert", ((string)Functions.FieldGet(1)).Trim());
+				Functions.DBSkip(1);
+				Assert.True(Functions.VODBEof());
+			}
+			finally {
+				Functions.DBCloseAll();
+				System.IO.Directory.Delete(dir, true);
+			}
+		}
 	}
 }

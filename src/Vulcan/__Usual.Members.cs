@@ -74,7 +74,7 @@ namespace Vulcan
 				case UsualType.SYMBOL:
 					return _valueNoGC.s.IsEmpty;
 				case UsualType.ARRAY:
-					return ((__Array)_value).IsEmpty;
+					return _value == null || ((__Array)_value).IsEmpty;
 				case UsualType.PTR:
 					return _valueNoGC.p == IntPtr.Zero;
 				case UsualType.OBJECT:

@@ -179,14 +179,15 @@ namespace VulcanRTFuncs
 				DBSORTINFO dbsrt = new DBSORTINFO(fNames.uiFieldCount, fSortNames.uiFieldCount);
 				dbsrt.dbtri.lpaDest = oRddDest;
 				dbsrt.dbtri.uiItemCount = fNames.uiFieldCount;
-				if (!BuildFieldTransferMap(dbsrt.dbtri, fNames, oRdd, oRddDest))
+				bool lSame = BuildFieldTransferMap(dbsrt.dbtri, fNames, oRdd, oRddDest);
+				if (dbsrt.dbtri.uiItemCount == 0)
 				{
 					RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSORT", 1041u, "fNames", 1u);
 				}
 				else
 				{
-					dbsrt.dbtri.uiFlags = 1;
-					if (oRdd.Info(Vulcan.RDD.DBInfo.DBI_CANPUTREC, ref uCanPutRec))
+					dbsrt.dbtri.uiFlags = lSame ? 1u : 0u;
+					if (lSame && oRdd.Info(Vulcan.RDD.DBInfo.DBI_CANPUTREC, ref uCanPutRec))
 					{
 						if ((bool)uCanPutRec)
 							dbsrt.dbtri.uiFlags |= 2;

@@ -259,7 +259,7 @@ namespace VulcanRTFuncs
 		}
 
 		public static bool VODBCreate(string cName, __Array aStru, string cDriver, bool lNew, string cAlias, string cDelim, bool lKeep, bool lJustOpen)
-			=> VODBCreate(cName, aStru, GetRddType(cDriver), lNew, cAlias, cDelim, lKeep, lJustOpen);
+			=> VODBCreate(cName, aStru, GetRddType(String.IsNullOrEmpty(cDriver) ? RDDSetDefault() : cDriver), lNew, cAlias, cDelim, lKeep, lJustOpen);
 
 		/// <summary>
 		/// The fields of a join: each name in aFields (all fields of both areas when it is empty),
@@ -302,7 +302,7 @@ namespace VulcanRTFuncs
 						aField.Add(uValue);
 					}
 					VODBSetSelect((int)nCurrent);
-					aStruct.Add(aField);
+					aStruct.Add((__Usual)aField);
 					var jf = new _JOINFIELD();
 					jf.uiSrcSel = nArea;
 					jf.uiSrcPos = nPos - 1;

@@ -178,7 +178,7 @@ namespace VulcanRTFuncs
 				filt.itmCobExpr = AsCodeBlock(uCobFilter);
 				bool Ret = AllowAccess(rdd, uCobFilter);
 				if (!Ret)
-					SetErrorInfo("VULCANRTFUNCS.FUNCTIONS:VODBSETFILTER", 1012);
+					SetErrorInfo("VULCANRTFUNCS.FUNCTIONS:VODBSETFILTER", EG_ARG, 1012);
 				else
 					rdd.SetFilter(filt);
 				return Ret;
@@ -205,8 +205,7 @@ namespace VulcanRTFuncs
 		}
 
 		public static bool DBCloseAll() {
-			VODBCloseAll();
-			return false;
+			return VODBCloseAll();
 		}
 
 		[Obsolete("SEvalA is not supported - strings in .NET are immutable", true)]

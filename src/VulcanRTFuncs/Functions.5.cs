@@ -303,8 +303,8 @@ namespace VulcanRTFuncs
 				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:VODBEVAL", "uCobFor", 2, new Vulcan.__Array(new Vulcan.__Usual[] { uCobFor }));
 			if (!(uCobWhile.IsCodeBlock || uCobWhile.IsNil))
 				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:VODBEVAL", "uCobWhile", 3, new Vulcan.__Array(new Vulcan.__Usual[] { uCobWhile }));
-			if (!(uCobWhile.IsCodeBlock || uCobWhile.IsNil))
-				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:VODBEVAL", "uCobWhile", 3, new Vulcan.__Array(new Vulcan.__Usual[] { uCobWhile }));
+			if (!(nRecNo.IsNumeric || nRecNo.IsNil))
+				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:VODBEVAL", "nRecNo", 5, new Vulcan.__Array(new Vulcan.__Usual[] { nRecNo }));
 			if (!(nNext.IsNumeric || nNext.IsNil))
 				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:VODBEVAL", "nNext", 4, new Vulcan.__Array(new Vulcan.__Usual[] { nNext }));
 			
@@ -1533,17 +1533,17 @@ namespace VulcanRTFuncs
             {
                 lResult = Functions.EmptyRecord();
             }
-            if (!lResult)
+            if (!lResult && Functions.Used())
             {
                 var gbuRecord = Functions.VODBRecordGet();
                 var aFieldDef = Functions.DBStruct();
-                System.UInt32 ix = 1;
+                System.UInt32 ix = 2;
                 System.UInt32 kx = 1;
                 for (var jx = 1; jx <= n - 1; jx++)
                 {
                     ix = (UInt32) ((Vulcan.__Usual) ix + aFieldDef.__GetElement(new int[] { jx - 1, 2 }));
                 }
-                var fields = (System.UInt32) (aFieldDef.__GetElement(new int[] { n - 1, 2 }) - 1);
+                var fields = (System.UInt32) ((Vulcan.__Usual) ix + aFieldDef.__GetElement(new int[] { n - 1, 2 }) - 1);
                 lResult = true;
                 for (kx = ix; kx <= fields; kx++)
                 {

@@ -135,7 +135,7 @@ namespace VulcanRTFuncs
 					}
 				}
 			}
-			int thisWorkarea = 0;
+			int thisWorkarea = (int)VODBGetSelect();
 			Default(ref lNew, false);
 			if (Used() && !lNew)
 			{
@@ -206,13 +206,14 @@ namespace VulcanRTFuncs
 						{
 							VODBSetSelect(thisWorkarea);
 						}
-						long recCount = (long)cntCount;
+						long recCount = (long)ALen(createStruct);
 						long n = 1L;
 						while (n <= recCount)
 						{
 							if (createStruct.__GetElement((int)(n - 1L), 1) == "C" && createStruct.__GetElement((int)(n - 1L), 3) != 0)
 							{
 								createStruct.__SetElement(createStruct.__GetElement((int)(n - 1L), 2) + createStruct.__GetElement((int)(n - 1L), 3) * 256, (int)(n - 1L), 2);
+								createStruct.__SetElement(0, (int)(n - 1L), 3);
 							}
 							n += 1L;
 						}

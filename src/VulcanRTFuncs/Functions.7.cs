@@ -368,7 +368,7 @@ public sealed partial class Functions {
 			nOld = State.CurrentWorkarea;
 			if ((nNew != nOld)) {
 			if (nNew == 0U) nNew = RDDBase.FindEmptyArea(true);
-				if (nNew > RDDBase.MaxWorkareas)
+				if (!(retVal = nNew <= RDDBase.MaxWorkareas))
 					RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSELECT", 1018U, "nNew", 1U, new __Array(new __Usual[] { (__Usual) nNew }));
 				else State.CurrentWorkarea = nNew;
 			}

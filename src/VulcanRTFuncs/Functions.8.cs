@@ -248,8 +248,8 @@ namespace VulcanRTFuncs
 
 			for (dwWorkArea=1u;dwWorkArea<=Vulcan.RDD.RDDBase.MaxWorkareas;++dwWorkArea)
 			{
-				if (Vulcan.RDD.RDDBase.CurrentWorkarea!=null)
-					if (! Vulcan.RDD.RDDBase.CurrentWorkarea.Flush())
+				if (Vulcan.RDD.RDDBase.GetArea(dwWorkArea)!=null)
+					if (! Vulcan.RDD.RDDBase.GetArea(dwWorkArea).Flush())
 						retVal=false;
 			}
 			return retVal;
@@ -895,7 +895,7 @@ namespace VulcanRTFuncs
 			while (true)
 			{
 				if (!Empty ( aStru ) )
-					success = DBCreate(new __Usual[] { cName , aStru , (Vulcan.__Usual)RddArray , lNew , cAlias , cDelim , (Vulcan.__Usual)true });
+					success = DBCreate(new __Usual[] { cName , aStru , (Vulcan.__Usual)aStructRddList.atomRddName[aStructRddList.atomRddName.Length - 1] , lNew , cAlias , cDelim , (Vulcan.__Usual)true });
 				else
 					success = VODBUseArea((bool)lNew, aStructRddList, (string)cName, (string)cAlias, (bool)lShare, (bool)lReadOnly);
 				if (success)

@@ -595,7 +595,7 @@ public sealed partial class Functions {
       if ((nPos < 1))
         RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBBLOBINFO",(uint)1017,"nPos",(uint)2,new Vulcan.__Array(new Vulcan.__Usual[]{(Vulcan.__Usual)nPos}));
       else {
-        result = oRDD.BlobInfo(nOrdinal,nPos,ref oValue);
+        result = oRDD.BlobInfo(nPos - 1,nOrdinal,ref oValue);
         ptrRet = new Vulcan.__Usual(oValue);
       }
     }

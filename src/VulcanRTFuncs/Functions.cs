@@ -40,7 +40,7 @@ namespace VulcanRTFuncs
                 lOk = true;
 
             uint nArea = Vulcan.Runtime.State.CurrentWorkarea;
-            if (!lNew)
+            if (lOk && !lNew)
                 Vulcan.RDD.RDDBase.CloseArea(nArea);
 
             if (lOk && String.IsNullOrEmpty(cAlias))
@@ -62,7 +62,7 @@ namespace VulcanRTFuncs
                 Vulcan.RDD.RDDBase rdd = CreateRddInstance(rddType);
                 if (rdd == null)
                 {
-                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 1030, "rddType", 3, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)(object)rddType }));
+                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 1030, "rddType", 3, new Vulcan.__Array(new Vulcan.__Usual[] { __Usual.op_Implicit(rddType) }));
                     lOk = false;
                 }
                 else
@@ -90,6 +90,10 @@ namespace VulcanRTFuncs
                             lOk = rdd.Open(openInfo);
                         else
                             lOk = rdd.Create(openInfo);
+                        if (!lOk) {
+                            rdd.Dispose();
+                            Vulcan.RDD.RDDBase.SetArea(Vulcan.Runtime.State.CurrentWorkarea, null, null);
+                        }
                     }
                 }
 
@@ -1228,7 +1232,7 @@ namespace VulcanRTFuncs
                 // get position of the first M field
                 UInt32 maxFields = FCount();
                 for (UInt32 i = 1; i <= maxFields; i++)
-                    if (DBFieldInfo(i, 2) == (Vulcan.__Usual)"M")
+                    if (DBFieldInfo(2, i) == (Vulcan.__Usual)"M")
                     {
                         colPos = i;
                         break;

@@ -178,7 +178,7 @@ namespace VulcanRTFuncs
         internal static RDDBase CreateRddInstance(System.Type rddType)
         {
             RDDBase result = default;
-            if (rddType.IsSubclassOf(typeof(RDDBase)))
+            if (rddType != null && rddType.IsSubclassOf(typeof(RDDBase)))
                 result = (RDDBase) rddType.InvokeMember(null,
                     BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.CreateInstance,
                     null, null, new object[] {});

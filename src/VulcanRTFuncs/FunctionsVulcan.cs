@@ -375,7 +375,7 @@ namespace VulcanRTFuncs
 					try
 					{
 						lResult = rdd.OrderInfo(((DBOrderInfo)nOrdinal),oInfo);
-						retval = (__Usual)(oInfo.itmResult);
+						retval = __Usual.op_Implicit(oInfo.itmResult);
 					}
 					finally
 					{
@@ -474,6 +474,8 @@ namespace VulcanRTFuncs
 
 				case false :
 				{
+					if (!(lRetVal = oDest.Append(true)))
+						break;
 					uiSource = 1;
 					while (uiSource <= uiFieldCount)
 					{

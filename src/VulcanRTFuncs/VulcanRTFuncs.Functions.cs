@@ -166,11 +166,11 @@ return xNewVal;
 static
 public bool VODBUnlockAll()
 {
-bool rslt=default(bool);
+bool rslt=true;
 for (uint ikx=1;ikx<=RDDBase.MaxWorkareas;ikx++){
 		RDDBase pArea = RDDBase.GetArea(ikx);
 		if (pArea != null)
-		{ lock (pArea) rslt = pArea.Unlock(0);}
+		{ lock (pArea) rslt = pArea.Unlock(0) && rslt;}
 	}
 return rslt;
 }

@@ -443,7 +443,7 @@ namespace VulcanRTFuncs
                 oRet = 0;
             else
                 oArea.Recno(ref oRet);
-            return (__Usual)oRet;
+            return __Usual.op_Implicit(oRet);
         }
 
         internal static __Array _AEvalHelper(__Array aArray, Codeblock cbBlock, int nStart, int nCount, bool bUpdateArray, bool bPassIndex)

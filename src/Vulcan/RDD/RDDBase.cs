@@ -582,6 +582,7 @@ namespace Vulcan.RDD
             // is set.
             m_lpdbRelations = new List<DBRELINFO>();
             m_lpdbOrdCondInfo = new DBORDERCONDINFO();
+            m_dbsi = new DBSCOPEINFO();
             m_dbfi.abFilterText = "";
             // The ANSI flag is copied from the runtime when the instance is built. Later changes
             // to RT_Ansi do not reach instances that already exist.
@@ -1616,7 +1617,7 @@ namespace Vulcan.RDD
 
             // The buffer, sized from this area's m_uiRecSize, is passed to the destination
             // unchanged, so both layouts have to agree.
-            if ((lpdbtrInfo.uiFlags & DBTF_PUTREC) != 0)
+            if (lResult && (lpdbtrInfo.uiFlags & DBTF_PUTREC) != 0)
             {
                 byte[] lpRecord = new byte[m_uiRecSize];
                 lResult = this.GetRec(ref lpRecord);
@@ -1903,9 +1904,9 @@ namespace Vulcan.RDD
         /// <param name="lpvOpt">An value that the <see cref="ClearScope"/> and <see cref="CountScope"/> methods can use to optimize their processing.</param>
         public virtual bool ClearScope(IntPtr lpvOpt)
         {
-            // After this call m_dbsi is null. GetScope, SkipScope, Continue and the DBI_GETSCOPE
-            // query dereference it without a check, so SetScope has to run before any of them.
-            this.m_dbsi = null;
+            // After this call the scope is empty, never null: GetScope, SkipScope, Continue and the
+            // DBI_GETSCOPE query read it without a check.
+            this.m_dbsi = new DBSCOPEINFO();
             return true;
         }
 
@@ -2021,7 +2022,7 @@ namespace Vulcan.RDD
                 fMatch = !m_fEof;
                 if (fMatch)
                 {
-                    fMatch = (bool)m_dbsi.itmCobWhile.EvalBlock();
+                    fMatch = m_dbsi.itmCobWhile == null || (bool)m_dbsi.itmCobWhile.EvalBlock();
                     if (fMatch)
                         fFound = (bool)m_dbsi.itmCobFor.EvalBlock();
                 }
@@ -2034,7 +2035,9 @@ namespace Vulcan.RDD
                     // mode the record current on entry is never tested. A search that starts on a
                     // matching record finds the next match.
                     fSkipResult = this.Skip(1);
-                    fMatch = (bool)m_dbsi.itmCobWhile.EvalBlock();
+                    if (m_fEof)
+                        break;
+                    fMatch = m_dbsi.itmCobWhile == null || (bool)m_dbsi.itmCobWhile.EvalBlock();
 
                     if (!fMatch)
                     {
@@ -2056,7 +2059,9 @@ namespace Vulcan.RDD
                 while (!m_fEof && lCount != 0)
                 {
                     fSkipResult = this.Skip(1);
-                    fMatch = (bool)m_dbsi.itmCobWhile.EvalBlock();
+                    if (m_fEof)
+                        break;
+                    fMatch = m_dbsi.itmCobWhile == null || (bool)m_dbsi.itmCobWhile.EvalBlock();
 
                     if (!fMatch)
                     {
@@ -2096,8 +2101,8 @@ namespace Vulcan.RDD
             // for a single match, starting after the current record. The scope is changed in
             // place, so later SkipScope calls also run in Rest mode. The return value is
             // SkipScope's movement result, and whether a record matched is left in m_fFound. If no
-            // For block is set, nothing moves and false is returned.
-            bool fFound = false;
+            // For block is set, nothing moves and true is returned.
+            bool fFound = true;
             if (m_dbsi.itmCobFor != null)
             {
                 m_dbsi.lNext = 0;

@@ -81,6 +81,8 @@ namespace Vulcan.RDD
 		public override long Length {
 			get {
 				int hi = 0, lo = 0;
+				if (hnd == IntPtr.Zero)
+					return base.Length;
 				lo = GetFileSize (hnd, out hi);
 				if (lo == -1)
 					throw new IOException ("Could not retrieve file length");

@@ -43,7 +43,7 @@ namespace Vulcan.Runtime
         {
             RddName = cRddName;
             RddType = oType;
-            TypeName = oType.Name;
+            TypeName = oType.FullName;
             Assembly = oType.Assembly;
             AssemblyName = oType.Assembly.GetName().Name;
         }
