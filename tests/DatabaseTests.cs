@@ -189,6 +189,18 @@ namespace BrateRa.Tests
 			F.DBGoBottom();
 			Assert.Equal("Zed", Name());
 			Assert.Equal(3, F.OrdKeyCount());
+			Assert.True(F.IsNil(F.OrdScope(0, "B")));
+			F.OrdScope(1, "S");
+			F.DBGoTop();
+			Assert.Equal("Brown", Name());
+			F.DBSkip();
+			Assert.Equal("Smith", Name());
+			F.DBSkip();
+			Assert.True(F.VODBEof());
+			Assert.False(F.DBSeek("Zed"));
+			Assert.Equal("S", (string)F.OrdScope(1, NIL));
+			F.DBGoBottom();
+			Assert.Equal("Zed", Name());
 		}
 
 		[Fact]
@@ -216,7 +228,7 @@ namespace BrateRa.Tests
 		[Fact]
 		public void RelationMovesTheChild()
 		{
-			Table("kids", A(A("KNAME", "C", 10, 0), A("ID", "N", 3, 0)), "KIDS", "Two", 2, "One", 1);
+			Table("kids", A(A("KNAME", "C", 10, 0), A("ID", "N", 3, 0)), "KIDS", "Two", 2, "One", 1, "Too", 2, "Six", 6);
 			Assert.True(F.OrdCreate(P("kid"), NIL, "ID"));
 			People("Ann", 1, "Bob", 2);
 			Assert.True(F.DBSetRelation("KIDS", B("{|| AGE}"), "AGE"));
@@ -225,6 +237,17 @@ namespace BrateRa.Tests
 			Assert.Equal("One", ((string)F.Evaluate("KIDS->KNAME")).Trim());
 			F.DBSkip();
 			Assert.Equal("Two", ((string)F.Evaluate("KIDS->KNAME")).Trim());
+			Assert.True(F.DBClearRelation());
+			F.OrdSetRelation("KIDS", B("{|| AGE}"), "AGE");
+			F.DBGoTop();
+			F.DBSkip();
+			Assert.True(F.DBSelectArea("KIDS"));
+			F.DBGoTop();
+			Assert.Equal("Two", Name());
+			F.DBSkip();
+			Assert.Equal("Too", Name());
+			F.DBSkip();
+			Assert.True(F.VODBEof());
 		}
 
 		[Fact]

@@ -5,6 +5,8 @@
  * has an order file (.ntx), a short text that records what rebuilds it: the key text, the FOR text
  * and the unique and descending flags; opening the file again compiles the texts and rebuilds the
  * keys from the table. Keys follow every write; seek (soft, exact, last), focus, order facts.
+ * Each order may have a top and bottom scope (a key, a string one matching as a prefix, or a block
+ * that a relation's parent evaluates when it moves); top, bottom, skip and seek stay inside them.
  */
 using System;
 using System.Collections.Generic;
@@ -22,6 +24,7 @@ namespace Vulcan.RDD
 			public string Name, Bag, Key, For;
 			public ICodeblock KeyBlock, ForBlock;
 			public bool Unique, Descend;
+			public readonly object[] Scope = new object[2], ScopeKey = new object[2];	// top, bottom: as set, and the key it stands for
 			public readonly List<Entry> Keys = new List<Entry>();
 			public readonly Dictionary<uint, object> KeyOf = new Dictionary<uint, object>();
 			public int Sign => Descend ? -1 : 1;
@@ -72,6 +75,13 @@ namespace Vulcan.RDD
 				return -1;
 			int i = LowerBound(o, key, rec, false);
 			return i < o.Keys.Count && o.Keys[i].Rec == rec ? i : -1;
+		}
+
+		/// <summary>The positions [lo, hi) of the keys inside the order's scope.</summary>
+		static void Range(Order o, out int lo, out int hi)
+		{
+			lo = o.ScopeKey[0] != null ? LowerBound(o, o.ScopeKey[0], 0, true) : 0;
+			hi = o.ScopeKey[1] != null ? LowerBound(o, o.ScopeKey[1], UInt32.MaxValue, true) : o.Keys.Count;
 		}
 
 		/// <summary>The key of the current record, false when the FOR condition leaves it out.</summary>
@@ -143,13 +153,21 @@ namespace Vulcan.RDD
 		protected override uint First()
 		{
 			Order o = Current;
-			return o == null ? base.First() : o.Keys.Count > 0 ? o.Keys[0].Rec : 0u;
+			if (o == null)
+				return base.First();
+			int lo, hi;
+			Range(o, out lo, out hi);
+			return lo < hi ? o.Keys[lo].Rec : 0u;
 		}
 
 		protected override uint Last()
 		{
 			Order o = Current;
-			return o == null ? base.Last() : o.Keys.Count > 0 ? o.Keys[o.Keys.Count - 1].Rec : 0u;
+			if (o == null)
+				return base.Last();
+			int lo, hi;
+			Range(o, out lo, out hi);
+			return lo < hi ? o.Keys[hi - 1].Rec : 0u;
 		}
 
 		protected override uint Next(uint rec, int dir)
@@ -157,11 +175,12 @@ namespace Vulcan.RDD
 			Order o = Current;
 			if (o == null)
 				return base.Next(rec, dir);
-			int p = Pos(o, rec);
+			int p = Pos(o, rec), lo, hi;
 			if (p < 0)
 				return 0;
+			Range(o, out lo, out hi);
 			p += dir;
-			return p >= 0 && p < o.Keys.Count ? o.Keys[p].Rec : 0u;
+			return p >= lo && p < hi ? o.Keys[p].Rec : 0u;
 		}
 
 		public override bool Seek(DBSEEKINFO lpdbsi)
@@ -172,13 +191,15 @@ namespace Vulcan.RDD
 				return false;
 			}
 			object key = Plain(lpdbsi.lpval);
-			int i = LowerBound(o, key, lpdbsi.fLast ? UInt32.MaxValue : 0, true);
+			int lo, hi;
+			Range(o, out lo, out hi);
+			int i = Math.Min(hi, Math.Max(lo, LowerBound(o, key, lpdbsi.fLast ? UInt32.MaxValue : 0, true)));
 			if (lpdbsi.fLast)
 				i--;
-			bool found = i >= 0 && i < o.Keys.Count && PrefixCompare(o.Keys[i].Key, key) == 0;
+			bool found = i >= lo && i < hi && PrefixCompare(o.Keys[i].Key, key) == 0;
 			if (lpdbsi.fLast && !found)
 				i++;
-			Read(found || (lpdbsi.fSoft && i < o.Keys.Count) ? o.Keys[i].Rec : 0u);
+			Read(found || (lpdbsi.fSoft && i >= lo && i < hi) ? o.Keys[i].Rec : 0u);
 			m_fBof = false;
 			if (!m_fEof) {
 				SkipFilter(lpdbsi.fLast ? -1 : 1);
@@ -192,6 +213,16 @@ namespace Vulcan.RDD
 			m_fFound = found;
 			SyncChildren();
 			return true;
+		}
+
+		/// <summary>A scope given as a block (OrdSetRelation) takes the key the block gives with the parent selected.</summary>
+		public override bool ChildSync(DBRELINFO lpdbri)
+		{
+			Order o = Current;
+			for (int s = 0; o != null && s < 2; s++)
+				if (o.Scope[s] is ICodeblock b)
+					o.ScopeKey[s] = RelEval(new DBRELINFO { lpaParent = lpdbri.lpaParent, itmCobExpr = b }) ? Plain(m_valResult) : null;
+			return base.ChildSync(lpdbri);
 		}
 
 		protected override bool RelSeek(object key)
@@ -385,6 +416,19 @@ namespace Vulcan.RDD
 			case DBOrderInfo.DBOI_UNIQUE: r = o != null && o.Unique; break;
 			case DBOrderInfo.DBOI_KEYCOUNT: r = o != null ? o.Keys.Count : (int)m_lRecCount; break;
 			case DBOrderInfo.DBOI_ORDERCOUNT: r = _orders.Count; break;
+			case DBOrderInfo.DBOI_SCOPETOP:
+			case DBOrderInfo.DBOI_SCOPEBOTTOM:
+			case DBOrderInfo.DBOI_SCOPETOPCLEAR:
+			case DBOrderInfo.DBOI_SCOPEBOTTOMCLEAR:
+				// itmResult brings the new value (null: only read) and takes back the old one
+				int s = uiMsg == DBOrderInfo.DBOI_SCOPETOP || uiMsg == DBOrderInfo.DBOI_SCOPETOPCLEAR ? 0 : 1;
+				bool clear = uiMsg >= DBOrderInfo.DBOI_SCOPETOPCLEAR;
+				r = o?.Scope[s];
+				if (o != null && (clear || lpdbordInfo.itmResult != null)) {
+					o.Scope[s] = clear ? null : lpdbordInfo.itmResult;
+					o.ScopeKey[s] = o.Scope[s] is ICodeblock ? null : Plain(o.Scope[s]);
+				}
+				break;
 			default: return base.OrderInfo(uiMsg, lpdbordInfo);
 			}
 			lpdbordInfo.itmResult = r;
