@@ -164,6 +164,9 @@ namespace Vulcan
         this.m_value = null;
         }
     }
+    internal string DebuggerString()
+    { return IsNull ? "NULL_PSZ" : ToString(); }
+    
     public unsafe bool IsNull
     {
     get {return (m_value == null);}
