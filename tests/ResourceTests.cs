@@ -39,6 +39,8 @@ namespace BrateRa.Tests
 				// the nation table puts lower case next to its capital: a < B < b < Z
 				Assert.True(Functions.__StringCompare("apfel", "Birne") < 0);
 				Assert.True(Functions.__StringCompare("birne", "Zebra") < 0);
+				// an umlaut sorts with its base letter
+				Assert.True(Functions.__StringCompare("\u00e4pfel", "birne") < 0);
 				Functions.SetNatDll("VO28NAT");
 				// the built-in table orders by code: all capitals first
 				Assert.True(Functions.__StringCompare("apfel", "Birne") > 0);

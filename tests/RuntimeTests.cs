@@ -7,7 +7,7 @@ using VulcanRTFuncs;
 using Xunit;
 using F = VulcanRTFuncs.Functions;
 
-[assembly: Vulcan.Internal.VulcanClassLibrary("BrateRa.Tests.Functions", "BrateRa.Tests")]
+[assembly: Vulcan.Internal.VulcanClassLibrary("BrateRa.Tests.RtPerson", "BrateRa.Tests")]
 
 namespace BrateRa.Tests
 {
@@ -89,7 +89,7 @@ namespace BrateRa.Tests
 			Assert.Equal("HELLO", F.Upper("hello"));
 			State.WinCodePage = 1252;
 			Assert.Equal("\u00c8", F.Chr(200));
-			Assert.Equal("\u00e9", F.Psz2String(F.String2Psz("\u00e9")));
+			Assert.Equal("\u00e9\u20ac", F.Psz2String(F.String2Psz("\u00e9\u20ac")));
 			Assert.Throws<Error>(() => F.StrTran(1, "a"));
 		}
 
@@ -240,7 +240,7 @@ namespace BrateRa.Tests
 		{
 			object o = F.CreateInstance("BrateRa.Tests.RtPerson");
 			F.IVarPut(o, "Name", "Bo");
-			Assert.Equal("Bo", (string)F.IVarGetSelf(o, "Name"));
+			Assert.Equal("Bo", (string)F.IVarGet(o, "Name"));
 			Assert.Equal("hi Bo", (string)F.Send(U(o), "Greet", "hi"));
 			Assert.True(F.IsMethod(o, "Greet"));
 			Assert.False(F.IsMethod(o, "Fly"));

@@ -49,6 +49,7 @@ namespace BrateRa.Tests
 			Assert.Equal("memo", Functions.MemoRead(copy));
 			Assert.Equal(-1, ((IntPtr)Functions.FOpen(file + ".missing")).ToInt32());
 			Assert.Equal(2u, Functions.FError());
+			Assert.Equal(2u, Functions.GetDOSError());
 		}
 
 		[Fact]
@@ -74,8 +75,9 @@ namespace BrateRa.Tests
 		{
 			Assert.Equal(1252u, Vulcan.Runtime.State.WinCodePage);
 			Assert.Contains(Vulcan.Runtime.State.DosCodePage, new uint[] { 437, 850 });
-			Assert.Equal("\u00e4\u00c4\u00df", Functions.Oem2Ansi("\u0084\u008e\u00e1"));
-			Assert.Equal("\u0084\u008e\u00e1", Functions.Ansi2Oem("\u00e4\u00c4\u00df"));
+			// OEM bytes 84 8E E1 (cp437 a-umlaut, A-umlaut, sharp s) read in the Windows code page
+			Assert.Equal("\u00e4\u00c4\u00df", Functions.Oem2Ansi("\u201e\u017d\u00e1"));
+			Assert.Equal("\u201e\u017d\u00e1", Functions.Ansi2Oem("\u00e4\u00c4\u00df"));
 			PszPointer p = new PszPointer((IntPtr)Functions.MemAlloc(2));
 			Marshal.WriteByte((IntPtr)p, 0, 0x94);
 			Functions.Oem2AnsiBuff(p, p, 1);

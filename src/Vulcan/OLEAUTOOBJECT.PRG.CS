@@ -384,7 +384,7 @@ public class OleAutoObject
                     {
                         object oVar;
                         oVar = OleAutoObject.OleUnWrapObject(__Usual.ToObject(args[i-1]));
-                        Type oCurType = oVar.GetType();
+                        Type oCurType = oVar == null ? typeof(object) : oVar.GetType();
                         if (VulcanRTFuncs.Functions.IsPtr(__Usual.op_Implicit(oVar)))
                         {
                             __Usual uPtr = __Usual.op_Implicit(oVar);

@@ -14,7 +14,7 @@ namespace Vulcan
     private byte* m_value;
     
     public unsafe override string ToString()
-    { return VulcanRTFuncs.Functions.__Mem2StringNoEncoding(m_value,this.Length); }
+    { return VulcanRTFuncs.Functions.Mem2String(m_value,this.Length); }
     
     #region Operators
     public unsafe bool IsEmpty

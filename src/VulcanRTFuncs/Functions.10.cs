@@ -979,6 +979,7 @@ namespace VulcanRTFuncs
 			// Marshal.GetLastWin32Error returns the error of the most recent P/Invoke call that
 			// set it, so this must run immediately after that call.
 			FError((uint)Marshal.GetLastWin32Error());
+			gDOSErrorCode = LastFileError;
 		}
 
 		/// <summary> ) Record count of current file</summary>

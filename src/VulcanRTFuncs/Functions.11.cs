@@ -684,7 +684,7 @@ namespace VulcanRTFuncs
 			oError.Severity = 2u;
 			oError.CanDefault = false;
 
-			return (__Usual)(object)oError;
+			return oError;
 		}
 
 		/// <summary>

@@ -320,7 +320,7 @@ namespace VulcanRTFuncs
 		#region Low-level files
 
 		/// <summary>
-		/// Reads up to dwCount bytes into a string, a character per byte, turned from OEM to ANSI
+		/// Reads up to dwCount bytes into a string in the Windows code page, turned from OEM to ANSI
 		/// when lOem2Ansi is set. Returns the count read.
 		/// </summary>
 		public static unsafe uint ReadFileText(void* pHandle, ref string refC, uint dwCount, bool lOem2Ansi)
@@ -336,29 +336,25 @@ namespace VulcanRTFuncs
 			}
 			else
 				FError(0);
-			var sb = new StringBuilder((int)nRead);
-			for (int i = 0; i < nRead; i++)
-				sb.Append((char)aBytes[i]);
-			refC = lOem2Ansi ? Oem2Ansi(sb.ToString()) : sb.ToString();
+			refC = Encoding.GetEncoding((int)State.WinCodePage).GetString(aBytes, 0, (int)nRead);
+			if (lOem2Ansi)
+				refC = Oem2Ansi(refC);
 			return nRead;
 		}
 
 		/// <summary>
-		/// Writes up to dwCount characters of a string, a byte per character, turned from ANSI to
+		/// Writes up to dwCount characters of a string in the Windows code page, turned from ANSI to
 		/// OEM when lAnsi2Oem is set. Returns the count written.
 		/// </summary>
 		public static unsafe uint FWriteCore(void* pHandle, string c, uint dwCount, bool lAnsi2Oem)
 		{
 			if (lAnsi2Oem)
 				c = Ansi2Oem(c);
-			int nLen = (int)Math.Min(dwCount, (uint)c.Length);
-			byte[] aBytes = new byte[nLen];
-			for (int i = 0; i < nLen; i++)
-				aBytes[i] = (byte)c[i];
+			byte[] aBytes = Encoding.GetEncoding((int)State.WinCodePage).GetBytes(c.Substring(0, (int)Math.Min(dwCount, (uint)c.Length)));
 			uint nWritten = 0;
 			bool lOk;
 			fixed (byte* p = aBytes)
-				lOk = WriteFile((IntPtr)pHandle, p, (uint)nLen, &nWritten, null);
+				lOk = WriteFile((IntPtr)pHandle, p, (uint)aBytes.Length, &nWritten, null);
 			if (!lOk) {
 				__SetFError();
 				nWritten = 0;
@@ -466,6 +462,14 @@ namespace VulcanRTFuncs
 		}
 
 		public static uint PszLen(PszPointer p) => p.Length;
+
+		/// <summary>dwCount bytes of memory as a string, read in the Windows code page as String2Mem writes it.</summary>
+		public static unsafe string Mem2String(void* p, uint dwCount)
+		{
+			if (p == null || dwCount == 0)
+				return "";
+			return Encoding.GetEncoding((int)State.WinCodePage).GetString((byte*)p, (int)dwCount);
+		}
 
 		/// <summary>A string copied into a MemAlloc block a byte per character, NUL-terminated.</summary>
 		public static unsafe void* __String2MemNoEncoding(string s)

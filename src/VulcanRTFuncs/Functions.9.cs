@@ -451,11 +451,15 @@ public sealed partial class Functions {
   }
   [System.Security.SuppressUnmanagedCodeSecurity()]
   public static unsafe string Oem2Ansi( string s) {
-    System.Text.Encoding oLatin1 = System.Text.Encoding.GetEncoding(28591);
-    byte[] aBytes = oLatin1.GetBytes(s);
-    fixed (byte* p = aBytes)
-      OemToCharBuffA((void *)p,(void *)p,(uint)aBytes.Length);
-    return oLatin1.GetString(aBytes);
+    uint len = (uint)s.Length;
+    Vulcan.PszPointer psOem = StringAlloc(s);
+    unsafe {
+      OemToCharBuffA((void *)psOem,(void *)psOem,len);
+
+    }
+    s = Psz2String(psOem);
+    MemFree((void *)psOem);
+    return s;
   }
   public static string Trim( string s) {
     return s.TrimEnd(TrimChars);

@@ -468,11 +468,12 @@ namespace VulcanRTFuncs
         [SuppressUnmanagedCodeSecurity]
         public static unsafe String Ansi2Oem(String s)
         {
-            System.Text.Encoding oLatin1 = System.Text.Encoding.GetEncoding(28591);
-            byte[] aBytes = oLatin1.GetBytes(s);
-            fixed (byte* p = aBytes)
-                CharToOemBuffA((void*) p, (void*) p, (UInt32) aBytes.Length);
-            return oLatin1.GetString(aBytes);
+            UInt32 length = (UInt32) s.Length;
+            PszPointer buffer = (PszPointer) StringAlloc(s);
+            CharToOemBuffA((void*) buffer, (void*) buffer, length);
+            s = Psz2String(buffer);
+            MemFree((void*) buffer);
+            return s;
         } // Ansi2Oem
 
         public static UInt32 AtC(String cSearch, String cTarget)

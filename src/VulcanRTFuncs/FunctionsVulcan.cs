@@ -1170,8 +1170,10 @@ namespace VulcanRTFuncs
 								}
 
 							}
-							byte[] lBytes = System.Text.Encoding.Default.GetBytes(l);
-							byte[] rBytes = System.Text.Encoding.Default.GetBytes(r);
+							// the nation tables of the CLIPPER collation weigh the characters of the DOS code page
+							System.Text.Encoding oEncoding = Runtime.State.Collation == "CLIPPER" ? System.Text.Encoding.GetEncoding((int)Runtime.State.DosCodePage) : System.Text.Encoding.Default;
+							byte[] lBytes = oEncoding.GetBytes(l);
+							byte[] rBytes = oEncoding.GetBytes(r);
 							result = Runtime.State.StringCompare(lBytes,rBytes,(uint)(Math.Min(lBytes.Length,rBytes.Length)));
 							switch ((result == 0) && (lBytes.Length != rBytes.Length))
 							{

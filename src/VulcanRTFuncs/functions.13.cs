@@ -238,7 +238,7 @@ namespace VulcanRTFuncs
 										parms[i - 1] = args[j++ - 1];
 									}
 									else if (oPI.ParameterType.IsAssignableFrom(args[j - 1].SystemType)
-										|| (args[j - 1] == (__Usual)(object) null))
+										|| args[j - 1].IsNil)
 									{
 										// de arg past op het type van de CLR parameter of is leeg...
 										parms[i - 1] =__Usual.ToObject(args[j++ - 1]);
@@ -734,7 +734,7 @@ namespace VulcanRTFuncs
             __Usual[] acPars = new __Usual[]
             {
                 217,
-                (__Usual)(object) new object[]{ __Usual.ToObject(nPointer), __Usual.ToObject(cTargetFile), __Usual.ToObject(nMode) }
+                new object[]{ __Usual.ToObject(nPointer), __Usual.ToObject(cTargetFile), __Usual.ToObject(nMode) }
             };
 
             result = (bool)DBInfo(acPars);

@@ -240,7 +240,7 @@ namespace VulcanRTFuncs
                     FSeek((void*)hFile, 0, 0u);                    //	--> move back to start of file
                     mRead_B = MemAlloc(dwFileSize);                //	--> alloc buffer
                     FRead3((void*)hFile, mRead_B, dwFileSize);
-                    cText = __Mem2StringNoEncoding(mRead_B, dwFileSize);
+                    cText = Mem2String(mRead_B, dwFileSize);
                 }
             }
             finally

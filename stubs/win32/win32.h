@@ -2,7 +2,7 @@
  * win32.h - shared declarations of the Windows API stand-in, a small working replacement
  * written for this project for the kernel32/user32/gdi32/oleaut32 entry points the runtime
  * imports. Built with gcc into libwin32stub.so; Mono reaches it through the dllmap in
- * dllmap.config.
+ * App.config (BrateRa.exe.config).
  *
  * Mono on Linux reads errno as the "last Win32 error" after an import declared with
  * SetLastError=true, so every entry point leaves the Windows error code in errno.
