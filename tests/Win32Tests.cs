@@ -29,7 +29,9 @@ namespace BrateRa.Tests
 			Assert.Equal(11, Functions.FTell(h));
 			Functions.FSeek(h, 0, 0);
 			Assert.Equal("hello world", Functions.FReadLine(h));
-			Assert.Equal("line2", Functions.FGets(h));
+			Assert.Equal("line", Functions.FreadStr(h, 4));
+			Assert.Equal("2", Functions.FGets(h));
+			Functions.FFlush(h);
 			Assert.Equal(5u, Functions.FChSize(h, 5));
 			Assert.True(Functions.FClose(h));
 			Assert.Equal("hello", File.ReadAllText(file));
