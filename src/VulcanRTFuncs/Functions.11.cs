@@ -146,7 +146,7 @@ namespace VulcanRTFuncs
 			uint dwLines = 1u;
 			for (int i = 0; i <= iLen; i++)
 			{
-				if (cMemo[i] == '\r' || cMemo[i] == '\n' && (i == 0 || cMemo[i - 1] != '\r' && cMemo[i - 1] != (char)141))
+				if (cMemo[i] == '\r' || IsLoneLineFeed(cMemo, i))
 					dwLines++;
 			}
 

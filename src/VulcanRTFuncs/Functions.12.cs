@@ -935,7 +935,7 @@ namespace VulcanRTFuncs
                 uint dw = 1;
                 for (int j = 0; j < i; j++)
                 {
-                    if (c[j] == '\r' || c[j] == '\n' && (j == 0 || c[j - 1] != '\r' && c[j - 1] != (char)141))
+                    if (c[j] == '\r' || IsLoneLineFeed(c, j))
                         dw++;
                 }
                 return dw;

@@ -203,11 +203,14 @@ namespace VulcanRTFuncs
 			__Usual nScope = a != null && a.Length > 0 ? a[0] : __Usual._NIL;
 			__Usual uValue = a != null && a.Length > 1 ? a[1] : __Usual._NIL;
 			__Usual uOld = __Usual._NIL;
-			uint nOrdinal = (uint)(IsNil(nScope) || (int)nScope == 0 ? Vulcan.RDD.DBOrderInfo.DBOI_SCOPETOP : Vulcan.RDD.DBOrderInfo.DBOI_SCOPEBOTTOM);
+			bool lTop = IsNil(nScope) || (int)nScope == 0;
+			uint nOrdinal = (uint)(lTop ? Vulcan.RDD.DBOrderInfo.DBOI_SCOPETOP : Vulcan.RDD.DBOrderInfo.DBOI_SCOPEBOTTOM);
 			VODBOrderInfo(nOrdinal, "", __Usual._NIL, ref uOld);
 			if (a != null && a.Length > 1) {
 				__Usual uNew = uValue;
-				VODBOrderInfo(nOrdinal + (uint)(Vulcan.RDD.DBOrderInfo.DBOI_SCOPETOPCLEAR - Vulcan.RDD.DBOrderInfo.DBOI_SCOPETOP) * (uint)(IsNil(uValue) ? 1 : 0), "", __Usual._NIL, ref uNew);
+				if (IsNil(uValue))
+					nOrdinal = (uint)(lTop ? Vulcan.RDD.DBOrderInfo.DBOI_SCOPETOPCLEAR : Vulcan.RDD.DBOrderInfo.DBOI_SCOPEBOTTOMCLEAR);
+				VODBOrderInfo(nOrdinal, "", __Usual._NIL, ref uNew);
 			}
 			return uOld;
 		}
