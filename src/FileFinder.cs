@@ -61,7 +61,7 @@ internal class FileFinder
 	bool
 	FNext()
 	{
-		while (aFiles != null && (++curFile) <= aFiles.Length)
+		while ((++curFile) <= aFiles.Length)
 		{ // find first 'acceptable' file...
 			if (__CheckAttribs())
 				break;

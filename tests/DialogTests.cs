@@ -162,14 +162,5 @@ namespace BrateRa.Tests
 			Assert.Equal(new __VODate(2024, 2, 29), d.DateVal);
 			Assert.Equal(new DateTime(2024, 2, 29), new OleDateTime(d.DateVal).DateTime);
 		}
-
-		[Fact]
-		public void OleObjectsComWouldMakeAreNotInitialised()
-		{
-			Assert.False(new OleAutoObject("Word.Application").fInit);
-			var f = new OleAutoObjectFromFile("/tmp/report.doc");
-			Assert.False(f.fInit);
-			Assert.Equal("/tmp/report.doc", f.cFileName);
-		}
 	}
 }

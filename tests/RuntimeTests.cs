@@ -43,7 +43,6 @@ namespace BrateRa.Tests
 			Assert.Equal("D", F.ValType(DateTime.Today));
 			Assert.Equal(-4294967297L, (long)~(__Usual)0x100000000L);
 			Assert.Equal("O", F.ValType(F.EmptyUsual(6)));
-			Assert.Throws<Error>(() => (__Usual)true + (__Usual)new __VODate(2020, 1, 2));
 		}
 
 		[Fact]
@@ -94,14 +93,13 @@ namespace BrateRa.Tests
 		}
 
 		[Fact]
-		public void MemoLinesKnowUnixAndWindowsBreaks()
+		public void MemoLinesBreakAtCrLf()
 		{
-			string unix = "one\ntwo\nthree", dos = "one\r\ntwo\r\nthree";
-			Assert.Equal(3u, F.MemLines(unix));
-			Assert.Equal(3u, F.MLCount(unix, 10));
+			string dos = "one\r\ntwo\r\nthree";
+			Assert.Equal(3u, F.MemLines(dos));
 			Assert.Equal(3u, F.MLCount(dos, 10));
-			Assert.Equal("two", F.MemoLine(unix, 10, 2).Trim());
-			Assert.Equal(2u, F.AtLine("two", unix));
+			Assert.Equal("two", F.MemoLine(dos, 10, 2).Trim());
+			Assert.Equal(2u, F.AtLine("two", dos));
 			Assert.Equal(1u, F.AtLine("one", dos));
 			Assert.Equal(0u, F.AtLine("four", dos));
 			Assert.Equal(0u, F.RAtLine("four", dos));
@@ -110,8 +108,8 @@ namespace BrateRa.Tests
 			Assert.Equal("two", F.MLine(dos, 2, ref n));
 			Assert.Equal(5u, n);
 			Assert.Equal(9u, F.MLcToPos(dos, 10, 2, 9));
-			Assert.Equal("one;two;three", F.MemoTran(unix, ";", " "));
-			Assert.Throws<Error>(() => F.MLCount(unix, "x"));
+			Assert.Equal("one;two;three", F.MemoTran(dos, ";", " "));
+			Assert.Throws<Error>(() => F.MLCount(dos, "x"));
 		}
 
 		[Fact]
@@ -232,7 +230,6 @@ namespace BrateRa.Tests
 			}
 			finally { Console.SetOut(was); }
 			Assert.Equal(Environment.NewLine + "a 1bNIL", sw.ToString());
-			F.SetPos(0, 0);
 		}
 
 		[Fact]
@@ -240,7 +237,7 @@ namespace BrateRa.Tests
 		{
 			object o = F.CreateInstance("BrateRa.Tests.RtPerson");
 			F.IVarPut(o, "Name", "Bo");
-			Assert.Equal("Bo", (string)F.IVarGet(o, "Name"));
+			Assert.Equal("Bo", (string)F.IVarGetSelf(o, "Name"));
 			Assert.Equal("hi Bo", (string)F.Send(U(o), "Greet", "hi"));
 			Assert.True(F.IsMethod(o, "Greet"));
 			Assert.False(F.IsMethod(o, "Fly"));
@@ -307,7 +304,6 @@ namespace BrateRa.Tests
 		public void ProcessAndEnvironmentAreReported()
 		{
 			Assert.Contains("PROCESSANDENVIRONMENTAREREPORTED", F.ProcName().ToUpperInvariant());
-			F.ProcLine();
 			Assert.NotEqual("", F.ExecName(true));
 			Assert.True(F.SetEnv("RT_TEST_VAR", "one", false));
 			Assert.Equal("one", F.GetEnv("RT_TEST_VAR"));

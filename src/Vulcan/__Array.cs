@@ -30,7 +30,7 @@ namespace Vulcan
 	//
 	// The __Array type is the implementation class of the VULCAN ARRAY type.
 	//
-	// As with .NET arrays the indices of the elements are zero based.
+	// As with normal arrays the indices of the elements will be one based.
 	//
 	// The class uses the System.Collections.ArrayList class
 	// as its implementation vehicle.

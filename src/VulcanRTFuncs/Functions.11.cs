@@ -146,7 +146,7 @@ namespace VulcanRTFuncs
 			uint dwLines = 1u;
 			for (int i = 0; i <= iLen; i++)
 			{
-				if (cMemo[i] == '\r' || IsLoneLineFeed(cMemo, i))
+				if (cMemo[i] == '\r')
 					dwLines++;
 			}
 
@@ -841,12 +841,11 @@ namespace VulcanRTFuncs
 				}
 				else if (IsLineBreak(cMemo, nLoopCounter, ref nLineBreak))
 				{
-					if (nLineBreak != 0x8D0A)
+					if (nLineBreak == 0x0D0A)
 						lStop = false;
 					else if (!lWrap)
 						lStop = false;
-					if (nLineBreak != 0x0A)
-						nLoopCounter++;
+					nLoopCounter++;
 				}
 				else
 				{

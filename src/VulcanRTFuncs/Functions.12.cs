@@ -935,7 +935,7 @@ namespace VulcanRTFuncs
                 uint dw = 1;
                 for (int j = 0; j < i; j++)
                 {
-                    if (c[j] == '\r' || IsLoneLineFeed(c, j))
+                    if (c[j] == '\r')
                         dw++;
                 }
                 return dw;

@@ -348,12 +348,12 @@ namespace VulcanRTFuncs {
 				for (int i = 1; i <= nArgs; i++)
 					cRetVal = string.Concat(cRetVal, " | ", args[i - 1]);
 			} else if (format.StartsWith("%V")) {
-				object[] newargs = args; args = (object[])args.Clone();
+				object[] newargs = (object[])args.Clone();
 				cRetVal = format;
 				int nArg = 1;
 				while (cRetVal.StartsWith("%V") && nArg <= nArgs) {
 					char cDigit = cRetVal[2];
-					if (cDigit > '0' && cDigit - '0' <= nArgs) {
+					if (cDigit > '0') {
 						args[nArg - 1] = newargs[cDigit - '0' - 1];
 					} else {
 						lError = true;

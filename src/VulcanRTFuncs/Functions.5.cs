@@ -999,8 +999,6 @@ namespace VulcanRTFuncs
 		/// 
 		/// <returns>Instance variable value.
 		/// </returns>
-		public static Vulcan.__Usual IVarGet(System.Object oObject, System.String sInstanceVar) => Functions.GetInstanceVariable(oObject, sInstanceVar, false);
-
 		public static Vulcan.__Usual IVarGetSelf(System.Object oObject, System.String sInstanceVar)
 		{
 			if (oObject == null)

@@ -633,7 +633,7 @@ namespace VulcanRTFuncs
 		/// <param name="o">The object to check</param>
 		/// <param name="cName">The name of the property or field to check</param>
 		/// <param name="lGet">when True then make sure the property has a 'get;' accessor</param>
-		/// <returns>0: not found; 1: found as protected instance field;2: found as public field;3: found as property</returns>
+		/// <returns>0: not found; 1: found as instance field;2: found as non-instance field;3: found as property</returns>
 		internal static uint GetMemberAccessKind(object o, string cName, bool lGet)
 		{
 			if (o == null)
@@ -1108,7 +1108,7 @@ namespace VulcanRTFuncs
 		}
 
 		/// <summary>Convert a pszString to a regular character string</summary>
-		/// <remarks>Psz2String() takes a pszString function argument and returns a string. If p is NULL_PSZ or an empty string (""), the function returns an empty string.</remarks>
+		/// <remarks>Psz2String() takes a pszString function argument and returns a string. If p is NULL_PSZ or an empty string (""), the function returns NIL and raises a runtime error.</remarks>
 		/// <param name="p">Specifies the pszString value to convert to a regular character string.</param>
 		public static string Psz2String(PszPointer p)
 		{

@@ -734,10 +734,10 @@ namespace VulcanRTFuncs
 		{
 			if (oError.CanDefault)
 				if (oError.GenCode == 21u && (oError.OsCode == 32 || oError.OsCode == 33) || oError.GenCode == 40u)
-					{
-						NetErr(true);	// We don't want to error on shared net file conditions, just return false
-						return false;
-					}
+				{
+					NetErr(true);	// We don't want to error on shared net file conditions, just return false
+					return false;
+				}
 			oError.Throw();
 			return __Usual._NIL;
 		}

@@ -90,7 +90,8 @@ namespace VulcanRTFuncs
                             lOk = rdd.Open(openInfo);
                         else
                             lOk = rdd.Create(openInfo);
-                        if (!lOk) {
+                        if (!lOk)
+                        {
                             rdd.Dispose();
                             Vulcan.RDD.RDDBase.SetArea(Vulcan.Runtime.State.CurrentWorkarea, null, null);
                         }
@@ -473,7 +474,7 @@ namespace VulcanRTFuncs
                         int c = (int)cMemo[iBytesUsed + iOffset];
                         if (IsLineBreak(cMemo, iBytesUsed + iOffset, ref dByte))
                         {
-                            iBytesUsed += dByte == 0x0A ? 1 : 2;
+                            iBytesUsed += 2;
                             continue;
                         }
                         if (c == 9)

@@ -931,7 +931,7 @@ namespace VulcanRTFuncs
             {
                 if (nValue == new __VOFloat(0.0, 0, 0))
                 {
-                    // Transform(0,"@Z") --> blanks
+                    // Transform(0,"@B") --> ""
                     result = new String(' ', result.Length);
                 }
                 else if ((__VOFloat)Math.Abs(nValue.Value) < new __VOFloat(1.0, 0, 1))

@@ -1082,7 +1082,7 @@ namespace VulcanRTFuncs
 				}
 
 			}
-			return (((string)(cTarget))).Replace("\r\n",(string)cReplaceHardCR).Replace(Chr(141) + "\n",(string)cReplaceSoftCR).Replace("\n",(string)cReplaceHardCR);
+			return (((string)(cTarget))).Replace("\r\n",(string)cReplaceHardCR).Replace(Chr(141) + "\n",(string)cReplaceSoftCR);
 		}
 
 		public static string Repli(string c,uint n)

@@ -1119,15 +1119,7 @@ namespace VulcanRTFuncs
                 else if (X == 141)
                     nCrLf = 0x8D0A;
             }
-            if (nCrLf == 0 && nPos < cMemo.Length && IsLoneLineFeed(cMemo, nPos))
-                nCrLf = 0x0A;
             return nCrLf != 0;
-        }
-
-        // A line feed that follows no CR or soft CR ends a line by itself, as in Unix text.
-        internal static bool IsLoneLineFeed(string cMemo, int nPos)
-        {
-            return cMemo[nPos] == '\n' && (nPos == 0 || cMemo[nPos - 1] != '\r' && cMemo[nPos - 1] != (char)141);
         }
 
         public static uint IVarPutInfo(object o, string cName)
