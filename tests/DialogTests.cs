@@ -68,15 +68,18 @@ namespace BrateRa.Tests
 		{
 			TextReader old = Console.In;
 			string prompt = null;
+			bool whole = false;
 			Console.SetIn(new NoConsole());
 			try {
 				string r = Modal(() => Functions._accept("Name?"), f => {
 					prompt = f.Controls["PromptText"].Text;
+					whole = f.ClientRectangle.Contains(f.Controls["OKButton"].Bounds);
 					f.Controls["InputText"].Text = "Ann";
 					Click(f, "OKButton");
 				});
 				Assert.Equal("Ann", r);
 				Assert.Equal("Name?", prompt);
+				Assert.True(whole);
 			}
 			finally {
 				Console.SetIn(old);
@@ -150,6 +153,9 @@ namespace BrateRa.Tests
 			Assert.Equal("Ann", s.Name);
 			s.Name = "Bob";
 			Assert.Equal("Bob", (string)Functions.IVarGetSelf(o, "name"));
+			var d = new System.Collections.Generic.Dictionary<string, int>();
+			OleAutoObject.OleIVarPut(d, "Item", 7, "k");
+			Assert.Equal(7, d["k"]);
 		}
 
 		[Fact]

@@ -106,7 +106,8 @@ namespace BrateRa.Tests
 			Assert.Equal(3u, F.RAtLine("t", dos));
 			uint n = 0;
 			Assert.Equal("two", F.MLine(dos, 2, ref n));
-			Assert.Equal(5u, n);
+			Assert.Equal(10u, n);
+			Assert.Equal("three", F.MLine(dos, 1, ref n));
 			Assert.Equal(9u, F.MLcToPos(dos, 10, 2, 9));
 			Assert.Equal("one;two;three", F.MemoTran(dos, ";", " "));
 			Assert.Throws<Error>(() => F.MLCount(dos, "x"));
@@ -141,6 +142,7 @@ namespace BrateRa.Tests
 			F.SetDateFormat("DD.MM.YY");
 			uint old = F.SetEpoch(1950);
 			Assert.Equal("20490101", F.DToS(F.CToD("01.01.49")));
+			Assert.Equal("19500101", F.DToS(F.CToD("01.01.50")));
 			F.SetEpoch(old);
 			Assert.Equal("01:01:01", F.TString(3661));
 			Assert.Matches("^\\d\\d:\\d\\d:\\d\\d$", F.Time());
@@ -238,6 +240,7 @@ namespace BrateRa.Tests
 			object o = F.CreateInstance("BrateRa.Tests.RtPerson");
 			F.IVarPut(o, "Name", "Bo");
 			Assert.Equal("Bo", (string)F.IVarGetSelf(o, "Name"));
+			Assert.IsType<Other.RtPerson>(F.CreateInstance("BrateRa.Tests.Other.RtPerson"));
 			Assert.Equal("hi Bo", (string)F.Send(U(o), "Greet", "hi"));
 			Assert.True(F.IsMethod(o, "Greet"));
 			Assert.False(F.IsMethod(o, "Fly"));
@@ -282,6 +285,8 @@ namespace BrateRa.Tests
 				File.WriteAllText("a.txt", "x"); File.WriteAllText("b.txt", "yy");
 				Assert.True(F.File("a.txt"));
 				Assert.Equal(2u, F.ALen(F.Directory("*.txt", 0)));
+				Assert.Equal(0, F.DirMake("sub"));
+				Assert.Equal(3u, F.ALen(F.Directory("*", 16)));
 				Assert.True(F.FFirst("*.txt", 0));
 				string n1 = F.FName();
 				Assert.True(F.FNext());
@@ -312,4 +317,9 @@ namespace BrateRa.Tests
 			Assert.NotEqual("", F.Version());
 		}
 	}
+}
+
+namespace BrateRa.Tests.Other
+{
+	public class RtPerson { }
 }

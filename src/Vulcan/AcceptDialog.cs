@@ -58,12 +58,12 @@ namespace Vulcan
             this.AcceptButton = this.OKButton;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.ClientSize = new System.Drawing.Size(396, 70);
             this.ControlBox = false;
             this.Controls.Add(this.OKButton);
             this.Controls.Add(this.InputText);
             this.Controls.Add(this.PromptText);
-            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "AcceptDialog";

@@ -172,14 +172,14 @@ public class OleAutoObject
                 args = new object[dims.Length + 1];
                 for (int i = 1; i <= dims.Length; i++)
                 {
-                    args[i+1-1] = OleUnWrapObject(__Usual.ToObject(dims[i-1]));
+                    args[i-1] = OleUnWrapObject(__Usual.ToObject(dims[i-1]));
                 }
             }
             else
             {
                 args = new object[1] ;
             }
-            args[0] =  __Usual.ToObject(uValue);
+            args[args.Length - 1] =  __Usual.ToObject(uValue);
             try
             {
                 oType.InvokeMember(cName, BindingFlags, null , oComObject,  args);

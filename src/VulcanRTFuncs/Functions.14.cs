@@ -141,9 +141,9 @@ namespace VulcanRTFuncs
 			if (nYear < 0 || nMonth < 1 || nMonth > 12 || nDay < 1 || nDay > 31)
 				return new __VODate();
 			if (nYearLen <= 2) {
+				if (nYear >= State.EpochYear)
+					nYear -= 100;
 				nYear += (int)State.EpochCent;
-				if (nYear < State.EpochYear)
-					nYear += 100;
 			}
 			if (nYear < 1 || nYear > 9999 || nDay > DateTime.DaysInMonth(nYear, nMonth))
 				return new __VODate();
@@ -381,7 +381,7 @@ namespace VulcanRTFuncs
 			if (nEnd < 0)
 				return c;
 			int nSkip = (c[nEnd] == '\r' && nEnd + 1 < c.Length && c[nEnd + 1] == '\n') ? 2 : 1;
-			FSeek(pHandle, nStart + nEnd + nSkip, FS_SET);
+			FSeek(pHandle, nStart + Encoding.GetEncoding((int)State.WinCodePage).GetByteCount(c.Substring(0, nEnd + nSkip)), FS_SET);
 			return c.Substring(0, nEnd);
 		}
 

@@ -25,6 +25,7 @@ namespace VulcanRTFuncs {
 				sLine = Trim(GetMemoLine(sMemo, nLn, 79, 4, true, false, ref nIndex));
 			else
 				sLine = "";
+			nIndex += (uint)WrapLineLength(sMemo, (int)nIndex, 79, 4, true);
 
 			return sLine;
 		}

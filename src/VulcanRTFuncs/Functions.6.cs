@@ -325,10 +325,10 @@ namespace VulcanRTFuncs
 			}
 			if (result != null)
 			{
-				Functions._StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache.Add(result.Name.ToUpperInvariant(), result);
+				Functions._StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache[result.Name.ToUpperInvariant()] = result;
 				if (string.Compare(result.Name, result.FullName, StringComparison.OrdinalIgnoreCase) != 0)
 				{
-					Functions._StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache.Add(result.FullName.ToUpperInvariant(), result);
+					Functions._StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache[result.FullName.ToUpperInvariant()] = result;
 				}
 			}
 			return result;

@@ -109,7 +109,7 @@ namespace VulcanRTFuncs
 
                     try
                     {
-                        aDir = System.IO.Directory.GetDirectories(Path.GetDirectoryName(cFileSpec), Path.GetFileName(cFileSpec));
+                        aDir = System.IO.Directory.GetDirectories(cPath, Path.GetFileName(cFileSpec));
                     }
                     catch
                     {
