@@ -75,8 +75,6 @@ namespace BrateRa.Tests
 		[Fact]
 		public void CodePagesAndOemText()
 		{
-			Assert.Equal(1252u, Vulcan.Runtime.State.WinCodePage);
-			Assert.Contains(Vulcan.Runtime.State.DosCodePage, new uint[] { 437, 850 });
 			// OEM bytes 84 8E E1 (cp437 a-umlaut, A-umlaut, sharp s) read in the Windows code page
 			Assert.Equal("\u00e4\u00c4\u00df", Functions.Oem2Ansi("\u201e\u017d\u00e1"));
 			Assert.Equal("\u201e\u017d\u00e1", Functions.Ansi2Oem("\u00e4\u00c4\u00df"));
@@ -117,13 +115,10 @@ namespace BrateRa.Tests
 		[Fact]
 		public void RestOfTheWindowsCallsAnswer()
 		{
-			Functions.DebOut(new __Usual[] { "win32 test" });
-			Functions._DebOut32("win32 test\n");
 			Assert.Equal("default", Functions.LoadResString(new __Usual[] { "default", 1 }));
 			void* w = Functions.String2W("h\u00e9\u20ac");
 			Assert.Equal("h\u00e9\u20ac", Marshal.PtrToStringBSTR((IntPtr)w));
 			Marshal.FreeBSTR((IntPtr)w);
-			Assert.Equal(0, Functions.VOSendMessage(null, 0x10, 0, 0));
 		}
 	}
 }

@@ -1,50 +1,35 @@
 /*
  * gdi32.c - a small stand-in for the gdi32 entry points the runtime imports, written for this
  * project. There is no display: device contexts, bitmaps and palettes are bookkeeping objects
- * (what is selected into which context), drawing calls report the scan lines they were given
- * and draw nothing, and the device reports itself as a 96-dpi true-colour display.
+ * (what is selected into which context), and drawing calls report the scan lines they were
+ * given and draw nothing.
  */
 #include "win32.h"
 #include <pthread.h>
 #include <stdlib.h>
 
-enum { K_BRUSH, K_PEN, K_FONT, K_PALETTE, K_BITMAP, K_DC, K_SLOTS = K_BITMAP + 1 };
+enum { K_PALETTE, K_BITMAP, K_DC, K_SLOTS = K_BITMAP + 1 };
 
 typedef struct gdiobj {
 	struct gdiobj *next;
-	int kind, entries;
+	int kind;
 	struct gdiobj *sel[K_SLOTS];		/* a DC: what is selected into it */
 } gdiobj;
 
-/* stock objects 0..19: brushes 0-5 and 18, pens 6-8 and 19, fonts 10-17 but 15, palette 15 */
-static gdiobj stock[20], stock_bitmap = { NULL, K_BITMAP, 0, { NULL } };
+/* the stock palette and bitmap a new DC holds */
+static gdiobj stock_palette = { NULL, K_PALETTE, { NULL } }, stock_bitmap = { NULL, K_BITMAP, { NULL } };
 static gdiobj *objs;
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
-static pthread_once_t once = PTHREAD_ONCE_INIT;
 
-static void init_stock(void)
-{
-	int i;
-
-	for (i = 0; i < 20; i++)
-		stock[i].kind = i <= 5 || i == 18 ? K_BRUSH : i <= 8 || i == 19 ? K_PEN : i == 15 ? K_PALETTE : K_FONT;
-	stock[15].entries = 20;
-}
-
-static gdiobj *new_obj(int kind, int entries)
+static gdiobj *new_obj(int kind)
 {
 	gdiobj *o = calloc(1, sizeof *o);
 
 	if (!o)
 		return (gdiobj *)(intptr_t)w32_fail(ERROR_NOT_ENOUGH_MEMORY);
-	pthread_once(&once, init_stock);
 	o->kind = kind;
-	o->entries = entries;
 	if (kind == K_DC) {			/* a new DC holds the default objects */
-		o->sel[K_BRUSH] = &stock[0];
-		o->sel[K_PEN] = &stock[7];
-		o->sel[K_FONT] = &stock[13];
-		o->sel[K_PALETTE] = &stock[15];
+		o->sel[K_PALETTE] = &stock_palette;
 		o->sel[K_BITMAP] = &stock_bitmap;
 	}
 	pthread_mutex_lock(&lock);
@@ -62,7 +47,7 @@ static gdiobj *obj(const void *h)
 
 	if (!h)
 		return NULL;
-	if (((const gdiobj *)h >= stock && (const gdiobj *)h < stock + 20) || h == &stock_bitmap)
+	if (h == &stock_palette || h == &stock_bitmap)
 		return (gdiobj *)h;
 	pthread_mutex_lock(&lock);
 	for (o = objs; o && o != h; o = o->next)
@@ -95,9 +80,9 @@ static BOOL delete_obj(void *h, int want_dc)
 	return errno = 0, 1;
 }
 
-HANDLE w32_new_dc(void) { return new_obj(K_DC, 0); }
+HANDLE w32_new_dc(void) { return new_obj(K_DC); }
 
-API HANDLE CreateCompatibleDC(HANDLE hdc) { (void)hdc; return new_obj(K_DC, 0); }
+API HANDLE CreateCompatibleDC(HANDLE hdc) { (void)hdc; return new_obj(K_DC); }
 API BOOL DeleteDC(HANDLE hdc) { return delete_obj(hdc, 1); }
 API BOOL DeleteObject(HANDLE h) { return delete_obj(h, 0); }
 
@@ -105,30 +90,13 @@ API HANDLE CreateCompatibleBitmap(HANDLE hdc, int w, int h)
 {
 	if (!dc(hdc) || w < 0 || h < 0)
 		return (HANDLE)(intptr_t)w32_fail(ERROR_INVALID_PARAMETER);
-	return new_obj(K_BITMAP, 0);
-}
-
-typedef struct { WORD version, count; } LOGPALETTE;
-
-API HANDLE CreatePalette(const LOGPALETTE *lp)
-{
-	if (!lp || !lp->count)
-		return (HANDLE)(intptr_t)w32_fail(ERROR_INVALID_PARAMETER);
-	return new_obj(K_PALETTE, lp->count);
+	return new_obj(K_BITMAP);
 }
 
 API HANDLE CreateHalftonePalette(HANDLE hdc)
 {
 	(void)hdc;
-	return new_obj(K_PALETTE, 256);
-}
-
-API HANDLE GetStockObject(int i)
-{
-	pthread_once(&once, init_stock);
-	if (i < 0 || i >= 20 || i == 9)
-		return (HANDLE)(intptr_t)w32_fail(ERROR_INVALID_PARAMETER);
-	return errno = 0, &stock[i];
+	return new_obj(K_PALETTE);
 }
 
 /* swaps h into the DC's slot of its kind and returns what was there */
@@ -150,23 +118,6 @@ API HANDLE SelectPalette(HANDLE hdc, HANDLE pal, BOOL bg) { (void)bg; return sel
 API DWORD RealizePalette(HANDLE hdc)
 {
 	return dc(hdc) ? (errno = 0, 0) : (w32_fail(ERROR_INVALID_HANDLE), 0xFFFFFFFFu);
-}
-
-API int GetDeviceCaps(HANDLE hdc, int i)
-{
-	if (!dc(hdc))
-		return w32_fail(ERROR_INVALID_HANDLE);
-	errno = 0;
-	switch (i) {
-	case 2: return 1;			/* TECHNOLOGY: DT_RASDISPLAY */
-	case 12: return 32;			/* BITSPIXEL */
-	case 14: return 1;			/* PLANES */
-	case 24: return -1;			/* NUMCOLORS: more than 256 */
-	case 38: return 0x1 | 0x8 | 0x80 | 0x200 | 0x800 | 0x2000;	/* RASTERCAPS, no RC_PALETTE */
-	case 88: case 90: return 96;		/* LOGPIXELSX/Y */
-	case 108: return 24;			/* COLORRES */
-	default: return 0;			/* sizes of a display that is not there, SIZEPALETTE */
-	}
 }
 
 API int StretchDIBits(HANDLE hdc, int xd, int yd, int wd, int hd, int xs, int ys, int ws, int hs,

@@ -3,8 +3,8 @@
  * written for this project: files (handles are the file descriptor itself, the same value
  * Mono's FileStream hands out, so WFileStream can pass its handle here), byte-range locks
  * (open-file-description fcntl locks, which conflict between handles as Windows locks do),
- * FILETIME conversions through the C library, GlobalAlloc memory, system and memory queries,
- * module handles and the debug output. Code pages and CompareStringA are in nls.c.
+ * GlobalAlloc memory, module handles and the debug output. Code pages and CompareStringA
+ * are in nls.c.
  */
 #include "win32.h"
 #include <fcntl.h>
@@ -13,13 +13,8 @@
 #include <strings.h>
 #include <stdio.h>
 #include <stdlib.h>
-#include <time.h>
-#include <sched.h>
 #include <pthread.h>
 #include <sys/stat.h>
-#if defined(__x86_64__) || defined(__i386__)
-#include <cpuid.h>
-#endif
 
 int w32_from_errno(int e)
 {
@@ -115,8 +110,6 @@ API BOOL CloseHandle(HANDLE h)
 {
 	int fd;
 
-	if (h == INVALID_HANDLE)		/* the current-process pseudo handle */
-		return errno = 0, 1;
 	if ((fd = fd_of(h)) < 0 || close(fd) != 0)
 		return w32_fail(ERROR_INVALID_HANDLE);
 	return errno = 0, 1;
@@ -270,93 +263,6 @@ API BOOL UnlockFile(HANDLE h, DWORD offlo, DWORD offhi, DWORD lenlo, DWORD lenhi
 	return range_lock(h, offlo, offhi, lenlo, lenhi, 1);
 }
 
-/* ---- FILETIME: 100 ns ticks since 1601-01-01 ---- */
-
-typedef struct { DWORD lo, hi; } FILETIME;
-#define EPOCH_DIFF 11644473600ll
-
-static int64_t ft_get(const FILETIME *f) { return (int64_t)((uint64_t)f->hi << 32 | f->lo); }
-static void ft_set(FILETIME *f, int64_t v) { f->lo = (DWORD)v; f->hi = (DWORD)((uint64_t)v >> 32); }
-
-/* offset of local time from UTC now, in seconds; Windows uses the current bias for these */
-static long local_bias(void)
-{
-	time_t t = time(NULL);
-	struct tm tm;
-
-	localtime_r(&t, &tm);
-	return tm.tm_gmtoff;
-}
-
-API BOOL FileTimeToLocalFileTime(const FILETIME *ft, FILETIME *lft)
-{
-	if (!ft || !lft)
-		return w32_fail(ERROR_INVALID_PARAMETER);
-	ft_set(lft, ft_get(ft) + local_bias() * 10000000ll);
-	return errno = 0, 1;
-}
-
-API BOOL LocalFileTimeToFileTime(const FILETIME *lft, FILETIME *ft)
-{
-	if (!ft || !lft)
-		return w32_fail(ERROR_INVALID_PARAMETER);
-	ft_set(ft, ft_get(lft) - local_bias() * 10000000ll);
-	return errno = 0, 1;
-}
-
-API BOOL FileTimeToDosDateTime(const FILETIME *ft, WORD *date, WORD *tim)
-{
-	time_t t;
-	struct tm tm;
-
-	if (!ft || !date || !tim)
-		return w32_fail(ERROR_INVALID_PARAMETER);
-	t = (time_t)(ft_get(ft) / 10000000 - EPOCH_DIFF);
-	if (!gmtime_r(&t, &tm) || tm.tm_year < 80 || tm.tm_year > 207)
-		return w32_fail(ERROR_INVALID_PARAMETER);
-	*date = (WORD)((tm.tm_year - 80) << 9 | (tm.tm_mon + 1) << 5 | tm.tm_mday);
-	*tim = (WORD)(tm.tm_hour << 11 | tm.tm_min << 5 | tm.tm_sec / 2);
-	return errno = 0, 1;
-}
-
-API BOOL DosDateTimeToFileTime(WORD date, WORD tim, FILETIME *ft)
-{
-	struct tm tm;
-	int mon = date >> 5 & 15, day = date & 31, hour = tim >> 11, min = tim >> 5 & 63, sec = (tim & 31) * 2;
-
-	if (!ft || mon < 1 || mon > 12 || day < 1 || hour > 23 || min > 59 || sec > 59)
-		return w32_fail(ERROR_INVALID_PARAMETER);
-	memset(&tm, 0, sizeof tm);
-	tm.tm_year = (date >> 9) + 80;
-	tm.tm_mon = mon - 1;
-	tm.tm_mday = day;
-	tm.tm_hour = hour;
-	tm.tm_min = min;
-	tm.tm_sec = sec;
-	ft_set(ft, ((int64_t)timegm(&tm) + EPOCH_DIFF) * 10000000);
-	return errno = 0, 1;
-}
-
-/* creation time has no settable counterpart here; a NULL or zero time leaves that time alone */
-API BOOL SetFileTime(HANDLE h, const FILETIME *created, const FILETIME *accessed, const FILETIME *written)
-{
-	int fd = fd_of(h), i;
-	const FILETIME *in[2] = { accessed, written };
-	struct timespec ts[2];
-
-	(void)created;
-	if (fd < 0)
-		return w32_fail(ERROR_INVALID_HANDLE);
-	for (i = 0; i < 2; i++) {
-		int64_t v = in[i] ? ft_get(in[i]) : 0;
-		ts[i].tv_sec = v > 0 ? (time_t)(v / 10000000 - EPOCH_DIFF) : 0;
-		ts[i].tv_nsec = v > 0 ? (long)(v % 10000000) * 100 : UTIME_OMIT;
-	}
-	if (futimens(fd, ts) != 0)
-		return w32_fail(w32_from_errno(errno));
-	return errno = 0, 1;
-}
-
 /* ---- GlobalAlloc memory: a fixed block is the pointer itself, a moveable one a handle ---- */
 
 typedef struct gblock { struct gblock *next; void *data; int locks; } gblock;
@@ -423,25 +329,6 @@ API BOOL GlobalUnlock(void *h)
 	return errno = 0, left > 0;
 }
 
-API void *GlobalReAlloc(void *h, DWORD size, DWORD flags)
-{
-	gblock *b;
-	void *p = NULL;
-
-	if (flags & 0x80)			/* GMEM_MODIFY: flags only */
-		return errno = 0, h;
-	pthread_mutex_lock(&glock);
-	if ((b = gfind(h)) != NULL || (flags & 2))	/* a fixed block moves only with GMEM_MOVEABLE */
-		p = realloc(b ? b->data : h, size ? size : 1);
-	if (p && b)
-		b->data = p;
-	pthread_mutex_unlock(&glock);
-	if (!p)
-		return (void *)(intptr_t)w32_fail(ERROR_NOT_ENOUGH_MEMORY);
-	errno = 0;
-	return b ? (void *)b : p;
-}
-
 API void *GlobalFree(void *h)
 {
 	gblock **pp, *b = NULL;
@@ -461,106 +348,6 @@ API void *GlobalFree(void *h)
 		free(h);
 	errno = 0;
 	return NULL;
-}
-
-/* ---- process, system and memory queries ---- */
-
-API HANDLE GetCurrentProcess(void)
-{
-	return errno = 0, INVALID_HANDLE;	/* the pseudo handle, as on Windows */
-}
-
-typedef struct {
-	WORD arch, reserved;
-	DWORD pagesize;
-	void *minaddr, *maxaddr;
-	uintptr_t mask;
-	DWORD ncpu, cputype, granularity;
-	WORD level, revision;
-} SYSTEM_INFO;
-
-API void GetSystemInfo(SYSTEM_INFO *si)
-{
-	cpu_set_t set;
-	int i;
-
-	memset(si, 0, sizeof *si);
-	si->pagesize = si->granularity = (DWORD)sysconf(_SC_PAGESIZE);
-	si->minaddr = (void *)(uintptr_t)si->pagesize;
-	si->maxaddr = (void *)(uintptr_t)(sizeof(void *) == 8 ? 0x7FFFFFFFEFFFull : 0xBFFFEFFFu);
-	if (sched_getaffinity(0, sizeof set, &set) == 0)
-		for (i = 0; i < (int)(8 * sizeof si->mask); i++)
-			if (CPU_ISSET(i, &set))
-				si->mask |= (uintptr_t)1 << i;
-	si->ncpu = (DWORD)sysconf(_SC_NPROCESSORS_ONLN);
-#if defined(__x86_64__) || defined(__i386__)
-	unsigned a, b, c, d, fam, model;
-	si->arch = sizeof(void *) == 8 ? 9 : 0;	/* PROCESSOR_ARCHITECTURE_AMD64 / _INTEL */
-	si->cputype = sizeof(void *) == 8 ? 8664 : 586;
-	if (__get_cpuid(1, &a, &b, &c, &d)) {	/* family, model and stepping as Windows reports them */
-		fam = a >> 8 & 15;
-		model = a >> 4 & 15;
-		if (fam == 15)
-			fam += a >> 20 & 255;
-		if (fam == 6 || fam >= 15)
-			model |= a >> 12 & 0xF0;
-		si->level = (WORD)fam;
-		si->revision = (WORD)(model << 8 | (a & 15));
-	}
-#elif defined(__aarch64__)
-	si->arch = 12;				/* PROCESSOR_ARCHITECTURE_ARM64 */
-#endif
-	errno = 0;
-}
-
-typedef struct {
-	void *base, *allocbase;
-	DWORD allocprotect;
-	size_t size;
-	DWORD state, protect, type;
-} MEMORY_BASIC_INFORMATION;
-
-/* walks /proc/self/maps for the region holding addr */
-API size_t VirtualQueryEx(HANDLE proc, const void *addr, MEMORY_BASIC_INFORMATION *mi, size_t len)
-{
-	uintptr_t a = (uintptr_t)addr & ~(uintptr_t)(sysconf(_SC_PAGESIZE) - 1), lo, hi;
-	char line[512], perm[8], path[400];
-	unsigned long long off;
-	FILE *f;
-
-	if (proc != INVALID_HANDLE)
-		return w32_fail(ERROR_INVALID_HANDLE);
-	if (!mi || len < sizeof *mi)
-		return w32_fail(ERROR_BAD_LENGTH);
-	if (!(f = fopen("/proc/self/maps", "r")))
-		return w32_fail(w32_from_errno(errno));
-	memset(mi, 0, sizeof *mi);
-	mi->base = (void *)a;
-	mi->state = 0x10000;			/* MEM_FREE until a mapping holds a */
-	mi->protect = 1;			/* PAGE_NOACCESS */
-	mi->size = (size_t)0 - a;
-	while (fgets(line, sizeof line, f)) {
-		path[0] = 0;
-		if (sscanf(line, "%lx-%lx %7s %llx %*s %*s %399s", &lo, &hi, perm, &off, path) < 4)
-			continue;
-		if (a < lo) {			/* a falls in the gap before this mapping */
-			mi->size = lo - a;
-			break;
-		}
-		if (a >= hi)
-			continue;
-		int r = perm[0] == 'r', w = perm[1] == 'w', x = perm[2] == 'x';
-		mi->allocbase = (void *)lo;
-		mi->size = hi - a;
-		mi->state = r || w || x ? 0x1000 : 0x2000;	/* MEM_COMMIT, MEM_RESERVE */
-		mi->protect = x ? (w ? 0x40 : r ? 0x20 : 0x10) : w ? 4 : r ? 2 : 1;
-		mi->allocprotect = mi->protect;
-		mi->type = path[0] == '/' ? (x || strstr(path, ".so") ? 0x1000000 : 0x40000) : 0x20000;
-		break;
-	}
-	fclose(f);
-	errno = 0;
-	return sizeof *mi;
 }
 
 /* ---- modules: a module handle is the address its file is mapped at, as Mono maps assemblies ---- */

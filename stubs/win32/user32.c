@@ -194,18 +194,9 @@ static BOOL empty_rect(const void *hwnd, RECT *r)
 	return window_ok(hwnd);
 }
 
-API BOOL InvalidateRect(HANDLE hwnd, const RECT *r, BOOL erase) { (void)hwnd; (void)r; (void)erase; return errno = 0, 1; }
-API BOOL GetWindowRect(HANDLE hwnd, RECT *r) { return empty_rect(hwnd, r); }
 API BOOL GetClientRect(HANDLE hwnd, RECT *r) { return empty_rect(hwnd, r); }
 API BOOL SetWindowTextW(HANDLE hwnd, const WCHAR *s) { (void)s; return window_ok(hwnd); }
-API HANDLE GetFocus(void) { return errno = 0, NULL; }
 API int32_t SendMessageA(HANDLE hwnd, DWORD msg, DWORD wp, int32_t lp) { (void)hwnd; (void)msg; (void)wp; (void)lp; return errno = 0, 0; }
-
-API BOOL SetWindowPos(HANDLE hwnd, HANDLE after, int x, int y, int cx, int cy, DWORD flags)
-{
-	(void)after; (void)x; (void)y; (void)cx; (void)cy; (void)flags;
-	return window_ok(hwnd);
-}
 
 API HANDLE BeginPaint(HANDLE hwnd, PAINTSTRUCT *ps)
 {
