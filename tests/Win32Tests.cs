@@ -44,8 +44,14 @@ namespace BrateRa.Tests
 			Assert.True(Functions.FFLock(h2, 4, 1));
 			Assert.True(Functions.DBFileCopy(new __Usual[] { (IntPtr)h1, copy, file }));
 			Assert.Equal("hello", File.ReadAllText(copy));
+			Assert.Equal(-1, ((IntPtr)Functions.FOpen(file, 0x20)).ToInt32());
+			Assert.Equal(32u, Functions.FError());
 			Functions.FClose(h1);
 			Functions.FClose(h2);
+			h1 = Functions.FOpen(file, 0x10);
+			Assert.Equal(-1, ((IntPtr)Functions.FOpen(file)).ToInt32());
+			Assert.Equal(32u, Functions.FError());
+			Assert.True(Functions.FClose(h1));
 
 			Assert.True(Functions.MemoWrit(copy, "memo"));
 			Assert.Equal("memo", Functions.MemoRead(copy));

@@ -1,7 +1,8 @@
 /*
  * kernel32.c - a small working stand-in for the kernel32 entry points the runtime imports,
  * written for this project: files (handles are the file descriptor itself, the same value
- * Mono's FileStream hands out, so WFileStream can pass its handle here), byte-range locks
+ * Mono's FileStream hands out, so WFileStream can pass its handle here) with Windows share
+ * modes, byte-range locks
  * (open-file-description fcntl locks, which conflict between handles as Windows locks do),
  * GlobalAlloc memory, module handles and the debug output. Code pages and CompareStringA
  * are in nls.c.
@@ -49,12 +50,45 @@ static int io_fail(int fd)
 	return w32_fail(errno == EBADF && fcntl(fd, F_GETFD) != -1 ? ERROR_ACCESS_DENIED : w32_from_errno(errno));
 }
 
+/* the handles CreateFileW opened: their file, their access and what their share mode lets others do */
+typedef struct opened { struct opened *next; int fd, rd, wr; DWORD share; dev_t dev; ino_t ino; } opened;
+static opened *opens;
+static pthread_mutex_t olock = PTHREAD_MUTEX_INITIALIZER;
+
+/* an open of st clashes if a handle on it denies the access asked for, or has access the share mode denies */
+static int share_clash(const struct stat *st, int rd, int wr, DWORD share)
+{
+	opened *p;
+	int clash = 0;
+
+	pthread_mutex_lock(&olock);
+	for (p = opens; p && !clash; p = p->next)
+		clash = p->dev == st->st_dev && p->ino == st->st_ino && ((rd && !(p->share & 1)) || (wr && !(p->share & 2))
+			|| (p->rd && !(share & 1)) || (p->wr && !(share & 2)));	/* FILE_SHARE_READ, FILE_SHARE_WRITE */
+	pthread_mutex_unlock(&olock);
+	return clash;
+}
+
+static void share_drop(int fd)
+{
+	opened **pp, *p;
+
+	pthread_mutex_lock(&olock);
+	for (pp = &opens; *pp && (*pp)->fd != fd; pp = &(*pp)->next)
+		;
+	if ((p = *pp) != NULL)
+		*pp = p->next;
+	pthread_mutex_unlock(&olock);
+	free(p);
+}
+
 API HANDLE CreateFileW(const char *name, DWORD access, DWORD share, void *sa, DWORD disp, DWORD flags, HANDLE tmpl)
 {
 	int o = O_CLOEXEC, fd, e, existed = 0, rd, wr;
 	struct stat st;
+	opened *p;
 
-	(void)share; (void)sa; (void)tmpl;	/* sharing is not enforced */
+	(void)sa; (void)tmpl;
 	if (!name || !*name) {
 		errno = ERROR_PATH_NOT_FOUND;
 		return INVALID_HANDLE;
@@ -74,8 +108,13 @@ API HANDLE CreateFileW(const char *name, DWORD access, DWORD share, void *sa, DW
 	}
 	if (flags & 0x80000000u)		/* FILE_FLAG_WRITE_THROUGH */
 		o |= O_DSYNC;
-	if (disp == 2 || disp == 4)
-		existed = stat(name, &st) == 0;
+	if (stat(name, &st) == 0) {
+		existed = disp == 2 || disp == 4;
+		if (share_clash(&st, rd, wr, share)) {
+			errno = ERROR_SHARING_VIOLATION;
+			return INVALID_HANDLE;
+		}
+	}
 	fd = open(name, o, (flags & 1) ? 0444 : 0666);	/* FILE_ATTRIBUTE_READONLY */
 	if (fd < 0) {
 		e = w32_from_errno(errno);
@@ -102,6 +141,16 @@ API HANDLE CreateFileW(const char *name, DWORD access, DWORD share, void *sa, DW
 		fd = fcntl(0, F_DUPFD_CLOEXEC, 3);
 		close(0);
 	}
+	if (!(p = malloc(sizeof *p))) {
+		close(fd);
+		errno = ERROR_NOT_ENOUGH_MEMORY;
+		return INVALID_HANDLE;
+	}
+	*p = (opened){ NULL, fd, rd, wr, share, st.st_dev, st.st_ino };
+	pthread_mutex_lock(&olock);
+	p->next = opens;
+	opens = p;
+	pthread_mutex_unlock(&olock);
 	errno = existed ? ERROR_ALREADY_EXISTS : ERROR_SUCCESS;
 	return (HANDLE)(intptr_t)fd;
 }
@@ -110,7 +159,7 @@ API BOOL CloseHandle(HANDLE h)
 {
 	int fd;
 
-	if ((fd = fd_of(h)) < 0 || close(fd) != 0)
+	if ((fd = fd_of(h)) < 0 || (share_drop(fd), close(fd)) != 0)
 		return w32_fail(ERROR_INVALID_HANDLE);
 	return errno = 0, 1;
 }
