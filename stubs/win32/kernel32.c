@@ -485,5 +485,19 @@ static void debug_out(const char *s)
 	errno = 0;
 }
 
-API void OutputDebugStringA(const char *s) { debug_out(s); }
+/* the bytes are in the ANSI code page; a double-byte one has no table, and its bytes go out as they are */
+API void OutputDebugStringA(const char *s)
+{
+	const uint16_t *t = w32_sbcs_table(w32_acp());
+	char *u = s && t ? malloc(3 * strlen(s) + 1) : NULL, *o = u;
+	const char *p;
+
+	for (p = s; u && *p; p++)
+		o += w32_utf8_put(t[(unsigned char)*p], o);
+	if (u)
+		*o = 0;
+	debug_out(u ? u : s);
+	free(u);
+}
+
 API void OutputDebugStringW(const char *s) { debug_out(s); }
