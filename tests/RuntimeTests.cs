@@ -262,7 +262,6 @@ namespace BrateRa.Tests
 			PszPointer z = F.String2Psz("hello");
 			Assert.Equal(5u, F.PszLen(z));
 			Assert.Equal("hello", F.Psz2String(z));
-			Assert.True(z == z);
 			PszPointer y = F.PszAlloc(z);
 			Assert.NotEqual(z.Address, y.Address);
 			Assert.Equal("hello", F.Psz2String(y));

@@ -55,6 +55,14 @@ namespace BrateRa.Tests
 
 			Assert.True(Functions.MemoWrit(copy, "memo"));
 			Assert.Equal("memo", Functions.MemoRead(copy));
+			uint acp = Vulcan.Runtime.State.WinCodePage;
+			Vulcan.Runtime.State.WinCodePage = 932;
+			File.WriteAllBytes(copy, Encoding.GetEncoding(932).GetBytes("\u65e5\u672c\r\nab"));
+			h = Functions.FOpen(copy);
+			Assert.Equal("\u65e5\u672c", Functions.FReadLine(h));
+			Assert.Equal("ab", Functions.FReadLine(h));
+			Functions.FClose(h);
+			Vulcan.Runtime.State.WinCodePage = acp;
 			Assert.Equal(-1, ((IntPtr)Functions.FOpen(file + ".missing")).ToInt32());
 			Assert.Equal(2u, Functions.FError());
 			Assert.Equal(2u, Functions.GetDOSError());
