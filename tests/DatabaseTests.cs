@@ -209,6 +209,7 @@ namespace BrateRa.Tests
 			People("A", 10, "B", 40, "C", 20, "D", 50);
 			Assert.True(F.DBSetFilter(B("{|| AGE > 15}"), "AGE > 15"));
 			Assert.Equal("AGE > 15", F.DBFilter());
+			Assert.Throws<Error>(() => F.DBSetFilter(NIL, "NOPE >"));
 			int n = 0;
 			Assert.True(F.VODBEval(new DbBlock(() => n++), NIL, NIL, NIL, NIL, false));
 			Assert.Equal(3, n);

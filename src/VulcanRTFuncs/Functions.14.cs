@@ -238,7 +238,9 @@ namespace VulcanRTFuncs
 		{
 			RDDBase rdd = GetCurrentWorkarea("VULCANRTFUNCS.FUNCTIONS:VODBTRANS");
 			bool lResult = false;
-			if (rdd != null) {
+			if (rdd != null && RDDBase.GetArea(nDest) == null)
+				SetErrorInfo("VULCANRTFUNCS.FUNCTIONS:VODBTRANS");
+			else if (rdd != null) {
 				DBTRANSINFO oInfo = new DBTRANSINFO(fldNames.uiFieldCount);
 				oInfo.lpaSource = rdd;
 				oInfo.lpaDest = RDDBase.GetArea(nDest);

@@ -180,7 +180,7 @@ namespace VulcanRTFuncs
 				if (!Ret)
 					SetErrorInfo("VULCANRTFUNCS.FUNCTIONS:VODBSETFILTER", EG_ARG, 1012);
 				else
-					rdd.SetFilter(filt);
+					Ret = rdd.SetFilter(filt);
 				return Ret;
 			}
 			return false;

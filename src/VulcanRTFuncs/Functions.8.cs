@@ -900,7 +900,8 @@ namespace VulcanRTFuncs
 					success = VODBUseArea((bool)lNew, aStructRddList, (string)cName, (string)cAlias, (bool)lShare, (bool)lReadOnly);
 				if (success)
 					break;
-				if (DoError("DBUSEAREA", (Vulcan.__Usual)nNumTries) != (Vulcan.__Usual)1)
+				Vulcan.__Usual uRetry = DoError("DBUSEAREA", (Vulcan.__Usual)nNumTries);
+				if (!uRetry.IsNumeric || uRetry != (Vulcan.__Usual)1)
 					break;
 				nNumTries++;
 			}

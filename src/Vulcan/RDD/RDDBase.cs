@@ -1326,20 +1326,8 @@ namespace Vulcan.RDD
                     break;
                 case DBInfo.DBI_DB_VERSION:
                     // GetExecutingAssembly returns the assembly that holds RDDBase, so a driver in
-                    // another assembly still reports this assembly's version. If the attribute is
-                    // not found, the query posts the unsupported error.
-                    object[] attributes =
-                        Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(AssemblyVersionAttribute), false);
-                    if (attributes.Length > 0)
-                    {
-                        AssemblyVersionAttribute asmVersion = (AssemblyVersionAttribute)attributes[0];
-                        lpitm = asmVersion.Version;
-                    }
-                    else
-                    {
-                        lpitm = null;
-                        fResult = Unsupported();
-                    }
+                    // another assembly still reports this assembly's version.
+                    lpitm = Assembly.GetExecutingAssembly().GetName().Version.ToString();
                     break;
                 case DBInfo.DBI_VO_MACRO_SYNTAX:
                     // Compile passes the value set here to the macro compiler. It starts as true
