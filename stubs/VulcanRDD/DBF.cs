@@ -261,7 +261,7 @@ namespace Vulcan.RDD
 			WriteAt(_fs, Offset(m_lRecCount + 1), new byte[] { 0x1A }, 1);
 			WriteHeader();
 			m_fEof = m_fBof = false;
-			if (!_locks.Contains(m_lRecno))
+			if (!_locks.Contains(m_lRecno) && OsLock(m_lRecno, 1, true))
 				_locks.Add(m_lRecno);
 			RecordChanged();
 			SyncChildren();
@@ -423,14 +423,31 @@ namespace Vulcan.RDD
 			object v = null;
 			if (!GetValue(uiIndex, ref v))
 				return false;
-			using (var fs = new FileStream(lpbFile, _exportAppend ? FileMode.Append : FileMode.Create, FileAccess.Write)) {
-				byte[] b = Ansi.GetBytes(v as string ?? "");
-				fs.Write(b, 0, b.Length);
+			try {
+				using (var fs = new FileStream(lpbFile, _exportAppend ? FileMode.Append : FileMode.Create, FileAccess.Write)) {
+					byte[] b = Ansi.GetBytes(v as string ?? "");
+					fs.Write(b, 0, b.Length);
+				}
+			}
+			catch (Exception ex) {
+				PostError(GenCodes.EG_OPEN, SubCodes.EDB_USE, ex);
+				return false;
 			}
 			return true;
 		}
 
-		public override bool PutValueFile(uint index, string lpbFile) => PutValue(index, Ansi.GetString(File.ReadAllBytes(lpbFile)));
+		public override bool PutValueFile(uint index, string lpbFile)
+		{
+			byte[] b;
+			try {
+				b = File.ReadAllBytes(lpbFile);
+			}
+			catch (Exception ex) {
+				PostError(GenCodes.EG_OPEN, SubCodes.EDB_USE, ex);
+				return false;
+			}
+			return PutValue(index, Ansi.GetString(b));
+		}
 
 		#endregion
 
@@ -460,9 +477,14 @@ namespace Vulcan.RDD
 				return true;
 			}
 			object id = Plain(lpdblockInfo.itmRecID);
+			if (id != null && !(id is double)) {
+				PostArgumentError(0, id);
+				return false;
+			}
 			uint r = id is double d ? (uint)d : m_lRecno;
 			if (lpdblockInfo.uiMethod == DBLOCKINFO.LockMethod.DBLM_EXCLUSIVE)
 				Unlock(null);
+			Recount();
 			bool ok = r >= 1 && r <= m_lRecCount && (_locks.Contains(r) || OsLock(r, 1, true));
 			if (ok && !_locks.Contains(r))
 				_locks.Add(r);
@@ -473,6 +495,10 @@ namespace Vulcan.RDD
 		public override bool Unlock(object recordID)
 		{
 			object id = Plain(recordID);
+			if (id != null && !(id is double)) {
+				PostArgumentError(0, id);
+				return false;
+			}
 			uint r = id is double d ? (uint)d : 0;
 			foreach (uint l in _locks.ToArray())
 				if (r == 0 || l == r) {

@@ -84,27 +84,29 @@ namespace Vulcan.RDD
 			hi = o.ScopeKey[1] != null ? LowerBound(o, o.ScopeKey[1], UInt32.MaxValue, true) : o.Keys.Count;
 		}
 
-		/// <summary>The key of the current record, false when the FOR condition leaves it out.</summary>
-		bool KeyFor(Order o, out object key)
+		/// <summary>The key of the current record, false when the FOR condition leaves it out, null when the key fails (the error is posted).</summary>
+		bool? KeyFor(Order o, out object key)
 		{
 			key = null;
 			if (o.ForBlock != null && !(EvalBlock(o.ForBlock) && Plain(m_valResult) is bool lFor && lFor))
 				return false;
-			EvalBlock(o.KeyBlock);
+			if (!EvalBlock(o.KeyBlock))
+				return null;
 			key = Plain(m_valResult);
 			return true;
 		}
 
-		void Rebuild(Order o)
+		bool Rebuild(Order o)
 		{
 			o.Keys.Clear();
 			o.KeyOf.Clear();
 			uint save = m_lRecno;
 			bool bof = m_fBof;
-			for (uint r = 1; r <= m_lRecCount; r++) {
+			bool? keep = true;
+			for (uint r = 1; keep != null && r <= m_lRecCount; r++) {
 				Read(r);
 				object key;
-				if (KeyFor(o, out key))
+				if ((keep = KeyFor(o, out key)) == true)
 					o.Keys.Add(new Entry { Key = key, Rec = r });
 			}
 			o.Keys.Sort((a, b) => {
@@ -119,6 +121,7 @@ namespace Vulcan.RDD
 				o.KeyOf[e.Rec] = e.Key;
 			Read(save);
 			m_fBof = bof;
+			return keep != null;
 		}
 
 		protected override void RecordChanged()
@@ -133,7 +136,7 @@ namespace Vulcan.RDD
 					o.Keys.RemoveAt(p);
 				o.KeyOf.Remove(m_lRecno);
 				object key;
-				if (KeyFor(o, out key)) {
+				if (KeyFor(o, out key) == true) {
 					o.Keys.Insert(LowerBound(o, key, m_lRecno, false), new Entry { Key = key, Rec = m_lRecno });
 					o.KeyOf[m_lRecno] = key;
 				}
@@ -294,7 +297,7 @@ namespace Vulcan.RDD
 			o.Descend = cond.fDescending;
 			o.KeyBlock = lpdbocreateInfo.itmCobExpr ?? CompileText(o.Key);
 			o.ForBlock = cond.itmCobFor ?? (o.For.Length > 0 ? CompileText(o.For) : null);
-			if (o.KeyBlock == null || (o.For.Length > 0 && o.ForBlock == null))
+			if (o.KeyBlock == null || (o.For.Length > 0 && o.ForBlock == null) || !Rebuild(o))
 				return false;
 			try {
 				byte[] text = Ansi.GetBytes(Signature + "\r\n" + o.Key + "\r\n" + o.For + "\r\n" + (o.Unique ? "U" : "-") + (o.Descend ? "D" : "-") + "\r\n");
@@ -305,7 +308,6 @@ namespace Vulcan.RDD
 				PostError(EG_CREATE, SubCodes.EDB_ORDERBAG, ex);
 				return false;
 			}
-			Rebuild(o);
 			Add(o);
 			_focus = _orders.IndexOf(o) + 1;
 			return GoTop();
@@ -412,7 +414,13 @@ namespace Vulcan.RDD
 			case DBOrderInfo.DBOI_NUMBER: r = o != null ? n : 0; break;
 			case DBOrderInfo.DBOI_BAGNAME: r = o != null ? Path.GetFileName(o.Bag) : ""; break;
 			case DBOrderInfo.DBOI_BAGEXT: r = ".ntx"; break;
-			case DBOrderInfo.DBOI_ISDESC: r = o != null && o.Descend; break;
+			case DBOrderInfo.DBOI_ISDESC:
+				r = o != null && o.Descend;
+				if (o != null && lpdbordInfo.itmResult is bool desc) {
+					o.Descend = desc;
+					Rebuild(o);
+				}
+				break;
 			case DBOrderInfo.DBOI_UNIQUE: r = o != null && o.Unique; break;
 			case DBOrderInfo.DBOI_KEYCOUNT: r = o != null ? o.Keys.Count : (int)m_lRecCount; break;
 			case DBOrderInfo.DBOI_ORDERCOUNT: r = _orders.Count; break;

@@ -118,7 +118,15 @@ namespace Vulcan.RDD
 			return true;
 		}
 
-		public override bool GoToId(object lpitm) => GoTo(Convert.ToUInt32(Plain(lpitm)));
+		public override bool GoToId(object lpitm)
+		{
+			object id = Plain(lpitm);
+			if (id != null && !(id is double)) {
+				PostError(GenCodes.EG_DATATYPE, SubCodes.EDB_GOTO, "GoToId");
+				return false;
+			}
+			return GoTo(Convert.ToUInt32(id));
+		}
 
 		public override bool GoTop()
 		{
