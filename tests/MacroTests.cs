@@ -37,6 +37,9 @@ namespace BrateRa.Tests
 		{
 			Error e = Assert.Throws<Error>(() => Functions.Evaluate("1 +"));
 			Assert.Equal(1u, e.GenCode);
+			Assert.StartsWith("VN", e.Description);
+			Assert.Equal(1u, Assert.Throws<Error>(() => Functions.MCompile("1 +")).GenCode);
+			Assert.Equal("UE", Functions.Type("1 +"));
 		}
 
 		[Fact]

@@ -546,7 +546,15 @@ namespace VulcanRTFuncs
 		public static Codeblock MCompile(string cMacro)
 		{
 			bool isCodeblock = false;
-			ICodeblock oBlock = State.MacroCompiler.Compile(cMacro, true, State.AppModule, ref isCodeblock);
+			ICodeblock oBlock;
+			try
+			{
+				oBlock = State.MacroCompiler.Compile(cMacro, true, State.AppModule, ref isCodeblock);
+			}
+			catch (Exception e)
+			{
+				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:MCOMPILE", "cMacro", 1u, e.Message, new __Array(new __Usual[] { cMacro }));
+			}
 			return new _Codeblock(oBlock, cMacro);
 		}
 

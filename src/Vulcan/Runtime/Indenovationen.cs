@@ -54,7 +54,15 @@ namespace Vulcan.Runtime
 		}
 		public ICodeblock Compile(string macro, bool voCompatibleSyntax, System.Reflection.Module module, ref bool isCodeblock)
 		{
-			object o = mi.Invoke(oMc, new object[] { macro, voCompatibleSyntax, module });
+			object o = null;
+			try
+			{
+				o = mi.Invoke(oMc, new object[] { macro, voCompatibleSyntax, module });
+			}
+			catch (System.Reflection.TargetInvocationException e)
+			{
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+			}
 			ICodeblock blk = (ICodeblock)o;
 			// strip off (possible) whitespace
 			macro = macro.Replace("\t", string.Empty);
