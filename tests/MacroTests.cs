@@ -17,6 +17,7 @@ namespace BrateRa.Tests
 		public void EvaluateCallsRuntimeFunctions()
 		{
 			Assert.Equal("ABCx", (string)Functions.Evaluate("Upper('abc') + 'x'"));
+			Assert.Equal("U", Functions.ValType(Functions.Evaluate("NIL")));
 		}
 
 		[Fact]
@@ -30,6 +31,7 @@ namespace BrateRa.Tests
 		public void MExecRunsCompiledExpression()
 		{
 			Assert.Equal(5, (int)Functions.MExec(Functions.MCompile("2 + 3")));
+			Assert.Equal("U", Functions.ValType(Functions.MExec(Functions.MCompile("NIL"))));
 		}
 
 		[Fact]

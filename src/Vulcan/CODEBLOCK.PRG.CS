@@ -103,7 +103,8 @@ public partial class _Codeblock : Codeblock
         {
             cbArgs[i-1] = __Usual.ToObject(args[i-1]);
         }
-        return __Usual.op_Implicit(iInnerBlock.EvalBlock(cbArgs));
+        object oRet = iInnerBlock.EvalBlock(cbArgs);
+        return oRet == null ? __Usual._NIL : __Usual.op_Implicit(oRet);
     }
 
     /// <inheritdoc />

@@ -251,7 +251,7 @@ public sealed partial class Functions {
 			except = new Error(32U, "Could not load the macro compiler");
 			throw except;
 			}
-			if ((curBlock != null) && (lRetCode == false)) return __Usual.op_Implicit(((Codeblock) curBlock).EvalBlock());
+			if ((curBlock != null) && (lRetCode == false)) return ((Codeblock) curBlock).Eval();
 			return (__Usual) (Codeblock) curBlock;
 		}
 

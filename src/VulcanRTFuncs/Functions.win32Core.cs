@@ -459,7 +459,7 @@ namespace VulcanRTFuncs
             __Usual uMacroRetVal;
             if (macro.PCount() == -1)
             {
-                uMacroRetVal = __Usual.op_Implicit(macro.EvalBlock());
+                uMacroRetVal = macro.Eval();
             }
             else
             {
