@@ -18,6 +18,7 @@ namespace BrateRa.Tests
 		{
 			Assert.Equal("ABCx", (string)Functions.Evaluate("Upper('abc') + 'x'"));
 			Assert.Equal("U", Functions.ValType(Functions.Evaluate("NIL")));
+			Assert.Equal(3u, Functions.ALen((__Array)Functions.Evaluate("{1, 'two', .T.}")));
 		}
 
 		[Fact]

@@ -4,7 +4,7 @@
 // own operators and conversions and call the runtime's public functions.
 // Syntax: numbers, '..' and ".." strings, .T. .F. NIL, names (a block parameter, else a field of the
 // current work area), alias->field, calls f(a, ..), IIF/IF, := on a parameter or a field,
-// + - * / % ^ ** = == != <> # < <= > >= $ .AND. .OR. .NOT. ! ( ), codeblocks {|a, b| e, e}.
+// + - * / % ^ ** = == != <> # < <= > >= $ .AND. .OR. .NOT. ! ( ), codeblocks {|a, b| e, e}, arrays {e, e}.
 
 using System;
 using System.Collections.Generic;
@@ -249,6 +249,20 @@ namespace Vulcan
 				__Usual n = Number(t);
 				p++;
 				return f => n;
+			}
+			if (t == "{" && Peek(1) != "|")
+			{
+				p++;
+				var items = new List<E>();
+				while (Peek(0) != "}")
+				{
+					if (items.Count > 0)
+						Take(",");
+					items.Add(Expr());
+				}
+				p++;
+				E[] a = items.ToArray();
+				return f => new __Array(Array.ConvertAll(a, x => x(f)));
 			}
 			if (t == "{")
 			{
