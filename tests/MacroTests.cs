@@ -19,6 +19,7 @@ namespace BrateRa.Tests
 			Assert.Equal("ABCx", (string)Functions.Evaluate("Upper('abc') + 'x'"));
 			Assert.Equal("U", Functions.ValType(Functions.Evaluate("NIL")));
 			Assert.Equal(3u, Functions.ALen((__Array)Functions.Evaluate("{1, 'two', .T.}")));
+			Assert.Throws<Error>(() => Functions.Evaluate("NoSuchFunc(1)"));
 		}
 
 		[Fact]

@@ -330,6 +330,8 @@ namespace Vulcan
 				return f => (bool)a[0](f) ? a[1](f) : a[2](f);
 			}
 			MethodInfo[] ms = Methods(name);
+			if (ms.Length == 0 && !ProgramFunction(name))
+				throw new MacroCompilerException("VN2800: unknown function: " + name, text);
 			return f =>
 			{
 				var v = new __Usual[a.Length];
@@ -358,6 +360,19 @@ namespace Vulcan
 				}
 				return funcs.TryGetValue(name, out List<MethodInfo> found) ? found.ToArray() : new MethodInfo[0];
 			}
+		}
+
+		// Whether _CallClipFunc finds a function of the program's own by that name
+		static bool ProgramFunction(string name)
+		{
+			foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				var at = (Vulcan.Internal.VulcanClassLibraryAttribute)Attribute.GetCustomAttribute(asm, typeof(Vulcan.Internal.VulcanClassLibraryAttribute));
+				Type t = at == null ? null : asm.GetType(at.globalClassName);
+				if (t != null && t.GetMethod(name, BindingFlags.IgnoreCase | BindingFlags.Static | BindingFlags.Public, null, new[] { typeof(__Usual[]) }, null) != null)
+					return true;
+			}
+			return false;
 		}
 
 		// Calls the overload the arguments fit best; a name the runtime lacks goes to the program's own functions
