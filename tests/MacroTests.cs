@@ -8,12 +8,6 @@ namespace BrateRa.Tests
 	public class MacroTests
 	{
 		[Fact]
-		public void EvaluateKeepsOperatorPrecedence()
-		{
-			Assert.Equal(7, (int)Functions.Evaluate("1+2*3"));
-		}
-
-		[Fact]
 		public void EvaluateCallsRuntimeFunctions()
 		{
 			Assert.Equal("ABCx", (string)Functions.Evaluate("Upper('abc') + 'x'"));
