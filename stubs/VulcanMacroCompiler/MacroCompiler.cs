@@ -113,6 +113,20 @@ namespace Vulcan
 			return toks[p++];
 		}
 
+		// e, e, .. up to the closing token, which it takes
+		List<E> Exprs(string close)
+		{
+			var list = new List<E>();
+			while (Peek(0) != close)
+			{
+				if (list.Count > 0)
+					Take(",");
+				list.Add(Expr());
+			}
+			Take(close);
+			return list;
+		}
+
 		int Param(string name) => pars.FindIndex(x => string.Equals(x, name, StringComparison.OrdinalIgnoreCase));
 
 		// {|a, b| e, e}: the parameters form the frame the body's closures read and write
@@ -129,14 +143,7 @@ namespace Vulcan
 				pars.Add(Name());
 			}
 			Take("|");
-			var body = new List<E>();
-			while (Peek(0) != "}")
-			{
-				if (body.Count > 0)
-					Take(",");
-				body.Add(Expr());
-			}
-			Take("}");
+			List<E> body = Exprs("}");
 			int n = pars.Count;
 			pars = outer;
 			return new RuntimeCodeblock(a =>
@@ -253,15 +260,7 @@ namespace Vulcan
 			if (t == "{" && Peek(1) != "|")
 			{
 				p++;
-				var items = new List<E>();
-				while (Peek(0) != "}")
-				{
-					if (items.Count > 0)
-						Take(",");
-					items.Add(Expr());
-				}
-				p++;
-				E[] a = items.ToArray();
+				E[] a = Exprs("}").ToArray();
 				return f => new __Array(Array.ConvertAll(a, x => x(f)));
 			}
 			if (t == "{")
@@ -313,15 +312,7 @@ namespace Vulcan
 		E Call(string name)
 		{
 			Take("(");
-			var args = new List<E>();
-			while (Peek(0) != ")")
-			{
-				if (args.Count > 0)
-					Take(",");
-				args.Add(Expr());
-			}
-			Take(")");
-			E[] a = args.ToArray();
+			E[] a = Exprs(")").ToArray();
 			if (string.Equals(name, "IIF", StringComparison.OrdinalIgnoreCase) || string.Equals(name, "IF", StringComparison.OrdinalIgnoreCase))
 			{
 				// only the branch chosen runs
