@@ -61,7 +61,7 @@ namespace BrateRa.Exe {
                           "XSD\\gb-erh.xsd");
                     reader_settings.ValidationType = ValidationType.Schema;
                     // Create an XmlReader with the specified settings.
-                    XmlReader reader = XmlReader.Create(sDatei, reader_settings);
+                    using XmlReader reader = XmlReader.Create(sDatei, reader_settings);
 
 
                     // Load the document into the XmlDocument.
