@@ -283,6 +283,8 @@ namespace BrateRa.Tests
 				Assert.Equal(root.TrimStart('/'), F.CurDir());
 				File.WriteAllText("a.txt", "x"); File.WriteAllText("b.txt", "yy");
 				Assert.True(F.File("a.txt"));
+				Assert.False(F.File("nosuch/*.txt"));
+				Assert.False(F.File(Path.Combine(root, "nosuch", "*.txt")));
 				Assert.Equal(2u, F.ALen(F.Directory("*.txt", 0)));
 				Assert.Equal(0, F.DirMake("sub"));
 				Assert.Equal(3u, F.ALen(F.Directory("*", 16)));

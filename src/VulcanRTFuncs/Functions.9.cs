@@ -47,7 +47,7 @@ public sealed partial class Functions {
     else {
       string[] asFile;
       if (System.IO.Path.IsPathRooted(cFileSpec)) {
-        asFile = System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(cFileSpec),System.IO.Path.GetFileName(cFileSpec));
+        asFile = System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(cFileSpec)) ? System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(cFileSpec),System.IO.Path.GetFileName(cFileSpec)) : new string[0];
         result = (asFile.Length > 0);
         if (result)
           State.FPathName = asFile[0];
@@ -56,7 +56,7 @@ public sealed partial class Functions {
       }
       else {
         cRoot = System.IO.Path.Combine(System.Environment.CurrentDirectory,cFileSpec);
-        asFile = System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(cRoot),System.IO.Path.GetFileName(cRoot));
+        asFile = System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(cRoot)) ? System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(cRoot),System.IO.Path.GetFileName(cRoot)) : new string[0];
         result = (asFile.Length > 0);
         if (result)
           State.FPathName = asFile[0];
@@ -64,7 +64,7 @@ public sealed partial class Functions {
           State.FPathName = cRoot;
         if (((!(result)) && (!(System.String.IsNullOrEmpty(State.Default))))) {
           cRoot = System.IO.Path.Combine(State.Default,cFileSpec);
-          asFile = System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(cRoot),System.IO.Path.GetFileName(cRoot));
+          asFile = System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(cRoot)) ? System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(cRoot),System.IO.Path.GetFileName(cRoot)) : new string[0];
           result = (asFile.Length > 0);
           if (result)
             State.FPathName = asFile[0];
@@ -82,7 +82,7 @@ public sealed partial class Functions {
             State.FPathName = System.IO.Path.Combine(saPaths[0],cFileSpec);
           for (int nPath = 1;nPath <= nPaths;nPath = nPath + 1) {
             cRoot = System.IO.Path.Combine(saPaths[nPath - 1],cFileSpec);
-            asFile = System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(cRoot),System.IO.Path.GetFileName(cRoot));
+            asFile = System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(cRoot)) ? System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(cRoot),System.IO.Path.GetFileName(cRoot)) : new string[0];
             result = (asFile.Length > 0);
             if (result) {
               State.FPathName = asFile[0];
