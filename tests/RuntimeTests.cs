@@ -68,6 +68,7 @@ namespace BrateRa.Tests
 			Assert.Equal(5, (int)c[0]);
 			F.ACopy(c, t, 2, 2);
 			Assert.Equal(4, (int)t[0]);
+			Assert.Equal(0u, F.ALen(F.ACopy(c, F.ArrayNew(0))));
 			F.AFill(t, 7, 1, 0);
 			Assert.Equal(4, (int)t[0]);
 			__Usual[] dims = { 2, 3 };

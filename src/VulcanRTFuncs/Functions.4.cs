@@ -79,7 +79,7 @@ namespace VulcanRTFuncs
 				aTarget = ((__Array)(uTarget));
 			}
 			int nSrcLen = aSource.Length;
-			if (nSrcLen > 0) {
+			if (nSrcLen > 0 && aTarget.Length > 0) {
 				int nStart = 1;
 				if (a.Length > 2) {
 					if (IsNumeric(uStart)) {
