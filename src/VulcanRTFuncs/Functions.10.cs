@@ -204,8 +204,9 @@ namespace VulcanRTFuncs
 						// Only adjacent records with an inexactly equal key join a group, so the
 						// table should be ordered by the key. nNext is post-decremented before the
 						// other tests; with nNext = 1 one record is read, nNext becomes 0, and
-						// both loops end.
-						while (nNext-- != (__Usual)0 && (bool)Eval((Codeblock)uCobWhile) && __Usual.__InexactEquals(last, Eval((Codeblock)bKey)))
+						// both loops end. End of file ends the group too, as the blank key of the
+						// phantom record can match inexactly.
+						while (nNext-- != (__Usual)0 && !VODBEof() && (bool)Eval((Codeblock)uCobWhile) && __Usual.__InexactEquals(last, Eval((Codeblock)bKey)))
 						{
 							// evaluate the FOR condition
 							if ((bool)Eval((Codeblock)uCobFor))
