@@ -289,12 +289,15 @@ namespace BrateRa.Tests
 			F.DBGoTop();
 			Assert.True(F.DBTotal(P("total"), B("{|| NAME}"), A("AGE")));
 			Assert.True(F.DBTotal(P("trimmed"), B("{|| Trim(NAME)}"), A("AGE")));
+			Assert.True(F.DBTotal(P("first"), B("{|| NAME}"), A("AGE"), NIL, NIL, NIL, 1));
 			Assert.True(F.DBJoin("PETS", P("joined"), A("NAME", "PETS->PET"), B("{|| NAME = PETS->OWNER}")));
 			Assert.True(F.DBUseArea(true, NIL, P("total")));
 			Assert.Equal(3u, F.LastRec());
 			Assert.Equal(5.0, (double)F.FieldGet(2));
 			Assert.True(F.DBUseArea(true, NIL, P("trimmed")));
 			Assert.Equal(3u, F.LastRec());
+			Assert.True(F.DBUseArea(true, NIL, P("first")));
+			Assert.Equal(1u, F.LastRec());
 			Assert.True(F.DBUseArea(true, NIL, P("joined")));
 			Assert.Equal(3u, F.LastRec());
 			F.DBGoBottom();

@@ -107,7 +107,7 @@ namespace VulcanRTFuncs
 			}
 			else
 			{
-				// -1 means no limit: the post-decrement in the loops never brings it to zero in
+				// -1 means no limit: the decrement in the inner loop never brings it to zero in
 				// practice, so the whole scope is read. An explicit NEXT count implies starting at
 				// the current record.
 				if (IsNil(nNext))
@@ -202,11 +202,11 @@ namespace VulcanRTFuncs
 						// remember the key value
 						__Usual last = Eval((Codeblock)bKey);
 						// Only adjacent records with an inexactly equal key join a group, so the
-						// table should be ordered by the key. nNext is post-decremented before the
-						// other tests; with nNext = 1 one record is read, nNext becomes 0, and
-						// both loops end. End of file ends the group too, as the blank key of the
-						// phantom record can match inexactly.
-						while (nNext-- != (__Usual)0 && !VODBEof() && (bool)Eval((Codeblock)uCobWhile) && __Usual.__InexactEquals(last, Eval((Codeblock)bKey)))
+						// table should be ordered by the key. nNext is decremented for each record
+						// read; with nNext = 1 one record is read, nNext becomes 0, and both loops
+						// end. End of file ends the group too, as the blank key of the phantom
+						// record can match inexactly.
+						while (nNext != (__Usual)0 && !VODBEof() && (bool)Eval((Codeblock)uCobWhile) && __Usual.__InexactEquals(last, Eval((Codeblock)bKey)))
 						{
 							// evaluate the FOR condition
 							if ((bool)Eval((Codeblock)uCobFor))
@@ -237,6 +237,7 @@ namespace VulcanRTFuncs
 							}
 							// Moves to the next record; the loop condition then re-evaluates WHILE
 							// and the key against that record.
+							nNext--;
 							DBSkip(new __Usual[] {(int)1, false});
 						}
 						// add total to file
