@@ -68,6 +68,7 @@ namespace BrateRa.Tests
 			Assert.Equal(5, (int)c[0]);
 			F.ACopy(c, t, 2, 2);
 			Assert.Equal(4, (int)t[0]);
+			Assert.Equal(0u, F.ALen(F.ACopy(c, F.ArrayNew(0))));
 			F.AFill(t, 7, 1, 0);
 			Assert.Equal(4, (int)t[0]);
 			__Usual[] dims = { 2, 3 };
@@ -283,6 +284,8 @@ namespace BrateRa.Tests
 				Assert.Equal(root.TrimStart('/'), F.CurDir());
 				File.WriteAllText("a.txt", "x"); File.WriteAllText("b.txt", "yy");
 				Assert.True(F.File("a.txt"));
+				Assert.False(F.File("nosuch/*.txt"));
+				Assert.False(F.File(Path.Combine(root, "nosuch", "*.txt")));
 				Assert.Equal(2u, F.ALen(F.Directory("*.txt", 0)));
 				Assert.Equal(0, F.DirMake("sub"));
 				Assert.Equal(3u, F.ALen(F.Directory("*", 16)));
