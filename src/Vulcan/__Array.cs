@@ -106,7 +106,7 @@ namespace Vulcan
 	    /// </summary>
 	    public void Add( __Array a ) {
             if (__ArrayLockCheck())
-                for (int i = 0; i <= a.Count - 1; i++)
+                for (int i = 0, n = a.Count; i <= n - 1; i++)
 			        _array.Add(a._array[i]);
 	    }
 		// Public Instance Properties
