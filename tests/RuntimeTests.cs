@@ -74,6 +74,8 @@ namespace BrateRa.Tests
 			Assert.Equal(1u, F.ALen(F.ArrayInit(1, ref dims)));
 			Error e = Assert.Throws<Error>(() => F.ACopy(1, t));
 			Assert.Equal(1, (int)e.Args[0]);
+			c.Add(c);
+			Assert.Equal(8u, F.ALen(c));
 		}
 
 		[Fact]
