@@ -166,6 +166,7 @@ namespace BrateRa.Tests
 			Assert.Equal("Keep", F.Symbol2String(F.SysAddAtom("Keep")));
 			Assert.Equal("#RTATOM", s.AsSymString());
 			Assert.Equal("", F.Symbol2String(F.SysFindAtom("NoSuchAtomHere")));
+			Assert.False(F.SysFindAtom("NoSuchAtomHere") == "RTATOM");
 		}
 
 		[Fact]

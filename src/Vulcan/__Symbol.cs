@@ -46,9 +46,9 @@ namespace Vulcan
         #region IConvertable
         public double ToDouble(IFormatProvider provider)
         {
-            // All IConvertible members delegate to the stored string, so a conversion works only
+            // All IConvertible members delegate to ToString's text, so a conversion works only
             // when the text parses; for example, a symbol for "12" converts to 12.0 here.
-            return ((IConvertible)_list[(int)_index]).ToDouble(provider);
+            return ((IConvertible)ToString()).ToDouble(provider);
         }
 
         public override string ToString()
@@ -60,7 +60,7 @@ namespace Vulcan
 
         public string ToString(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToString(provider);
+            return ((IConvertible)ToString()).ToString(provider);
         }
 
         /// <summary>
@@ -77,17 +77,17 @@ namespace Vulcan
 
         public float ToSingle(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToSingle(provider);
+            return ((IConvertible)ToString()).ToSingle(provider);
         }
 
         public byte ToByte(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToByte(provider);
+            return ((IConvertible)ToString()).ToByte(provider);
         }
 
         public sbyte ToSByte(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToSByte(provider);
+            return ((IConvertible)ToString()).ToSByte(provider);
         }
         #endregion
 
@@ -130,7 +130,7 @@ namespace Vulcan
 
         public object ToType(Type conversionType, IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToType(conversionType, provider);
+            return ((IConvertible)ToString()).ToType(conversionType, provider);
         }
 
         public static bool operator !=(__Symbol leftOperand, __Symbol rightOperand)
@@ -254,17 +254,17 @@ namespace Vulcan
 
         public long ToInt64(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToInt64(provider);
+            return ((IConvertible)ToString()).ToInt64(provider);
         }
 
         public int ToInt32(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToInt32(provider);
+            return ((IConvertible)ToString()).ToInt32(provider);
         }
 
         public char ToChar(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToChar(provider);
+            return ((IConvertible)ToString()).ToChar(provider);
         }
 
         public object Clone()
@@ -286,7 +286,7 @@ namespace Vulcan
             {
                 // Strings are compared with string.CompareTo on the stored text, which is
                 // culture-sensitive.
-                return _list[(int)_index].CompareTo((string)o);
+                return ToString().CompareTo((string)o);
             }
             if (inptype == typeof(__Symbol))
             {
@@ -296,7 +296,7 @@ namespace Vulcan
                 {
                     return 0;
                 }
-                return _list[(int)_index].CompareTo(_list[(int)r._index]);
+                return ToString().CompareTo(r.ToString());
             }
             // Any other type, numbers included, compares as if this symbol were greater.
             return 1;
@@ -329,9 +329,9 @@ namespace Vulcan
 
         public bool Equals(string s)
         {
-            // Exact, case-sensitive comparison of the stored text; null never matches, not even
+            // Exact, case-sensitive comparison of ToString's text; null never matches, not even
             // the empty symbol.
-            return s != null && (_list[(int)_index] == s);
+            return s != null && (ToString() == s);
         }
 
         /// <summary>
@@ -352,7 +352,7 @@ namespace Vulcan
             }
             // A miss gives index 65535, which ToString reads as empty but which IsEmpty and ==
             // treat as distinct from the empty symbol.
-            return i != -1 ? new __Symbol((ushort)i) : new __Symbol(65535u);
+            return i != -1 ? new __Symbol((uint)i) : new __Symbol(65535u);
         }
 
         public override int GetHashCode()
@@ -473,12 +473,12 @@ namespace Vulcan
 
         public DateTime ToDateTime(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToDateTime(provider);
+            return ((IConvertible)ToString()).ToDateTime(provider);
         }
 
         public ushort ToUInt16(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToUInt16(provider);
+            return ((IConvertible)ToString()).ToUInt16(provider);
         }
 
         /// <summary>
@@ -501,17 +501,17 @@ namespace Vulcan
 
         public short ToInt16(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToInt16(provider);
+            return ((IConvertible)ToString()).ToInt16(provider);
         }
 
         public IEnumerator GetEnumerator()
         {
-            return _list[(int)_index].GetEnumerator();
+            return ToString().GetEnumerator();
         }
 
         public decimal ToDecimal(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToDecimal(provider);
+            return ((IConvertible)ToString()).ToDecimal(provider);
         }
 
         /// <summary>
@@ -560,17 +560,17 @@ namespace Vulcan
 
         public bool ToBoolean(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToBoolean(provider);
+            return ((IConvertible)ToString()).ToBoolean(provider);
         }
 
         public uint ToUInt32(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToUInt32(provider);
+            return ((IConvertible)ToString()).ToUInt32(provider);
         }
 
         public ulong ToUInt64(IFormatProvider provider)
         {
-            return ((IConvertible)_list[(int)_index]).ToUInt64(provider);
+            return ((IConvertible)ToString()).ToUInt64(provider);
         }
 
         /// <summary>
@@ -579,26 +579,30 @@ namespace Vulcan
         /// </summary>
         public PszPointer SysGetAtomName()
         {
-            // will release memory at exit, use copy if needed beyond process lifetime
-            if (_pszlist == null)
+            // The lock keeps two threads from creating the cache twice or adding the same index.
+            lock (_list)
             {
-                _pszlist = new HybridDictionary();
-                // The exit handler is hooked only once, when the cache is created.
-                AppDomain.CurrentDomain.ProcessExit += new EventHandler(__ReleasePSZs);
+                // will release memory at exit, use copy if needed beyond process lifetime
+                if (_pszlist == null)
+                {
+                    _pszlist = new HybridDictionary();
+                    // The exit handler is hooked only once, when the cache is created.
+                    AppDomain.CurrentDomain.ProcessExit += new EventHandler(__ReleasePSZs);
+                }
+                object oPSZ;
+                PszPointer result;
+                oPSZ = _pszlist[_index];
+                if (oPSZ == null)
+                {
+                    result = VulcanRTFuncs.Functions.StringAlloc(this.ToString());
+                    _pszlist.Add(_index, result);
+                }
+                else
+                {
+                    result = (PszPointer)oPSZ;
+                }
+                return result;
             }
-            object oPSZ;
-            PszPointer result;
-            oPSZ = _pszlist[_index];
-            if (oPSZ == null)
-            {
-                result = VulcanRTFuncs.Functions.StringAlloc(this.ToString());
-                _pszlist.Add(_index, result);
-            }
-            else
-            {
-                result = (PszPointer)oPSZ;
-            }
-            return result;
         }
     }
 }
