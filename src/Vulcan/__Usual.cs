@@ -282,7 +282,7 @@ namespace Vulcan
         }
         public static implicit operator __Usual(DateTime dt)
         {
-            return new __Usual((object)dt);
+            return new __Usual(dt);
         }
         public static implicit operator __Usual(string s)
         {
@@ -1833,8 +1833,9 @@ namespace Vulcan
         private __Usual(DateTime dt)
         {
             _valueNoGC.i64 = 0;
-            _value = dt;
-            _usualType = UsualType.OBJECT;
+            _valueNoGC.d = (__VODate)dt;
+            _value = null;
+            _usualType = UsualType.DATE;
         }
         // =========================================================================
         //    Type Properties, Methods and Implicit Operators
