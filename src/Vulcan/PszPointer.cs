@@ -140,7 +140,7 @@ namespace Vulcan
     
     
     public override int GetHashCode()
-    { return (int)(IntPtr)this.m_value; }
+    { return ((IntPtr)this.m_value).GetHashCode(); }
     
     
     
