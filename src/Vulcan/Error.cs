@@ -628,6 +628,9 @@ namespace Vulcan {
     		case TypeCode.Single:
     			ut = 15;
     			break;
+    		case TypeCode.String:
+    			ut = 7;
+    			break;
     		case TypeCode.UInt16:
     			ut = 13;
     			break;
