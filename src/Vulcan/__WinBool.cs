@@ -70,6 +70,8 @@ namespace Vulcan {
         public override bool Equals(object o) {
             if ((o != null) && (o.GetType() == typeof(bool)))
                 return ((bool)o == (m_value == 1));
+            else if ((o != null) && (o.GetType() == typeof(__WinBool)))
+                return (this == (__WinBool)o);
             else return false;
         }
         #endregion
