@@ -467,9 +467,9 @@ namespace Vulcan
         {
             return d.Subtract(ts);
         }
-        public static __VODate operator -(__VODate d, __Usual days)
+        public static __Usual operator -(__VODate d, __Usual days)
         {
-            return (__VODate)d.Subtract(days);
+            return d.Subtract(days);
         }
         public static int operator -(__VODate d, __VODate d2)
         {
