@@ -75,6 +75,8 @@ namespace BrateRa.Tests
 			Assert.Equal(1u, F.ALen(F.ArrayInit(1, ref dims)));
 			Error e = Assert.Throws<Error>(() => F.ACopy(1, t));
 			Assert.Equal(1, (int)e.Args[0]);
+			c.Add(c);
+			Assert.Equal(8u, F.ALen(c));
 		}
 
 		[Fact]
@@ -165,6 +167,7 @@ namespace BrateRa.Tests
 			Assert.Equal("Keep", F.Symbol2String(F.SysAddAtom("Keep")));
 			Assert.Equal("#RTATOM", s.AsSymString());
 			Assert.Equal("", F.Symbol2String(F.SysFindAtom("NoSuchAtomHere")));
+			Assert.False(F.SysFindAtom("NoSuchAtomHere") == "RTATOM");
 		}
 
 		[Fact]
