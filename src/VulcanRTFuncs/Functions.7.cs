@@ -61,7 +61,7 @@ public sealed partial class Functions {
 		[IL.ClipperCallingConvention(new string[] { "cFile", "acFields", "cbForCondition", "cbWhileCondition", "nNext", "nRecord", "lRest", "cDriver", "acRDDs" })]
 		public static bool DBApp(params __Usual[] a) {
 			__Usual cSourceFile = default(__Usual), curArray = default(__Usual), cbForCondition = default(__Usual), cbWhileCondition = default(__Usual), nNext = default(__Usual), nRecord = default(__Usual), lRest = default(__Usual), cDriver = default(__Usual), acRDDs = default(__Usual);
-			uint nCurrentWorkArea = 0U;
+			uint nCurrentWorkArea = 0U, nSourceWorkArea = 0U;
 			bool lRetVal = false;
 			if ((a != null) && (a.Length > 0)) {
 				cSourceFile = a[0];
@@ -93,7 +93,7 @@ public sealed partial class Functions {
 			try {
 				IL.CompilerServices.EnterBeginSequence();
 				try {
-					uint nSourceWorkArea = VODBGetSelect();
+					nSourceWorkArea = VODBGetSelect();
 					if (! Used()) {
 						object oError = __Usual.ToObject(BuildDbCmdError());
 						if (!(oError is Exception)) oError = new IL.VulcanWrappedException(oError);
@@ -135,6 +135,7 @@ public sealed partial class Functions {
 					VODBSetSelect((int) nCurrentWorkArea);
 					DBCloseArea();
 				}
+				VODBSetSelect((int) nSourceWorkArea);
 				((Error) __Usual.ToObject(v)).FuncSym = new __Symbol("DBAPP");
 				Eval(e, new __Usual[] { v });
 			}
