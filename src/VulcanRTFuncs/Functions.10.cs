@@ -72,7 +72,7 @@ namespace VulcanRTFuncs
 			__Usual lRest = a != null && a.Length > 7 ? a[7] : default;
 			__Usual xDriver = a != null && a.Length > 8 ? a[8] : default;
 			__Array aStruct;
-			uint dwArea;
+			uint dwArea = 0u;
 			// Receives the work area of the newly created target file through VODBSelect below;
 			// the cleanup closes an area only when this is non-zero.
 			uint dwPos = 0u;
@@ -280,6 +280,13 @@ namespace VulcanRTFuncs
 				// the function name and passed to the caller's previous error block.
 				__Usual e = UnwrapCaughtException(__exE);
 				_freeFieldNames(fnTo);
+				if (dwPos != 0u)
+				{
+					VODBSetSelect((int)dwPos);
+					VODBCloseArea();
+				}
+				if (dwArea != 0u)
+					VODBSetSelect((int)dwArea);
 				((Error)__Usual.ToObject(e)).FuncSym = new __Symbol("DBTOTAL");
 				Eval(oldError, new __Usual[] {(__Usual)e});
 				// Any failure reports false, whatever earlier transfers returned.
@@ -1146,11 +1153,17 @@ namespace VulcanRTFuncs
 			}
 			catch (Exception __exE)
 			{
-				// Both name lists are freed here as well, since the normal-path cleanup was
-				// skipped.
+				// Both name lists are freed, the target closed and the starting area reselected
+				// here as well, since the normal-path cleanup was skipped.
 				__Usual e = UnwrapCaughtException(__exE);
 				_freeFieldNames(fnTarget);
 				_freeFieldNames(fnSort);
+				if (targetWa != 0)
+				{
+					VODBSetSelect((int)targetWa);
+					VODBCloseArea();
+				}
+				VODBSetSelect((int)startWa);
 				((Error)__Usual.ToObject(e)).FuncSym = new __Symbol("DBSORT");
 				Eval(oldError, new __Usual[] {(__Usual)e});
 			}
