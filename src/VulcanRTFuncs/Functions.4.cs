@@ -481,6 +481,10 @@ namespace VulcanRTFuncs
 				object vwev = (vwe is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException)(vwe)).WrappedException : vwe);
 				object vwev1 = (vwev is VulcanWrappedException ? ((VulcanWrappedException)(vwev)).value : ((vwev is Error) || !(vwev is Exception) ? vwev : Error._WrapRawException((Exception)vwev)));
 				__Usual oErr = new __Usual(vwev1);
+				if (nArea != 0 && VODBGetSelect() != nArea) {
+					DBCloseArea();
+					VODBSetSelect((int)nArea);
+				}
 				((Error)(__Usual.ToObject(oErr))).FuncSym = new __Symbol("DBCOPYXSTRUCT");
 				Eval(errHandler, oErr);
 				lRet = false;

@@ -231,6 +231,11 @@ namespace VulcanRTFuncs
 				else if (!(error is Vulcan.Error) && error is Exception)
 					error = Vulcan.Error._WrapRawException((Exception)error);
 				Vulcan.__Usual oError = new Vulcan.__Usual(error);
+				if (nInNumber != 0u) {
+					VODBSetSelect((int)nInNumber);
+					VODBCloseArea();
+				}
+				VODBSetSelect((int)num);
 				SetAnsi(scoreBoard);
 				((Vulcan.Error)Vulcan.__Usual.ToObject(oError)).FuncSym = new Vulcan.__Symbol("DBCOPY");
 				Eval(oldBlock, new __Usual[] { oError });
