@@ -412,6 +412,11 @@ namespace VulcanRTFuncs
 			catch
 			{
 			}
+			finally
+			{
+				if (pKey != null)
+					pKey.Close();
+			}
 			try
 			{
 				pKey = Registry.CurrentUser.OpenSubKey("Software\\ComputerAssociates\\CA-Visual Objects Applications", true);
@@ -422,6 +427,11 @@ namespace VulcanRTFuncs
 			}
 			catch
 			{
+			}
+			finally
+			{
+				if (pKey != null)
+					pKey.Close();
 			}
 			return pKey != null;
 		}
