@@ -582,6 +582,8 @@ namespace VulcanRTFuncs {
 			object uResult;
 			int params_count = a != null ? a.Length : 0;
 			ci = classType.GetConstructors();
+			if (ci.Length == 0)
+				throw Vulcan.Error.VOError(13u, "CreateInstance", "cClassName", 1u, new Vulcan.__Array(new Vulcan.__Usual[] { cClassName }));
 			if (ci.Length > 1)
 				throw Vulcan.Error.VOError(56u, "CreateInstance", "cClassName", 0u, new Vulcan.__Array(new Vulcan.__Usual[0]));
 			if (ci[0].IsDefined(typeof(Vulcan.Internal.ClipperCallingConventionAttribute), false)) {
