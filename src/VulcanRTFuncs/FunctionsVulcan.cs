@@ -81,7 +81,7 @@ namespace VulcanRTFuncs
 						VPt1 = IVarCache;
 						try
 						{
-							VPt1.Add(ot,class1);
+							lock (VPt1) VPt1.Add(ot,class1);
 						}
 						catch  when (1 != 0)
 						{
@@ -154,7 +154,7 @@ namespace VulcanRTFuncs
 							VPt1 = class1;
 							try
 							{
-								VPt1.Add(cName,__ivgi);
+								lock (VPt1) VPt1.Add(cName,__ivgi);
 							}
 							catch  when (1 != 0)
 							{
@@ -284,7 +284,7 @@ namespace VulcanRTFuncs
 									VPt1 = class1;
 									try
 									{
-										VPt1.Add(cName,__ivgi);
+										lock (VPt1) VPt1.Add(cName,__ivgi);
 									}
 									catch  when (1 != 0)
 									{

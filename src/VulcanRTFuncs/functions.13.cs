@@ -113,7 +113,7 @@ namespace VulcanRTFuncs
 								ht = new Hashtable();
 								try
 								{
-									MemberCache.Add(oType, ht);
+									lock (MemberCache) MemberCache.Add(oType, ht);
 								}
 								catch { } // kan niet echt falen...
 							}
@@ -178,7 +178,7 @@ namespace VulcanRTFuncs
 							}
 							try
 							{
-								ht.Add(cName, oMethod);
+								lock (ht) ht.Add(cName, oMethod);
 							}
 							catch { } // kan niet echt falen...
 						}
