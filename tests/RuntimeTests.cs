@@ -72,6 +72,10 @@ namespace BrateRa.Tests
 			Assert.Equal(4, (int)t[0]);
 			__Usual[] dims = { 2, 3 };
 			Assert.Equal(1u, F.ALen(F.ArrayInit(1, ref dims)));
+			__Array r = F.ArrayNew(4);
+			F.ACopy(c, r, 4, -2);
+			Assert.Equal(new[] { 1, 3 }, new[] { (int)r[0], (int)r[1] });
+			Assert.True(F.IsNil(r[2]));
 			Error e = Assert.Throws<Error>(() => F.ACopy(1, t));
 			Assert.Equal(1, (int)e.Args[0]);
 		}

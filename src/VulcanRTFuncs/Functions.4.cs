@@ -106,7 +106,7 @@ namespace VulcanRTFuncs
 						else {
 							// negative count, copy backwards to start
 							// but not lower than 1
-							nSrcLen = Math.Max(1, nStart + nEnd - 1);
+							nSrcLen = Math.Max(1, Math.Min(nStart, nStart + nEnd + 1));
 						}
 					}
 				}
