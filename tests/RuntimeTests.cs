@@ -128,6 +128,7 @@ namespace BrateRa.Tests
 			Assert.Equal(31, (int)F.Val(" 0x1F"));
 			Assert.Equal(0, (int)F.Val("abc"));
 			Assert.Equal(" 12.35", F.Transform(U(12.346), "999.99"));
+			Assert.Equal("3000000000", F.Transform(U(3e9), "9999999999"));
 			Assert.Equal(1234.5, (double)F.Unformat("1,234.50", "9,999.99", "N"));
 			Assert.Equal(2.35, (double)F.Round(2.346, 2), 9);
 			Assert.Equal(Math.PI / 4, F.ACot(1), 9);

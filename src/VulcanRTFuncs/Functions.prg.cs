@@ -910,14 +910,14 @@ namespace VulcanRTFuncs
                 }
                 else
                 {
-                    nBottom = (__VOFloat) (int) -nBottom;
+                    nBottom = (__VOFloat) Math.Truncate(-nBottom);
                     digits = Str(nBottom, leftDigits - 1, 0);
                     overflow = digits.IndexOf('*') > -1;
                 }
             }
             else
             {
-                nBottom = (__VOFloat) (int) nBottom;
+                nBottom = (__VOFloat) Math.Truncate(nBottom);
                 digits = Str(nBottom, leftDigits, 0);
                 overflow = digits.IndexOf('*') > -1;
             }
