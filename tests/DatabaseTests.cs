@@ -75,6 +75,8 @@ namespace BrateRa.Tests
 			Assert.Equal("OT", F.Alias());
 			Assert.True(F.DBSelectArea("PEOPLE"));
 			Assert.Equal("PEOPLE", F.Alias());
+			Assert.Throws<Error>(() => F.DBCreate(P("none/t"), A(A("X", "N", 3, 0))));
+			Assert.Equal("PEOPLE", F.Alias());
 			Assert.Equal("Ann", Name());
 			Assert.True(F.DBCloseArea());
 			Assert.False(F.Used());

@@ -94,6 +94,8 @@ namespace VulcanRTFuncs
                         {
                             rdd.Dispose();
                             Vulcan.RDD.RDDBase.SetArea(Vulcan.Runtime.State.CurrentWorkarea, null, null);
+                            if (nPrevArea != 0)
+                                Vulcan.Runtime.State.CurrentWorkarea = nPrevArea;
                         }
                     }
                 }
