@@ -272,6 +272,11 @@ namespace BrateRa.Tests
 			Assert.True(F.DBApp(P("copy.dbf")));
 			Assert.True(F.DBAppSDF(P("out.txt")));
 			Assert.True(F.DBAppDelim(P("out.csv")));
+			Codeblock eb = F.ErrorBlock();
+			Assert.Throws<Error>(() => F.DBAppDelim(P("out.csv"), NIL, A("NAME"), B("{|| AGE > 0}")));
+			Assert.Same(eb, F.ErrorBlock());
+			Assert.Throws<Error>(() => F.DBAppSDF(P("out.txt"), A("NAME"), B("{|| AGE > 0}")));
+			Assert.Equal("PLAIN", F.Alias());
 			Assert.Equal(6u, F.LastRec());
 			F.DBGoBottom();
 			Assert.Equal("Bob", Name());

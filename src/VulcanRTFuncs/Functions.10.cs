@@ -285,8 +285,11 @@ namespace VulcanRTFuncs
 				// Any failure reports false, whatever earlier transfers returned.
 				bRtVal = false;
 			}
-			// Restores the caller's error block on both the normal and the error path.
-			__ErrorBlockNoWarning((Codeblock)oldError);
+			finally
+			{
+				// Restores the caller's error block on both the normal and the error path.
+				__ErrorBlockNoWarning((Codeblock)oldError);
+			}
 			return bRtVal;
 		}
 
@@ -1154,7 +1157,10 @@ namespace VulcanRTFuncs
 				((Error)__Usual.ToObject(e)).FuncSym = new __Symbol("DBSORT");
 				Eval(oldError, new __Usual[] {(__Usual)e});
 			}
-			__ErrorBlockNoWarning((Codeblock)oldError);
+			finally
+			{
+				__ErrorBlockNoWarning((Codeblock)oldError);
+			}
 			return bResult;
 		}
 
@@ -1378,13 +1384,22 @@ namespace VulcanRTFuncs
 			catch (Exception __exE)
 			{
 				__Usual e = UnwrapCaughtException(__exE);
+				if (targetWa != 0)
+				{
+					VODBSetSelect((int)targetWa);
+					DBCloseArea();
+					VODBSetSelect((int)dwArea);
+				}
 				((Error)__Usual.ToObject(e)).FuncSym = new __Symbol("DBCOPYDELIM");
 				Eval(oldError, new __Usual[] {(__Usual)e});
 			}
-			__ErrorBlockNoWarning((Codeblock)oldError);
-			// Runs after both the normal and the error path, so the caller always gets its
-			// original ANSI setting back.
-			SetAnsi(oldAnsi);
+			finally
+			{
+				__ErrorBlockNoWarning((Codeblock)oldError);
+				// Runs after both the normal and the error path, so the caller always gets its
+				// original ANSI setting back.
+				SetAnsi(oldAnsi);
+			}
 			return bResult;
 		}
 

@@ -54,12 +54,12 @@ namespace VulcanRTFuncs
 			bool lOldSetAnsi = SetAnsi();
 			__Usual bErrBlock = (__Usual)__ErrorBlockNoWarning(new BreakErrorBlock());
 			bool lSuccess = false;
+			uint kSelect = VODBGetSelect();
 			try
 			{
 				CompilerServices.EnterBeginSequence();
 				try
 				{
-					uint kSelect = VODBGetSelect();
 					__Array aTypes = __DBFLEDIT(DBStruct(), (__Array)aFields, null);
 
 					// Detect and respond to empty arrays returned from __DBFLEDIT().
@@ -106,12 +106,19 @@ namespace VulcanRTFuncs
 				else if (!(oCaught is Vulcan.Error) && oCaught is Exception)
 					oCaught = Vulcan.Error._WrapRawException((Exception)oCaught);
 				__Usual oErr = new __Usual(oCaught);
+				if (VODBGetSelect() != kSelect)
+				{
+					DBCloseArea();
+					VODBSetSelect((int)kSelect);
+				}
 				((Vulcan.Error)__Usual.ToObject(oErr)).FuncSym = new __Symbol("DBAPPDELIM");
 				Eval(bErrBlock, oErr);
 			}
-
-			__ErrorBlockNoWarning((Codeblock)bErrBlock);
-			SetAnsi(lOldSetAnsi);
+			finally
+			{
+				__ErrorBlockNoWarning((Codeblock)bErrBlock);
+				SetAnsi(lOldSetAnsi);
+			}
 
 			return lSuccess;
 		}

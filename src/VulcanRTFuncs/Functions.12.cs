@@ -564,11 +564,20 @@ namespace VulcanRTFuncs
                 else if (!(oErr is Error) && oErr is Exception)
                     oErr = Error._WrapRawException((Exception)oErr);
                 __Usual uError = new __Usual(oErr);
+                if (nNewArea != 0)
+                {
+                    VODBSetSelect((int)nNewArea);
+                    DBCloseArea();
+                    VODBSetSelect((int)nArea);
+                }
                 ((Error)__Usual.ToObject(uError)).FuncSym = new __Symbol("DBCOPYSDF");
                 Eval(oError, new __Usual[] { uError });
             }
-            __ErrorBlockNoWarning((Codeblock)oError);
-            SetAnsi(lAnsi);
+            finally
+            {
+                __ErrorBlockNoWarning((Codeblock)oError);
+                SetAnsi(lAnsi);
+            }
             return lRet;
         }
         public static bool IsLong(__Usual u)

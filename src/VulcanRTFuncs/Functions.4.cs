@@ -485,7 +485,9 @@ namespace VulcanRTFuncs
 				Eval(errHandler, oErr);
 				lRet = false;
 			}
-			__ErrorBlockNoWarning(errHandler);
+			finally {
+				__ErrorBlockNoWarning(errHandler);
+			}
 			return lRet;
 		}
 

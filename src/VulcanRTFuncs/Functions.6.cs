@@ -250,7 +250,10 @@ namespace VulcanRTFuncs
 					exception2
 				});
 			}
-			__ErrorBlockNoWarning((Codeblock)cbErrorBlock);
+			finally
+			{
+				__ErrorBlockNoWarning((Codeblock)cbErrorBlock);
+			}
 			return Used();
 		}
 

@@ -138,9 +138,10 @@ public sealed partial class Functions {
 				((Error) __Usual.ToObject(v)).FuncSym = new __Symbol("DBAPP");
 				Eval(e, new __Usual[] { v });
 			}
-
-			__ErrorBlockNoWarning((Codeblock) e);
-			SetAnsi(setAnsi);
+			finally {
+				__ErrorBlockNoWarning((Codeblock) e);
+				SetAnsi(setAnsi);
+			}
 			return lRetVal;
 		}
 		

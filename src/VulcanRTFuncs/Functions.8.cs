@@ -234,9 +234,10 @@ namespace VulcanRTFuncs
 				SetAnsi(scoreBoard);
 				((Vulcan.Error)Vulcan.__Usual.ToObject(oError)).FuncSym = new Vulcan.__Symbol("DBCOPY");
 				Eval(oldBlock, new __Usual[] { oError });
+			} finally {
+				__ErrorBlockNoWarning((Vulcan.Codeblock)oldBlock);
+				SetAnsi(scoreBoard);
 			}
-			__ErrorBlockNoWarning((Vulcan.Codeblock)oldBlock);
-			SetAnsi(scoreBoard);
 			bool result = success;
 			return result;
 		}

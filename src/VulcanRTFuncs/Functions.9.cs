@@ -552,12 +552,14 @@ public sealed partial class Functions {
       ((Vulcan.Error)Vulcan.__Usual.ToObject(uError)).FuncSym = new Vulcan.__Symbol("DBJOIN");
       Eval(cbOldError,new Vulcan.__Usual[]{uError});
     }
-    __ErrorBlockNoWarning((Vulcan.Codeblock)cbOldError);
-    if ((nDestSel != 0)) {
-      VODBSetSelect((int)nDestSel);
-      DBCloseArea();
+    finally {
+      __ErrorBlockNoWarning((Vulcan.Codeblock)cbOldError);
+      if ((nDestSel != 0)) {
+        VODBSetSelect((int)nDestSel);
+        DBCloseArea();
+      }
+      VODBSetSelect((int)nSelect);
     }
-    VODBSetSelect((int)nSelect);
     return result;
   }
   public static string MBAllTrim( string cString) {

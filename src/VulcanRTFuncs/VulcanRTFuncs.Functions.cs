@@ -585,11 +585,10 @@ bool lOldAnsi = SetAnsi();
 Codeblock error = (Codeblock)__ErrorBlockNoWarning(new Codeblocks.SilentErrorBlock());
 
 var lRetVal = false;
-uint nFromArea;
+uint nFromArea = VODBGetSelect();
 try {
 	CompilerServices.EnterBeginSequence();
 	try {
-	nFromArea = VODBGetSelect();
 
 	var aToStruct = __DBFLEDIT(DBStruct(), (__Array) acFields, null);
 	if (Empty(aToStruct))
@@ -631,13 +630,19 @@ try {
 	}
 	}
 	catch (System.Exception e1) { object e1Wrapped = e1 is System.Runtime.CompilerServices.RuntimeWrappedException?((System.Runtime.CompilerServices.RuntimeWrappedException)e1).WrappedException:e1; if (e1Wrapped is VulcanWrappedException) e1Wrapped = ((VulcanWrappedException)e1Wrapped).value;  else if (!(e1Wrapped is Error) && e1Wrapped is Exception) e1Wrapped = Error._WrapRawException((System.Exception) e1Wrapped);  var oErr = new __Usual(e1Wrapped);  
+	if (VODBGetSelect() != nFromArea)
+		{
+		DBCloseArea();
+		VODBSetSelect((int) nFromArea);
+		}
 	((Error) oErr).FuncSym = (__Symbol) "DBAPPSDF" ;
 	Eval( error, new __Usual[]{oErr} ); 
 }
-	
+finally {
 __ErrorBlockNoWarning(error);
 
 SetAnsi(lOldAnsi);
+}
 
 return lRetVal;
 }
