@@ -116,6 +116,7 @@ namespace BrateRa.Tests
 			Assert.Equal(12.5, (double)F.FieldGet(2));
 			Assert.Equal(new DateTime(2003, 2, 1), ((__VODate)F.FieldGet(3)).Value);
 			Assert.True((bool)F.FieldGet(4));
+			Assert.False(F.EmptyField(2));
 			Assert.Throws<Error>(() => F.FieldPut(2, 123456));
 			Assert.Throws<Error>(() => F.FieldPut(1, 5));
 			Assert.Equal(12.5, (double)F.FieldGet(2));

@@ -58,6 +58,9 @@ namespace BrateRa.Tests
 			string[] texts = { "T", "F", ".T.", ".F.", "Y", "N", "Yes", "No" };
 			for (int i = 0; i < texts.Length; i++)
 				Assert.Equal(texts[i], (string)Functions.SetLiteral((uint)VOStringResources.RT_MSG_LITERAL + (uint)i + 1u));
+			Functions.SetLiteral((uint)VOStringResources.RT_MSG_LONG_YES, "Ja");
+			Assert.Equal("Ja", (string)Functions.SetLiteral((uint)VOStringResources.RT_MSG_LONG_YES, __Usual._NIL, true));
+			Assert.Equal("Yes", (string)Functions.SetLiteral((uint)VOStringResources.RT_MSG_LONG_YES));
 		}
 
 		[Fact]

@@ -90,6 +90,8 @@ namespace BrateRa.Tests
 			Assert.Equal("AB-12", F.Transform("ab12", "@R! XX-XX"));
 			Assert.Equal(2u, F.Occurs("ab", "abcab"));
 			Assert.Equal("HELLO", F.Upper("hello"));
+			string big = new string('a', 70000);
+			Assert.Equal(big, F.Crypt(F.Crypt(big, "key"), "key"));
 			State.WinCodePage = 1252;
 			Assert.Equal("\u00c8", F.Chr(200));
 			Assert.Equal("\u00e9\u20ac", F.Psz2String(F.String2Psz("\u00e9\u20ac")));
@@ -198,6 +200,7 @@ namespace BrateRa.Tests
 				Assert.Equal(3, (int)r.Cargo);
 				Assert.Throws<Error>(() => ErrorInfo.Throw(1234));
 				Assert.Throws<Error>(() => F.DoError("RTTEST"));
+				Assert.False((bool)F.Eval(old, U(F.ErrorBuild(new ErrorInfo { GenCode = 40, CanDefault = true }))));
 			}
 			finally { F.ErrorBlock(old); }
 		}
