@@ -75,6 +75,8 @@ namespace BrateRa.Tests
 			Assert.Equal("OT", F.Alias());
 			Assert.True(F.DBSelectArea("PEOPLE"));
 			Assert.Equal("PEOPLE", F.Alias());
+			Assert.Throws<Error>(() => F.DBCreate(P("none/t"), A(A("X", "N", 3, 0))));
+			Assert.Equal("PEOPLE", F.Alias());
 			Assert.Equal("Ann", Name());
 			Assert.True(F.DBCloseArea());
 			Assert.False(F.Used());
@@ -114,6 +116,7 @@ namespace BrateRa.Tests
 			Assert.Equal(12.5, (double)F.FieldGet(2));
 			Assert.Equal(new DateTime(2003, 2, 1), ((__VODate)F.FieldGet(3)).Value);
 			Assert.True((bool)F.FieldGet(4));
+			Assert.False(F.EmptyField(2));
 			Assert.Throws<Error>(() => F.FieldPut(2, 123456));
 			Assert.Throws<Error>(() => F.FieldPut(1, 5));
 			Assert.Equal(12.5, (double)F.FieldGet(2));
@@ -270,6 +273,11 @@ namespace BrateRa.Tests
 			Assert.True(F.DBApp(P("copy.dbf")));
 			Assert.True(F.DBAppSDF(P("out.txt")));
 			Assert.True(F.DBAppDelim(P("out.csv")));
+			Codeblock eb = F.ErrorBlock();
+			Assert.Throws<Error>(() => F.DBAppDelim(P("out.csv"), NIL, A("NAME"), B("{|| AGE > 0}")));
+			Assert.Same(eb, F.ErrorBlock());
+			Assert.Throws<Error>(() => F.DBAppSDF(P("out.txt"), A("NAME"), B("{|| AGE > 0}")));
+			Assert.Equal("PLAIN", F.Alias());
 			Assert.Equal(6u, F.LastRec());
 			F.DBGoBottom();
 			Assert.Equal("Bob", Name());

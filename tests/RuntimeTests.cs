@@ -73,6 +73,10 @@ namespace BrateRa.Tests
 			Assert.Equal(4, (int)t[0]);
 			__Usual[] dims = { 2, 3 };
 			Assert.Equal(1u, F.ALen(F.ArrayInit(1, ref dims)));
+			__Array r = F.ArrayNew(4);
+			F.ACopy(c, r, 4, -2);
+			Assert.Equal(new[] { 1, 3 }, new[] { (int)r[0], (int)r[1] });
+			Assert.True(F.IsNil(r[2]));
 			Error e = Assert.Throws<Error>(() => F.ACopy(1, t));
 			Assert.Equal(1, (int)e.Args[0]);
 			c.Add(c);
@@ -89,6 +93,8 @@ namespace BrateRa.Tests
 			Assert.Equal("AB-12", F.Transform("ab12", "@R! XX-XX"));
 			Assert.Equal(2u, F.Occurs("ab", "abcab"));
 			Assert.Equal("HELLO", F.Upper("hello"));
+			string big = new string('a', 70000);
+			Assert.Equal(big, F.Crypt(F.Crypt(big, "key"), "key"));
 			State.WinCodePage = 1252;
 			Assert.Equal("\u00c8", F.Chr(200));
 			Assert.Equal("\u00e9\u20ac", F.Psz2String(F.String2Psz("\u00e9\u20ac")));
@@ -127,6 +133,7 @@ namespace BrateRa.Tests
 			Assert.Equal(31, (int)F.Val(" 0x1F"));
 			Assert.Equal(0, (int)F.Val("abc"));
 			Assert.Equal(" 12.35", F.Transform(U(12.346), "999.99"));
+			Assert.Equal("3000000000", F.Transform(U(3e9), "9999999999"));
 			Assert.Equal(1234.5, (double)F.Unformat("1,234.50", "9,999.99", "N"));
 			Assert.Equal(2.35, (double)F.Round(2.346, 2), 9);
 			Assert.Equal(Math.PI / 4, F.ACot(1), 9);
@@ -197,6 +204,7 @@ namespace BrateRa.Tests
 				Assert.Equal(3, (int)r.Cargo);
 				Assert.Throws<Error>(() => ErrorInfo.Throw(1234));
 				Assert.Throws<Error>(() => F.DoError("RTTEST"));
+				Assert.False((bool)F.Eval(old, U(F.ErrorBuild(new ErrorInfo { GenCode = 40, CanDefault = true }))));
 			}
 			finally { F.ErrorBlock(old); }
 		}

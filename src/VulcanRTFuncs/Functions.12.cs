@@ -573,8 +573,11 @@ namespace VulcanRTFuncs
                 ((Error)__Usual.ToObject(uError)).FuncSym = new __Symbol("DBCOPYSDF");
                 Eval(oError, new __Usual[] { uError });
             }
-            __ErrorBlockNoWarning((Codeblock)oError);
-            SetAnsi(lAnsi);
+            finally
+            {
+                __ErrorBlockNoWarning((Codeblock)oError);
+                SetAnsi(lAnsi);
+            }
             return lRet;
         }
         public static bool IsLong(__Usual u)
