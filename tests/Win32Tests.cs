@@ -122,6 +122,8 @@ namespace BrateRa.Tests
 				fs.SetLength(6);
 				fs.Flush(true);
 				Assert.Equal(6, other.Length);
+				using (var writeOnly = new Vulcan.RDD.WFileStream(file, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 4096, FileOptions.None))
+					Assert.Throws<IOException>(() => writeOnly.Read(b, 0, 3));
 			}
 			Assert.Equal("012345", File.ReadAllText(file));
 		}

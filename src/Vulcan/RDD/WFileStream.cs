@@ -72,9 +72,14 @@ namespace Vulcan.RDD
 		
 		public override void SetLength (long value)
 		{
+			long pos = Seek (0, SeekOrigin.Current);
 			Seek (value, SeekOrigin.Begin);
 			
-			SetEndOfFile (hnd);
+			bool r = SetEndOfFile (hnd);
+			if (r == false || pos < value)
+				Seek (pos, SeekOrigin.Begin);
+			if (r == false)
+				throw new IOException ("SetLength: File length change failed");
 		}
 			
 
@@ -101,7 +106,7 @@ namespace Vulcan.RDD
 			}
 	
 			if (r == false)
-				return -1;
+				throw new IOException ("Read: File read failed");
 	
 			return (n);
 		}
