@@ -415,7 +415,7 @@ namespace Vulcan.RDD
                 {
                     if (workareas[i] != null)
                     {
-                        fResult = fResult && workareas[i].Close();
+                        fResult = workareas[i].Close() && fResult;
                         // The slot and its alias are cleared whether or not Close succeeded, which
                         // leaves the area reusable afterwards.
                         workareas[i] = null;
@@ -1176,6 +1176,7 @@ namespace Vulcan.RDD
             // m_fieldOffsets is kept parallel to m_fields, so the buffer offset of field i sits at
             // index i.
             this.m_uiFieldExtent = uiCount;
+            this.m_uiFieldCount = 0;
             this.m_uiFieldProps = 4; // DBS_PROPERTIES
             this.m_fields = new DBFFIELD[uiCount];
             this.m_fieldOffsets = new uint[uiCount];
@@ -1274,7 +1275,7 @@ namespace Vulcan.RDD
                     fResult = Unsupported();
                     break;
                 case DBInfo.DBI_ISANSI:
-                    lpitm = true;
+                    lpitm = this.m_fAnsi;
                     break;
                 case DBInfo.DBI_READONLY:
                     lpitm = this.m_fReadOnly;
@@ -2023,7 +2024,7 @@ namespace Vulcan.RDD
                     // mode the record current on entry is never tested. A search that starts on a
                     // matching record finds the next match.
                     fSkipResult = this.Skip(1);
-                    if (m_fEof)
+                    if (!fSkipResult || m_fEof)
                         break;
                     fMatch = m_dbsi.itmCobWhile == null || (bool)m_dbsi.itmCobWhile.EvalBlock();
 
@@ -2047,7 +2048,7 @@ namespace Vulcan.RDD
                 while (!m_fEof && lCount != 0)
                 {
                     fSkipResult = this.Skip(1);
-                    if (m_fEof)
+                    if (!fSkipResult || m_fEof)
                         break;
                     fMatch = m_dbsi.itmCobWhile == null || (bool)m_dbsi.itmCobWhile.EvalBlock();
 
@@ -2069,8 +2070,8 @@ namespace Vulcan.RDD
                 {
                     fFound = (bool)m_dbsi.itmCobFor.EvalBlock();
                     if (fFound) lCount--;
-                    if (lCount != 0)
-                        this.Skip(1);
+                    if (lCount != 0 && !(fSkipResult = this.Skip(1)))
+                        break;
                 }
             }
 
