@@ -468,7 +468,7 @@ namespace Vulcan.Runtime
 		static internal string noMethodName;
 		static public string NoMethod
 		{
-			get { return noMethodName.ToUpper(); }
+			get { return noMethodName == null ? null : noMethodName.ToUpper(); }
 			set { noMethodName = value; }
 		}
 		[System.ThreadStatic]
