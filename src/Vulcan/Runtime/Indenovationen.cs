@@ -43,6 +43,9 @@ namespace Vulcan.Runtime
 				}
 				catch
 				{
+					// A failed load is passed on, so State.MacroCompiler records the failure and
+					// stays null instead of holding a compiler that cannot compile.
+					throw;
 				}
 			}
 			if (assembly != null)
