@@ -182,7 +182,8 @@ int w32_utf8_put(uint32_t c, char *o)
 #define LINGUISTIC_IGNORECASE 0x10
 #define LINGUISTIC_IGNOREDIACRITIC 0x20
 #define SORT_STRINGSORT 0x1000
-#define ALLOWED_FLAGS (0x1 | 0x2 | 0x4 | 0x10 | 0x20 | 0x1000 | 0x10000 | 0x20000 | 0x8000000)
+#define ALLOWED_FLAGS (NORM_IGNORECASE | NORM_IGNORENONSPACE | NORM_IGNORESYMBOLS | LINGUISTIC_IGNORECASE \
+	| LINGUISTIC_IGNOREDIACRITIC | SORT_STRINGSORT | 0x10000 | 0x20000 | 0x8000000)
 
 /* collation element: primary (script order), secondary (accent), tertiary (case) */
 typedef struct { uint32_t p; uint16_t s; uint8_t t; } ce;
