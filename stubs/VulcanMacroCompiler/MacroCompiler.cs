@@ -26,7 +26,7 @@ namespace Vulcan
 
 		string text;
 		List<string> toks;	// numbers, strings (with their opening quote), names, .WORD.s, operators
-		int p;
+		int pos;	// the next token
 		List<string> pars = new List<string>();
 
 		/// <summary>Compiles a macro text; a codeblock text gives that block, any other text a block of PCount -1 that computes it.</summary>
@@ -44,8 +44,8 @@ namespace Vulcan
 				E e = Expr();
 				blk = new RuntimeCodeblock(a => __Usual.ToObject(e(new __Usual[0])), -1);
 			}
-			if (p < toks.Count)
-				Fail("unexpected '" + toks[p] + "'");
+			if (pos < toks.Count)
+				Fail("unexpected '" + toks[pos] + "'");
 			return blk;
 		}
 
@@ -95,13 +95,13 @@ namespace Vulcan
 			}
 		}
 
-		string Peek(int k) => p + k < toks.Count ? toks[p + k] : null;
+		string Peek(int k) => pos + k < toks.Count ? toks[pos + k] : null;
 
 		void Take(string t)
 		{
 			if (Peek(0) != t)
 				Fail("'" + t + "' expected");
-			p++;
+			pos++;
 		}
 
 		static bool IsName(string t) => t != null && (char.IsLetter(t[0]) || t[0] == '_');
@@ -110,7 +110,7 @@ namespace Vulcan
 		{
 			if (!IsName(Peek(0)))
 				Fail("name expected");
-			return toks[p++];
+			return toks[pos++];
 		}
 
 		// e, e, .. up to the closing token, which it takes
@@ -150,7 +150,7 @@ namespace Vulcan
 			{
 				var f = new __Usual[n];
 				for (int i = 0; i < n; i++)
-					f[i] = a != null && i < a.Length ? U(a[i]) : __Usual._NIL;
+					f[i] = a != null && i < a.Length ? ToUsual(a[i]) : __Usual._NIL;
 				__Usual r = __Usual._NIL;
 				foreach (E e in body)
 					r = e(f);
@@ -161,13 +161,13 @@ namespace Vulcan
 		// name := e, alias->name := e; otherwise the operators from the weakest binding on
 		E Expr()
 		{
-			int s = p;
+			int s = pos;
 			E e = Left(And, ".OR.");
 			if (Peek(0) != ":=")
 				return e;
-			bool plain = p == s + 1 && IsName(toks[s]), aliased = p == s + 3 && toks[s + 1] == "->";
+			bool plain = pos == s + 1 && IsName(toks[s]), aliased = pos == s + 3 && toks[s + 1] == "->";
 			string name = toks[aliased ? s + 2 : s], alias = toks[s];
-			p++;
+			pos++;
 			E v = Expr();
 			int i = Param(name);
 			if (plain && i >= 0)
@@ -184,7 +184,7 @@ namespace Vulcan
 			E l = next();
 			while (Array.IndexOf(set, Peek(0)) >= 0)
 			{
-				string o = toks[p++];
+				string o = toks[pos++];
 				l = Bin(o, l, next());
 			}
 			return l;
@@ -200,7 +200,7 @@ namespace Vulcan
 		{
 			if (Peek(0) != ".NOT." && Peek(0) != "!")
 				return Rel();
-			p++;
+			pos++;
 			E a = Not();
 			return f => !a(f);
 		}
@@ -209,7 +209,7 @@ namespace Vulcan
 		{
 			if (Peek(0) == "+" || Peek(0) == "-")
 			{
-				bool neg = toks[p++] == "-";
+				bool neg = toks[pos++] == "-";
 				E a = Unary();
 				return neg ? f => -a(f) : a;
 			}
@@ -248,28 +248,28 @@ namespace Vulcan
 			if (c == '\'' || c == '"')
 			{
 				__Usual s = t.Substring(1);
-				p++;
+				pos++;
 				return f => s;
 			}
 			if (char.IsDigit(c) || c == '.' && t.Length > 1 && char.IsDigit(t[1]))
 			{
 				__Usual n = Number(t);
-				p++;
+				pos++;
 				return f => n;
 			}
 			if (t == "{" && Peek(1) != "|")
 			{
-				p++;
+				pos++;
 				E[] a = Exprs("}").ToArray();
 				return f => new __Array(Array.ConvertAll(a, x => x(f)));
 			}
 			if (t == "{")
 			{
-				int s = p;
-				Codeblock cb = new _Codeblock(Block(), string.Join(" ", toks.GetRange(s, p - s)));
+				int s = pos;
+				Codeblock cb = new _Codeblock(Block(), string.Join(" ", toks.GetRange(s, pos - s)));
 				return f => cb;
 			}
-			p++;
+			pos++;
 			switch (t)
 			{
 				case ".T.": case ".Y.": return f => true;
@@ -285,7 +285,7 @@ namespace Vulcan
 				return Call(t);
 			if (Peek(0) == "->")
 			{
-				p++;
+				pos++;
 				string field = Name();
 				return f => Functions.__FieldGetWa(t, field);
 			}
@@ -396,7 +396,7 @@ namespace Vulcan
 			{
 				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 			}
-			return best.ReturnType == typeof(void) ? __Usual._NIL : U(r);
+			return best.ReturnType == typeof(void) ? __Usual._NIL : ToUsual(r);
 		}
 
 		static object[] Bind(MethodInfo m, __Usual[] a, ref int score)
@@ -469,7 +469,7 @@ namespace Vulcan
 			return c >= TypeCode.SByte && c <= TypeCode.Decimal || t == typeof(__VOFloat);
 		}
 
-		static __Usual U(object o)
+		static __Usual ToUsual(object o)
 		{
 			if (o == null)
 				return __Usual._NIL;
