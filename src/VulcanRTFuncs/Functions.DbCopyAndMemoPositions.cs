@@ -417,89 +417,89 @@ namespace VulcanRTFuncs
 				s = (string)cMemo;
 			else
 				cMemoNil = true;
-			int num;
+			int iLineLen;
 			if (lineLen == __Usual._NIL)
-				num = 79;
+				iLineLen = 79;
 			else if (lineLen.IsNumeric)
-				num = (int)lineLen;
+				iLineLen = (int)lineLen;
 			else
 				throw Vulcan.Error.DataTypeError("MLcToPos", "nLineLen", 2, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  lineLen
 							  }));
-			UInt32 num2;
+			UInt32 dwLineNum;
 			if (lineNum == __Usual._NIL)
-				num2 = 1;
+				dwLineNum = 1;
 			else if (lineNum.IsNumeric)
-				num2=(UInt32)(Int32)lineNum;
+				dwLineNum=(UInt32)(Int32)lineNum;
 			else
 				throw Vulcan.Error.DataTypeError("MLcToPos", "nLineNum", 3, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  lineNum
 							  }));
-			int num3 = 0;
+			int iColumn = 0;
 			if (column == __Usual._NIL)
 				cMemoNil = true;
 			else if (column.IsNumeric)
-				num3 = (int)column;
+				iColumn = (int)column;
 			else
 				throw Vulcan.Error.DataTypeError("MLcToPos", "nColumn", 4, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  column
 							  }));
-			int num4;
+			int iTabSize;
 			if (tabSize == __Usual._NIL)
-				num4 = 4;
+				iTabSize = 4;
 			else if (tabSize.IsNumeric)
-				num4 = (int)tabSize;
+				iTabSize = (int)tabSize;
 			else
 				throw Vulcan.Error.DataTypeError("MLcToPos", "nTabSize", 5, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  tabSize
 							  }));
-			bool flag4;
+			bool lWrapLines;
 			if (wrap == __Usual._NIL)
-				flag4 = true;
+				lWrapLines = true;
 			else if (wrap.IsLogic)
-				flag4 = (bool)wrap;
+				lWrapLines = (bool)wrap;
 			else
 				throw Vulcan.Error.DataTypeError("MLcToPos", "lWrap", 6, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  wrap
 							  }));
-			int iStartPos=0, iCharSetLength;
-			int pos3=0;
-			if (cMemoNil==false && num2!=0 && num>4 && num<=254)
+			int iStartPos=0, iLen;
+			int iCol=0;
+			if (cMemoNil==false && dwLineNum!=0 && iLineLen>4 && iLineLen<=254)
 			{
-				if (num4 >= num)
-					num4 = num - 1;
-				iCharSetLength = 1;
-				--num2;
-				while((num2 != 0) && (iCharSetLength != 0))
+				if (iTabSize >= iLineLen)
+					iTabSize = iLineLen - 1;
+				iLen = 1;
+				--dwLineNum;
+				while((dwLineNum != 0) && (iLen != 0))
 				{
-					iCharSetLength = WrapLineLength(s, iStartPos, num, num4, flag4);
-					iStartPos += iCharSetLength;
-					--num2;
+					iLen = WrapLineLength(s, iStartPos, iLineLen, iTabSize, lWrapLines);
+					iStartPos += iLen;
+					--dwLineNum;
 				}
-				int wordLen = 0;
-				if ((IsLineBreak(s, iStartPos, ref wordLen) && wordLen == 0x8d0a))
+				int iCrLf = 0;
+				if ((IsLineBreak(s, iStartPos, ref iCrLf) && iCrLf == 0x8d0a))
 					iStartPos += 2;
-				while(pos3 < num3)
+				while(iCol < iColumn)
 				{
-					char flag3;
+					char cChar;
 					if (iStartPos < s.Length)
-						flag3 = s[iStartPos];
+						cChar = s[iStartPos];
 					else
-						flag3 = (char)26;
-					if (IsLineBreak(s, iStartPos, ref wordLen) || flag3 == (char)0x1a)
+						cChar = '\x1a';
+					if (IsLineBreak(s, iStartPos, ref iCrLf) || cChar == '\x1a')
 					{
-						pos3 = num3;
+						iCol = iColumn;
 					}
-					else if (flag3 == (char)9)
+					else if (cChar == '\t')
 					{
-						pos3 = NextTabStop(pos3, num4);
-						if (pos3 <= num3)
+						iCol = NextTabStop(iCol, iTabSize);
+						if (iCol <= iColumn)
 							++iStartPos;
 					}
 					else
 					{
 						++iStartPos;
-						++pos3;
+						++iCol;
 					}
 				}
 			}
@@ -537,50 +537,50 @@ namespace VulcanRTFuncs
 			else
 				cMemoNil = true;
 			
-			int num;
+			int iLineLen;
 			if (lineLen == __Usual._NIL)
-				num = 79;
+				iLineLen = 79;
 			else if (lineLen.IsNumeric)
-				num = (int)lineLen;
+				iLineLen = (int)lineLen;
 			else
 				throw Vulcan.Error.DataTypeError("MLPos", "nLineLen", 2, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  lineLen
 							  }));
 			
-			UInt32 num2;
+			UInt32 dwLineNum;
 			if (lineNum == __Usual._NIL)
-				num2 = 1;
+				dwLineNum = 1;
 			else if (lineNum.IsNumeric)
-				num2=(UInt32)(Int32)lineNum;
+				dwLineNum=(UInt32)(Int32)lineNum;
 			else
 				throw Vulcan.Error.DataTypeError("MLPos", "nLineNum", 3, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  lineNum
 							  }));
 			
-			int num3;
+			int iTabSize;
 			if (tabSize == __Usual._NIL)
-				num3 = 4;
+				iTabSize = 4;
 			else if (tabSize.IsNumeric)
-				num3 = (int)tabSize;
+				iTabSize = (int)tabSize;
 			else
 				throw Vulcan.Error.DataTypeError("MLPos", "nTabSize", 4, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  tabSize
 							  }));
 			
-			bool flag4;
+			bool lWrapLines;
 			if (wrap == __Usual._NIL)
-				flag4 = true;
+				lWrapLines = true;
 			else if (wrap.IsLogic)
-				flag4 = (bool)wrap;
+				lWrapLines = (bool)wrap;
 			else
 				throw Vulcan.Error.DataTypeError("MLPos", "lWrap", 5, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  wrap
 							  }));
 
-			UInt32 pos2=0;
-			if (cMemoNil==false && num2!=0 && num>0 && num<=254)
-				GetMemoLine(s, num2, num, num3, flag4, true, ref pos2);
-			return pos2;
+			UInt32 dwPos=0;
+			if (cMemoNil==false && dwLineNum!=0 && iLineLen>0 && iLineLen<=254)
+				GetMemoLine(s, dwLineNum, iLineLen, iTabSize, lWrapLines, true, ref dwPos);
+			return dwPos;
 		}
 
 		public static bool VODBFieldGet(UInt32 dwFieldPos, ref Vulcan.__Usual uRetVal)
