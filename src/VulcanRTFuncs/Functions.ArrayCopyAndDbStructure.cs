@@ -178,7 +178,7 @@ namespace VulcanRTFuncs
 				filt.itmCobExpr = AsCodeBlock(uCobFilter);
 				bool Ret = AllowAccess(rdd, uCobFilter);
 				if (!Ret)
-					SetErrorInfo("VULCANRTFUNCS.FUNCTIONS:VODBSETFILTER", EG_ARG, 1012);
+					SetErrorInfo("VULCANRTFUNCS.FUNCTIONS:VODBSETFILTER", EG_ARG, (uint)SubCodes.EDB_FILTER);
 				else
 					Ret = rdd.SetFilter(filt);
 				return Ret;
@@ -357,7 +357,7 @@ namespace VulcanRTFuncs
 			}
 			NetErr(false);
 			if (String.IsNullOrEmpty(cOrdBag)) {
-				RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBORDLISTADD", 1008, "cOrdBag", 1,
+				RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBORDLISTADD", (uint)SubCodes.EDB_ORDERBAG, "cOrdBag", 1,
 						  new __Array(cOrdBag));
 				return false;
 			}

@@ -111,7 +111,7 @@ public sealed partial class Functions {
 					uint nCount = FCount();
 					__Array n = DBStruct();
 					for (uint i = 1U; i <= nCount; i++) AAdd((__Array) curArray, (__Usual) FieldName(i));
-					if (setAnsi && (bool) DBInfo(new __Usual[] { (__Usual) 25 })) SetAnsi(true);
+					if (setAnsi && (bool) DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_ISANSI })) SetAnsi(true);
 					aSourceStruct = __DBFLEDIT(aSourceStruct, (__Array) curArray, n);
 					if (!Empty((__Usual) aSourceStruct)) {
 						lRetVal = DBTrans(new __Usual[] { (__Usual) nSourceWorkArea, (__Usual) aSourceStruct, cbForCondition, cbWhileCondition, nNext, nRecord, lRest });
@@ -307,7 +307,7 @@ public sealed partial class Functions {
 
 		public static string FieldName(uint dwPos) {
 			__Usual cRetVal = default(__Usual);
-			if (VODBFieldInfo(1, dwPos, ref cRetVal)==false) cRetVal = "";
+			if (VODBFieldInfo((uint)Vulcan.RDD.DBFieldInfo.DBS_NAME, dwPos, ref cRetVal)==false) cRetVal = "";
 			return (string) cRetVal;
 		}
 
@@ -477,8 +477,8 @@ bool OrdCreate(params __Usual[] a) {
 				 if (IsNil(order)) 
 				 {
 				 	errInfo = _VODBErrInfoPtr();
-				 	errInfo.GenCode=1;
-				 	errInfo.SubCode=1006;
+				 	errInfo.GenCode=EG_ARG;
+				 	errInfo.SubCode=(uint)SubCodes.EDB_ORDERNAME;
 				 	errInfo.Severity=2;
 				 	errInfo.Arg=name.ToString();
 				 	errInfo.CanDefault = true;
@@ -492,8 +492,8 @@ bool OrdCreate(params __Usual[] a) {
 				if (IsNil(blockExpression))
 				{
 					errInfo = _VODBErrInfoPtr();
-					errInfo.GenCode=1;
-					errInfo.SubCode=1022;
+					errInfo.GenCode=EG_ARG;
+					errInfo.SubCode=(uint)SubCodes.EDB_KEYEXPR;
 					errInfo.Severity=2;
 					errInfo.CanDefault = true;
 					DoError("OrdCreate");
@@ -660,7 +660,7 @@ __Usual BLOBImport(params __Usual[] a) {
 					lRetVal=rda.PutValue(nFieldPos-1, value);
 				}
 				if (!lRetVal)
-				if (State.ErrInfo.SubCode == 1122)
+				if (State.ErrInfo.SubCode == (uint)SubCodes.ERDD_DATATYPE)
 					DoError("VODBFIELDPUT");
 			}
 			return lRetVal;

@@ -191,15 +191,15 @@ namespace VulcanRTFuncs
 						}
 						throw (Exception)value;
 					}
-					bool lTableAnsi = (bool)DBInfo(new __Usual[] { 25 });
+					bool lTableAnsi = (bool)DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_ISANSI });
 					bool lFileCopy = false;
 					if (Empty(acFields) && IsNil(cbForCondition) && IsNil(cbWhileCondition) && IsNil(nNext) && IsNil(nRecord) && Empty(lRest) && IsNil(cDriver) && IsNil(acRDDs) && lTableAnsi == scoreBoard) {
-						if (DBInfo(new __Usual[] { 38 }) == new Vulcan.__Usual((object)null)) {
-							lFileCopy = (DBOrderInfo(new __Usual[] { 44 }) == (Vulcan.__Usual)0);
+						if (DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_MEMOHANDLE }) == new Vulcan.__Usual((object)null)) {
+							lFileCopy = (DBOrderInfo(new __Usual[] { (int)Vulcan.RDD.DBOrderInfo.DBOI_ORDERCOUNT }) == (Vulcan.__Usual)0);
 						}
 					}
 					if (lFileCopy) {
-						success = DBFileCopy(new __Usual[] { DBInfo(new __Usual[] { 23 }), cFile, DBInfo(new __Usual[] { 24 }) });
+						success = DBFileCopy(new __Usual[] { DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_FILEHANDLE }), cFile, DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_FULLPATH }) });
 					} else {
 						tt = __DBFLEDIT(DBStruct(), (Vulcan.__Array)acFields, null);
 						if (Empty((Vulcan.__Usual)tt)) {
@@ -210,7 +210,7 @@ namespace VulcanRTFuncs
 							throw (Exception)ozzie;
 						}
 						DBCreate(new __Usual[] { cFile, (Vulcan.__Usual)tt, cDriver, __Usual._NIL, (Vulcan.__Usual)__UniqueAlias((string)cFile), __Usual._NIL, __Usual._NIL, acRDDs });
-						if (!scoreBoard && (bool)DBInfo(new __Usual[] { 25 }))
+						if (!scoreBoard && (bool)DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_ISANSI }))
 							SetAnsi(true);
 						DBUseArea(new __Usual[] { true, cDriver, cFile, (Vulcan.__Usual)__UniqueAlias((string)cFile), __Usual._NIL, __Usual._NIL, __Usual._NIL, __Usual._NIL, acRDDs });
 						VODBSelect(num, ref nInNumber);
@@ -292,7 +292,7 @@ namespace VulcanRTFuncs
 			if (IsNil(uOrder)) {
 				uOrder = 0;
 			}
-			__Usual alias_7 = DBOrderInfo(new __Usual[] { 2, "", uOrder });
+			__Usual alias_7 = DBOrderInfo(new __Usual[] { (int)Vulcan.RDD.DBOrderInfo.DBOI_EXPRESSION, "", uOrder });
 			if (IsNil(alias_7)) {
 				alias_7 = "";
 			}

@@ -589,7 +589,7 @@ namespace VulcanRTFuncs
 					cOrdBag = a[1];
 				}
 			}
-			return (uint)DBOrderInfo(3, cOrdBag, xOrder, __Usual._NIL);
+			return (uint)DBOrderInfo((int)Vulcan.RDD.DBOrderInfo.DBOI_POSITION, cOrdBag, xOrder, __Usual._NIL);
 		}
 
 		/// <summary>Turn off relations</summary>

@@ -599,7 +599,7 @@ public sealed partial class Functions {
     bool result = false;
     if ((oRDD != null)) {
       if ((nPos < 1))
-        RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBBLOBINFO",(uint)1017,"nPos",(uint)2,new Vulcan.__Array(new Vulcan.__Usual[]{(Vulcan.__Usual)nPos}));
+        RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBBLOBINFO",(uint)SubCodes.EDB_BLOBPOS,"nPos",(uint)2,new Vulcan.__Array(new Vulcan.__Usual[]{(Vulcan.__Usual)nPos}));
       else {
         result = oRDD.BlobInfo(nPos - 1,nOrdinal,ref oValue);
         ptrRet = new Vulcan.__Usual(oValue);
@@ -621,7 +621,7 @@ public sealed partial class Functions {
   public static uint IndexCount() {
     uint result = 0;
     if (Used())
-      result = (uint)DBOrderInfo(new Vulcan.__Usual[]{(Vulcan.__Usual)44});
+      result = (uint)DBOrderInfo(new Vulcan.__Usual[]{(int)Vulcan.RDD.DBOrderInfo.DBOI_ORDERCOUNT});
     return result;
   }
   public static Vulcan.__Usual Round( Vulcan.__Usual nNumber, int iDecimals) {

@@ -491,7 +491,7 @@ public static int OrdKeyCount(params __Usual [] a)
         }
     }
 
-    return (int) DBOrderInfo( 26, cOrdBag, xOrder, __Usual._NIL);
+    return (int) DBOrderInfo( (int)Vulcan.RDD.DBOrderInfo.DBOI_KEYCOUNT, cOrdBag, xOrder, __Usual._NIL);
 }
 
 
@@ -1012,7 +1012,7 @@ public static Boolean OrdIsUnique(params __Usual[] a)
         }
     }
 
-    return (bool) DBOrderInfo(43, cOrderBag, xOrder);
+    return (bool) DBOrderInfo((int)Vulcan.RDD.DBOrderInfo.DBOI_UNIQUE, cOrderBag, xOrder);
 }
 
 

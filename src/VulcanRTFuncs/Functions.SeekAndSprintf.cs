@@ -219,7 +219,7 @@ namespace VulcanRTFuncs {
 		}
 
 		/// <summary>Get the current Order Bag extension.</summary>
-		public static string OrdBagExt() => (string)DBOrderInfo(new Vulcan.__Usual[] { 8 });
+		public static string OrdBagExt() => (string)DBOrderInfo(new Vulcan.__Usual[] { (int)Vulcan.RDD.DBOrderInfo.DBOI_BAGEXT });
 
 		[Obsolete("'CreateGCDump()' is not supported", true)]
 		public static unsafe uint CreateGCDump(void* pDump, uint nValType) => 0;
@@ -242,7 +242,7 @@ namespace VulcanRTFuncs {
 			if (IsNil(cOrdBag))
 				cOrdBag = "";
 
-			return DBOrderInfo(new Vulcan.__Usual[] { 6, cOrdBag, uOrd });
+			return DBOrderInfo(new Vulcan.__Usual[] { (int)Vulcan.RDD.DBOrderInfo.DBOI_NUMBER, cOrdBag, uOrd });
 		}
 
 		public static string VODBRDDName() {
@@ -299,7 +299,7 @@ namespace VulcanRTFuncs {
 			if (!IsString(cFor))
 				cFor = Vulcan.__Usual._NIL;
 
-			return DBOrderInfo(new Vulcan.__Usual[] { 1, cOrdBag, uOrd, cFor });
+			return DBOrderInfo(new Vulcan.__Usual[] { (int)Vulcan.RDD.DBOrderInfo.DBOI_CONDITION, cOrdBag, uOrd, cFor });
 		}
 
 		public static bool VODBSeek(Vulcan.__Usual xValue, bool lSoft) => VODBSeek(xValue, lSoft, false);
@@ -400,11 +400,11 @@ namespace VulcanRTFuncs {
 			Vulcan.__Array aList = null;
 			Vulcan.__Usual nCount = 0;
 
-			if (!VODBInfo(31u, ref nCount)) {
+			if (!VODBInfo((uint)Vulcan.RDD.DBInfo.DBI_LOCKCOUNT, ref nCount)) {
 				// Error Block called
 				DoError("DBRLOCKLIST");
 			} else {
-				uint[] pLocklist = (uint[])Vulcan.__Usual.ToObject(DBInfo(new Vulcan.__Usual[] { 8 }));
+				uint[] pLocklist = (uint[])Vulcan.__Usual.ToObject(DBInfo(new Vulcan.__Usual[] { (int)Vulcan.RDD.DBInfo.DBI_GETLOCKARRAY }));
 				aList = ArrayNew(new Vulcan.__Usual[] { nCount });
 				for (uint dw = 1; dw <= (uint)nCount; dw++)
 					aList.__SetElement(pLocklist[(int)dw - 1], (int)dw - 1);
@@ -427,7 +427,7 @@ namespace VulcanRTFuncs {
 				cOrdBag = "";
 
 			Vulcan.__Usual cRetVal = default;
-			if (!VODBOrderInfo(2u, (string)cOrdBag, uOrd, ref cRetVal))
+			if (!VODBOrderInfo((uint)Vulcan.RDD.DBOrderInfo.DBOI_EXPRESSION, (string)cOrdBag, uOrd, ref cRetVal))
 				cRetVal = "";
 
 			return (string)cRetVal;

@@ -437,7 +437,7 @@ namespace VulcanRTFuncs
 				{
 					Functions.VODBSetSelect((Int32) nSelect);
 					aArgs = new Vulcan.__Array(new Vulcan.__Usual[] { symField });
-					throw Error.VODBError(1, 1009, aArgs);
+					throw Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_WRONGFIELDNAME, aArgs);
 				}
 				
 				retValue = Functions.FieldGet(nPosition);

@@ -31,11 +31,11 @@ namespace VulcanRTFuncs
             bool lOk = false;
 
             if (String.IsNullOrEmpty(cName))
-                RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 1005, "cName", 1, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)cName }));
+                RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", (uint)Vulcan.Runtime.SubCodes.EDB_USE, "cName", 1, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)cName }));
             else if (aStru == null)
-                RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 1005, "aStru", 2);
+                RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", (uint)Vulcan.Runtime.SubCodes.EDB_USE, "aStru", 2);
             else if (lNew && !VODBSelect(0, ref nPrevArea))
-                SetErrorInfo("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 20, 1032);
+                SetErrorInfo("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 20, (uint)Vulcan.Runtime.SubCodes.EDB_NOFREEAREA);
             else
                 lOk = true;
 
@@ -47,14 +47,14 @@ namespace VulcanRTFuncs
             {
                 lOk = TryGetAliasFromFile(cName, ref cAlias);
                 if (!lOk)
-                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 1010, "cAlias", 5, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)cAlias }));
+                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", (uint)Vulcan.Runtime.SubCodes.EDB_BADALIAS, "cAlias", 5, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)cAlias }));
             }
 
             if (lOk)
             {
                 lOk = IsAliasFree(cAlias);
                 if (!lOk)
-                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 1011, "cAlias", 5, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)cAlias }));
+                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", (uint)Vulcan.Runtime.SubCodes.EDB_DUPALIAS, "cAlias", 5, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)cAlias }));
             }
 
             if (lOk)
@@ -62,7 +62,7 @@ namespace VulcanRTFuncs
                 Vulcan.RDD.RDDBase rdd = CreateRddInstance(rddType);
                 if (rdd == null)
                 {
-                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 1030, "rddType", 3, new Vulcan.__Array(new Vulcan.__Usual[] { __Usual.op_Implicit(rddType) }));
+                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", (uint)Vulcan.Runtime.SubCodes.EDB_CREATEINSTANCE, "rddType", 3, new Vulcan.__Array(new Vulcan.__Usual[] { __Usual.op_Implicit(rddType) }));
                     lOk = false;
                 }
                 else
@@ -603,7 +603,7 @@ namespace VulcanRTFuncs
                     AAdd(aryRet, (Vulcan.__Usual)"DBFCDX");
             }
 
-            if (UsualType(aHidden) == 5)
+            if (UsualType(aHidden) == (uint)Vulcan.UsualType.ARRAY)
             {
                 uint nLen = ALen((Vulcan.__Array)aHidden);
                 for (uint i = 1; i <= nLen; i++)
@@ -849,7 +849,7 @@ namespace VulcanRTFuncs
         /// <seealso cref="Functions.RecSize"/>
         public static int RecSize()
         {
-            return (int)Functions.DBInfo(7);
+            return (int)Functions.DBInfo((int)Vulcan.RDD.DBInfo.DBI_GETRECSIZE);
         }
 
         /// <summary>
@@ -1235,13 +1235,13 @@ namespace VulcanRTFuncs
                 // get position of the first M field
                 UInt32 maxFields = FCount();
                 for (UInt32 i = 1; i <= maxFields; i++)
-                    if (DBFieldInfo(2, i) == (Vulcan.__Usual)"M")
+                    if (DBFieldInfo((int)Vulcan.RDD.DBFieldInfo.DBS_TYPE, i) == (Vulcan.__Usual)"M")
                     {
                         colPos = i;
                         break;
                     }
             }
-            return DBInfo(104, colPos);
+            return DBInfo((int)Vulcan.RDD.DBInfo.DBI_MEMOFIELD, colPos);
         }
 
         /// <summary>
@@ -1340,7 +1340,7 @@ namespace VulcanRTFuncs
         {
             uint pos = Functions.FieldPos(fieldName);
             if (pos == 0)
-                throw Vulcan.Error.VODBError(1, 1009, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)fieldName }));
+                throw Vulcan.Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_WRONGFIELDNAME, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)fieldName }));
 
             Vulcan.__Usual uRet = default(Vulcan.__Usual);
             Functions.VODBFieldGet(pos, ref uRet);
