@@ -479,8 +479,8 @@ namespace VulcanRTFuncs
 			}
 			catch (Exception vwe) {
 				object vwev = (vwe is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException)(vwe)).WrappedException : vwe);
-				object vwev1 = (vwev is VulcanWrappedException ? ((VulcanWrappedException)(vwev)).value : ((vwev is Error) || !(vwev is Exception) ? vwev : Error._WrapRawException((Exception)vwev)));
-				__Usual oErr = new __Usual(vwev1);
+				object oErrorValue = (vwev is VulcanWrappedException ? ((VulcanWrappedException)(vwev)).value : ((vwev is Error) || !(vwev is Exception) ? vwev : Error._WrapRawException((Exception)vwev)));
+				__Usual oErr = new __Usual(oErrorValue);
 				if (nArea != 0 && VODBGetSelect() != nArea) {
 					DBCloseArea();
 					VODBSetSelect((int)nArea);
@@ -757,8 +757,8 @@ namespace VulcanRTFuncs
 
 		// DBFLEDIT.PRG
 		public static __Array __DBFLEDIT(__Array aStruct, __Array aNames, __Array aMatch) {
-			FieldNameContext A080 = new FieldNameContext();
-			A080.cName = "";
+			FieldNameContext oNameContext = new FieldNameContext();
+			oNameContext.cName = "";
 
 			if (Empty(aNames)) {
 				return aStruct;
@@ -779,9 +779,9 @@ namespace VulcanRTFuncs
 			}
 			aNames = temp;
 			temp = new __Array();
-			Codeblock f = new Codeblocks.FieldNameMatchBlock(A080);
+			Codeblock f = new Codeblocks.FieldNameMatchBlock(oNameContext);
 			for (uint i = 1; i <= len; i++) {
-				A080.cName = (string)aNames.__GetElement((int)i - 1);
+				oNameContext.cName = (string)aNames.__GetElement((int)i - 1);
 				uint res = AScan(aStruct, f);
 				if (res != 0)
 					if (matchType) {

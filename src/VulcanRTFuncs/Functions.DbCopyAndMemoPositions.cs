@@ -292,11 +292,11 @@ namespace VulcanRTFuncs
 			if (IsNil(uOrder)) {
 				uOrder = 0;
 			}
-			__Usual alias_7 = DBOrderInfo(new __Usual[] { (int)Vulcan.RDD.DBOrderInfo.DBOI_EXPRESSION, "", uOrder });
-			if (IsNil(alias_7)) {
-				alias_7 = "";
+			__Usual uKey = DBOrderInfo(new __Usual[] { (int)Vulcan.RDD.DBOrderInfo.DBOI_EXPRESSION, "", uOrder });
+			if (IsNil(uKey)) {
+				uKey = "";
 			}
-			return alias_7;
+			return uKey;
 		}
 
 		public static UInt32 MBAtLine2(string cSearch, string cTarget)
@@ -927,10 +927,10 @@ namespace VulcanRTFuncs
 
 		public static UInt32 RAtLine(string cSearch, string cTarget)
 		{
-			UInt32 pos2 = RAt(cSearch, cTarget);
-			if (pos2 == 0)
+			UInt32 dwPos = RAt(cSearch, cTarget);
+			if (dwPos == 0)
 				return 0;
-			return Math.Max(1u, MemLines(Left(cTarget, pos2 - 1)));
+			return Math.Max(1u, MemLines(Left(cTarget, dwPos - 1)));
 		}
 
 		[CLSCompliant(false)]

@@ -239,15 +239,15 @@ namespace VulcanRTFuncs
 						wrapped = Error._WrapRawException((Exception)wrapped);
 					}
 				}
-				__Usual exception2 = new __Usual(wrapped);
+				__Usual oError = new __Usual(wrapped);
 				if (Used())
 				{
 					VODBCloseArea();
 				}
-				((Error)__Usual.ToObject(exception2)).FuncSym = new __Symbol("_DBCREATE");
+				((Error)__Usual.ToObject(oError)).FuncSym = new __Symbol("_DBCREATE");
 				Eval(cbErrorBlock, new __Usual[]
 				{
-					exception2
+					oError
 				});
 			}
 			finally
@@ -526,15 +526,15 @@ namespace VulcanRTFuncs
 			}
 			if (l != null && r != null)
 			{
-				int e2 = r.Length;
-				if (e2 == 0)
+				int nRightLen = r.Length;
+				if (nRightLen == 0)
 				{
 					return true;
 				}
-				else if (e2 <= l.Length)
+				else if (nRightLen <= l.Length)
 				{
 					// use Ordinal instead of InvariantCulture as IC doesn't consider character '\0' !!!
-					return string.Compare(l, 0, r, 0, e2, StringComparison.Ordinal) == 0;
+					return string.Compare(l, 0, r, 0, nRightLen, StringComparison.Ordinal) == 0;
 				}
 			}
 			else
@@ -944,28 +944,28 @@ namespace VulcanRTFuncs
 		}
 
 		/// <exclude />
-		internal static int FindPatternOffset(string c1, string c2, int uiLen, int c2offset)
+		internal static int FindPatternOffset(string cSearch, string cTarget, int uiLen, int nTargetOffset)
 		{
 			int i = 0;
-			if (c1 == "" || c2 == "")
+			if (cSearch == "" || cTarget == "")
 			{
 				return 0;
 			}
-			uint PCount2 = (uint)Math.Max(0, uiLen - c1.Length + 1);
+			uint nTries = (uint)Math.Max(0, uiLen - cSearch.Length + 1);
 			bool hit;
 			for (;;)
 			{
-				if (PCount2 == 0u)
+				if (nTries == 0u)
 				{
 					hit = false;
 					break;
 				}
-				if (c1[0] == c2[i + c2offset])
+				if (cSearch[0] == cTarget[i + nTargetOffset])
 				{
 					hit = true;
-					for (int j = 0; j < c1.Length; j++)
+					for (int j = 0; j < cSearch.Length; j++)
 					{
-						if (c1[j] != c2[i + j + c2offset])
+						if (cSearch[j] != cTarget[i + j + nTargetOffset])
 						{
 							hit = false;
 							break;
@@ -977,7 +977,7 @@ namespace VulcanRTFuncs
 					}
 				}
 				i++;
-				PCount2 -= 1u;
+				nTries -= 1u;
 			}
 			if (hit)
 			{

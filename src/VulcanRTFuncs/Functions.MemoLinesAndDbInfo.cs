@@ -717,23 +717,23 @@ public static Boolean VODBInfo(uint kInfoType, ref __Usual retVal)
 [ClipperCallingConvention("a", "fill", "start", "stop")]
 public static __Array AFill(params __Usual[] a)
 {
-    __Usual nArg1 = default(__Usual), nArg2 = default(__Usual), nArg3 = default(__Usual), nArg4 = default(__Usual) ;
+    __Usual uArray = default(__Usual), uFill = default(__Usual), uStart = default(__Usual), uStop = default(__Usual) ;
     if (a!= null)
     {
         switch(a.Length)
         {
         default:
         case 4:
-            nArg4 = a[3] ;
+            uStop = a[3] ;
             goto case 3 ;
         case 3:
-            nArg3 = a[2] ;
+            uStart = a[2] ;
             goto case 2 ;
         case 2:
-            nArg2 = a[1] ;
+            uFill = a[1] ;
             goto case 1 ;
         case 1:
-            nArg1 = a[0] ;
+            uArray = a[0] ;
             break;
         case 0:
             break;
@@ -741,38 +741,38 @@ public static __Array AFill(params __Usual[] a)
     }
 
 
-    if (IsNil(nArg1))
-        return (__Array) nArg1;
+    if (IsNil(uArray))
+        return (__Array) uArray;
 
-    if (!IsArray(nArg1))
+    if (!IsArray(uArray))
     {
-        throw Error.ArgumentError ( "AFill", "array", 1u, new __Array(new __Usual[] { nArg1 })) ;
+        throw Error.ArgumentError ( "AFill", "array", 1u, new __Array(new __Usual[] { uArray })) ;
     }
 
-    uint nLen = ALen((__Array)nArg1);
+    uint nLen = ALen((__Array)uArray);
 
 
     uint nStart;
     uint nStop;
-    __Array aData = (__Array) nArg1;
+    __Array aData = (__Array) uArray;
 
     nStart= 1;
     nLen = (uint) aData.Length ;
 
     if (nLen != 0)
     {
-        if (IsNumeric(nArg3))
+        if (IsNumeric(uStart))
         {
-            nStart = (uint) nArg3;
+            nStart = (uint) uStart;
 
             if (nStart > nLen)
-                throw Error.BoundError ( "AFill", "start", 3u, new __Array(new __Usual[] { nArg3 }) ) ;
+                throw Error.BoundError ( "AFill", "start", 3u, new __Array(new __Usual[] { uStart }) ) ;
 
         }
 
-        if (IsNumeric(nArg4))
+        if (IsNumeric(uStop))
         {
-            nStop = (uint) nArg4;
+            nStop = (uint) uStop;
 
             nLen = Math.Min(nLen, nStart + nStop - 1);
 
@@ -780,11 +780,11 @@ public static __Array AFill(params __Usual[] a)
 
         for (uint i = nStart; i <= nLen;i++)
         {
-            aData[(int) i-1] = nArg2;
+            aData[(int) i-1] = uFill;
         }
     }
 
-    return (__Array) nArg1;
+    return (__Array) uArray;
 }
 public static Boolean IsDate(__Usual u)
 {

@@ -209,10 +209,10 @@ namespace VulcanRTFuncs {
 				meth = type.GetMethod(funcname, System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public, null, System.Reflection.CallingConventions.Standard, new Type[] { typeof(Vulcan.__Usual[]) }, null);
 				if (meth != null) {
 					found = true;
-					Vulcan.__Usual[] a1 = new Vulcan.__Usual[args.Count];
+					Vulcan.__Usual[] aFuncArgs = new Vulcan.__Usual[args.Count];
 					for (i = 1; i <= args.Count; i++)
-						a1[i - 1] = args.__GetElement(i - 1);
-					funcret = __Usual.op_Implicit(meth.Invoke(null, new object[] { a1 }));
+						aFuncArgs[i - 1] = args.__GetElement(i - 1);
+					funcret = __Usual.op_Implicit(meth.Invoke(null, new object[] { aFuncArgs }));
 				}
 			}
 			return found;

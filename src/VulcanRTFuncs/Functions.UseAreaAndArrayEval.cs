@@ -484,14 +484,14 @@ namespace VulcanRTFuncs
 			var cNextName = "";
 			if (cName == Vulcan.__Usual._NIL)
 				cName = "a";
-			var n1 = Functions.ALen((Vulcan.__Array) aTest);
-			for (System.UInt32 i = 1; i <= n1; i++)
+			var nLen = Functions.ALen((Vulcan.__Array) aTest);
+			for (System.UInt32 i = 1; i <= nLen; i++)
 			{
 				cLong = (String)(cName + "[" + Functions.NTrim(i) + "]");
 				// use a temp object otherwise we do the element access twice
 				var oTemp = ((Vulcan.__Array) aTest).__GetElement((int) i - 1);
-				var n2 = Functions.UsualType(oTemp);
-				if (n2 == 5)
+				var nType = Functions.UsualType(oTemp);
+				if (nType == (uint)Vulcan.UsualType.ARRAY)
 					cNextName = cLong;
 				cLong += " = ";
 				cLong += Functions.AsString(oTemp);
@@ -499,10 +499,10 @@ namespace VulcanRTFuncs
 				cLong += Functions.ValType(oTemp);
 				cLong += ")";
 				Functions.QOut(cLong);
-				if (n2 == 5)
+				if (nType == (uint)Vulcan.UsualType.ARRAY)
 					Functions.ShowArray(oTemp, cNextName);
 			}
-			return n1;
+			return nLen;
 		}
 		
 		/// <summary>
@@ -1170,14 +1170,14 @@ namespace VulcanRTFuncs
             }
             else
             {
-                for (var nIndex_2 = nStart; nIndex_2 >= nSize; nIndex_2--)
+                for (var nIndex = nStart; nIndex >= nSize; nIndex--)
                 {
                     if (nCount != 0)
                     {
-                        var oTmp_2 = a.__GetElement((int) nIndex_2 - 1);
-                        if (Vulcan.__Usual.__InexactEquals(oTmp_2, x))
+                        var oTmp = a.__GetElement((int) nIndex - 1);
+                        if (Vulcan.__Usual.__InexactEquals(oTmp, x))
                         {
-                            nFound = (System.UInt32) nIndex_2;
+                            nFound = (System.UInt32) nIndex;
                             break;
                         }
                         else
@@ -1480,16 +1480,16 @@ namespace VulcanRTFuncs
         /// </returns>
         public static System.Boolean IsClassOf(System.String cName, System.String cSuperName)
         {
-            var oType1 = Functions.__FindClass(cName);
-            var oType2 = Functions.__FindClass(cSuperName);
+            var oClass = Functions.__FindClass(cName);
+            var oSuperClass = Functions.__FindClass(cSuperName);
 
-            if (oType1 == null)
+            if (oClass == null)
                 return false;
-            if (oType2 == null)
+            if (oSuperClass == null)
                 return false;
-            if (oType1 == oType2)
+            if (oClass == oSuperClass)
                 return true;
-            return oType1.IsSubclassOf(oType2);
+            return oClass.IsSubclassOf(oSuperClass);
         }
 
         /// <summary>
