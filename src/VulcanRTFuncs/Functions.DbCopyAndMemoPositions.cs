@@ -175,12 +175,12 @@ namespace VulcanRTFuncs
 					}
 				}
 			}
-			bool scoreBoard = SetAnsi();
-			UInt32 num = VODBGetSelect();
+			bool lAnsi = SetAnsi();
+			UInt32 nSourceArea = VODBGetSelect();
 			bool success = false;
 			Vulcan.__Usual oldBlock = (Vulcan.__Usual)__ErrorBlockNoWarning((Vulcan.Codeblock)new Codeblocks.SilentErrorBlock2());
-			Vulcan.__Array tt;
-			UInt32 nInNumber = 0u;
+			Vulcan.__Array aTargetStruct;
+			UInt32 nTargetArea = 0u;
 			try {
 				Vulcan.Internal.CompilerServices.EnterBeginSequence();
 				try {
@@ -193,7 +193,7 @@ namespace VulcanRTFuncs
 					}
 					bool lTableAnsi = (bool)DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_ISANSI });
 					bool lFileCopy = false;
-					if (Empty(acFields) && IsNil(cbForCondition) && IsNil(cbWhileCondition) && IsNil(nNext) && IsNil(nRecord) && Empty(lRest) && IsNil(cDriver) && IsNil(acRDDs) && lTableAnsi == scoreBoard) {
+					if (Empty(acFields) && IsNil(cbForCondition) && IsNil(cbWhileCondition) && IsNil(nNext) && IsNil(nRecord) && Empty(lRest) && IsNil(cDriver) && IsNil(acRDDs) && lTableAnsi == lAnsi) {
 						if (DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_MEMOHANDLE }) == new Vulcan.__Usual((object)null)) {
 							lFileCopy = (DBOrderInfo(new __Usual[] { (int)Vulcan.RDD.DBOrderInfo.DBOI_ORDERCOUNT }) == (Vulcan.__Usual)0);
 						}
@@ -201,25 +201,25 @@ namespace VulcanRTFuncs
 					if (lFileCopy) {
 						success = DBFileCopy(new __Usual[] { DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_FILEHANDLE }), cFile, DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_FULLPATH }) });
 					} else {
-						tt = __DBFLEDIT(DBStruct(), (Vulcan.__Array)acFields, null);
-						if (Empty((Vulcan.__Usual)tt)) {
-							object ozzie = Vulcan.__Usual.ToObject(BuildArgError(5u, 2u));
-							if (!(ozzie is Exception)) {
-								ozzie = new Vulcan.Internal.VulcanWrappedException(ozzie);
+						aTargetStruct = __DBFLEDIT(DBStruct(), (Vulcan.__Array)acFields, null);
+						if (Empty((Vulcan.__Usual)aTargetStruct)) {
+							object oArgError = Vulcan.__Usual.ToObject(BuildArgError(5u, 2u));
+							if (!(oArgError is Exception)) {
+								oArgError = new Vulcan.Internal.VulcanWrappedException(oArgError);
 							}
-							throw (Exception)ozzie;
+							throw (Exception)oArgError;
 						}
-						DBCreate(new __Usual[] { cFile, (Vulcan.__Usual)tt, cDriver, __Usual._NIL, (Vulcan.__Usual)__UniqueAlias((string)cFile), __Usual._NIL, __Usual._NIL, acRDDs });
-						if (!scoreBoard && (bool)DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_ISANSI }))
+						DBCreate(new __Usual[] { cFile, (Vulcan.__Usual)aTargetStruct, cDriver, __Usual._NIL, (Vulcan.__Usual)__UniqueAlias((string)cFile), __Usual._NIL, __Usual._NIL, acRDDs });
+						if (!lAnsi && (bool)DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_ISANSI }))
 							SetAnsi(true);
 						DBUseArea(new __Usual[] { true, cDriver, cFile, (Vulcan.__Usual)__UniqueAlias((string)cFile), __Usual._NIL, __Usual._NIL, __Usual._NIL, __Usual._NIL, acRDDs });
-						VODBSelect(num, ref nInNumber);
-						success = DBTrans(new __Usual[] { nInNumber, (Vulcan.__Usual)tt, cbForCondition, cbWhileCondition, nNext, nRecord, lRest });
-						if (nInNumber != 0u) {
-							VODBSetSelect((int)nInNumber);
+						VODBSelect(nSourceArea, ref nTargetArea);
+						success = DBTrans(new __Usual[] { nTargetArea, (Vulcan.__Usual)aTargetStruct, cbForCondition, cbWhileCondition, nNext, nRecord, lRest });
+						if (nTargetArea != 0u) {
+							VODBSetSelect((int)nTargetArea);
 							VODBCloseArea();
 						}
-						VODBSetSelect((int)num);
+						VODBSetSelect((int)nSourceArea);
 					}
 				} finally {
 					Vulcan.Internal.CompilerServices.ExitBeginSequence();
@@ -231,17 +231,17 @@ namespace VulcanRTFuncs
 				else if (!(error is Vulcan.Error) && error is Exception)
 					error = Vulcan.Error._WrapRawException((Exception)error);
 				Vulcan.__Usual oError = new Vulcan.__Usual(error);
-				if (nInNumber != 0u) {
-					VODBSetSelect((int)nInNumber);
+				if (nTargetArea != 0u) {
+					VODBSetSelect((int)nTargetArea);
 					VODBCloseArea();
 				}
-				VODBSetSelect((int)num);
-				SetAnsi(scoreBoard);
+				VODBSetSelect((int)nSourceArea);
+				SetAnsi(lAnsi);
 				((Vulcan.Error)Vulcan.__Usual.ToObject(oError)).FuncSym = new Vulcan.__Symbol("DBCOPY");
 				Eval(oldBlock, new __Usual[] { oError });
 			} finally {
 				__ErrorBlockNoWarning((Vulcan.Codeblock)oldBlock);
-				SetAnsi(scoreBoard);
+				SetAnsi(lAnsi);
 			}
 			bool result = success;
 			return result;

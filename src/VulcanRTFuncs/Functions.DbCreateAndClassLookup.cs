@@ -817,15 +817,15 @@ namespace VulcanRTFuncs
 		public static string __Str3(__VOFloat nNumber, uint nLength, uint nDecimals)
 		{
 			string result = "";
-			bool flag = false;
+			bool lSepChanged = false;
 			uint sep = 0u;
 			if (SetDecimalSep() != 46)
 			{
-				flag = true;
+				lSepChanged = true;
 				sep = SetDecimalSep(46u);
 			}
 			result = Functions.Str3(nNumber, nLength, nDecimals);
-			if (flag)
+			if (lSepChanged)
 			{
 				SetDecimalSep(sep);
 			}

@@ -1353,7 +1353,7 @@ public static string MLine(__Usual cMemo, __Usual nLineNum, uint nIndex)
     string aMemo ;
     string aBuffer;
     string cBuffer;
-    uint		num;
+    uint		nLine;
 
     aMemo = "";
 
@@ -1368,11 +1368,11 @@ public static string MLine(__Usual cMemo, __Usual nLineNum, uint nIndex)
 
     if (nLineNum == __Usual._NIL)
     {
-        num = 1;
+        nLine = 1;
     }
     else if (nLineNum.IsNumeric)
     {
-        num = (uint) nLineNum;
+        nLine = (uint) nLineNum;
     }
         else
         {
@@ -1383,7 +1383,7 @@ public static string MLine(__Usual cMemo, __Usual nLineNum, uint nIndex)
     if (nIndex < aMemo.Length)
     {
 
-        cBuffer = GetMemoLine(aMemo, num, 79, 4, true, false, ref nIndex);
+        cBuffer = GetMemoLine(aMemo, nLine, 79, 4, true, false, ref nIndex);
 
         aBuffer = Trim(cBuffer);
     }
