@@ -347,7 +347,7 @@ namespace VulcanRTFuncs
 				Runtime.State.PushCurrentWorkarea(index);
 				return;
 			}
-			throw Error.VODBError(1u, 1010u, new __Array(new __Usual[]
+			throw Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_BADALIAS, new __Array(new __Usual[]
 			{
 				alias
 			}));
@@ -737,7 +737,7 @@ namespace VulcanRTFuncs
 			uint wField = FieldPosSym(symField);
 			if (wField == 0u)
 			{
-				throw Error.VODBError(1u, 1009u, new __Array(new __Usual[]
+				throw Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_WRONGFIELDNAME, new __Array(new __Usual[]
 				{
 					symField
 				}));

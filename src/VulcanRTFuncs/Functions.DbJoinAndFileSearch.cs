@@ -512,8 +512,8 @@ public sealed partial class Functions {
         if (Empty((Vulcan.__Usual)aStruct)) {
           Vulcan.Error oError = new Vulcan.Error();
           oError.SubSystem = "DBCMD";
-          oError.GenCode = 1u;
-          oError.SubCode = 1035u;
+          oError.GenCode = EG_ARG;
+          oError.SubCode = (uint)SubCodes.EDB_NOTARGETFIELDS;
           oError.Severity = 2u;
           oError.CanDefault = false;
           oError.CanRetry = false;

@@ -1281,7 +1281,7 @@ internal static __Usual BuildArgError(uint dwArgType, uint dwArgNum)
     Error oError = ErrorBuild(_VODBErrInfoPtr());
 
     oError.SubSystem = "DBCMD";
-    oError.GenCode = 1u;
+    oError.GenCode = EG_ARG;
     oError.Severity = 2u;
     oError.CanDefault = false;
     oError.CanRetry = false;

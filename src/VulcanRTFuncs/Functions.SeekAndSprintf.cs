@@ -311,7 +311,7 @@ namespace VulcanRTFuncs {
 			bool llSeekResult = false;
 			if (rdd != null) {
 				if (IsNil(xValue) || IsString(xValue) && ((string)xValue).Length > 256) {
-					RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSEEK", 1001u, "xValue", 1u, new Vulcan.__Array(new Vulcan.__Usual[] { xValue }));
+					RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSEEK", (uint)Vulcan.Runtime.SubCodes.EDB_SEEK, "xValue", 1u, new Vulcan.__Array(new Vulcan.__Usual[] { xValue }));
 				} else {
 					Vulcan.RDD.DBSEEKINFO dbsi = new Vulcan.RDD.DBSEEKINFO();
 					dbsi.lpval = Vulcan.__Usual.ToObject(xValue);
@@ -533,7 +533,7 @@ namespace VulcanRTFuncs {
 			oCurr = GetCurrentWorkarea("VULCANRTFUNCS.FUNCTIONS:VODBSETRELATION");
 			if (oCurr != null) {
 				if (string.IsNullOrEmpty(cAlias) || (oRDD = AreaFromAlias(cAlias)) == null) {
-					RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSETRELATION", 1004u, "cAlias", 1u, new Vulcan.__Array(new Vulcan.__Usual[] { cAlias }));
+					RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSETRELATION", (uint)Vulcan.Runtime.SubCodes.EDB_RELATION, "cAlias", 1u, new Vulcan.__Array(new Vulcan.__Usual[] { cAlias }));
 				} else {
 					Vulcan.RDD.DBRELINFO dbri = new Vulcan.RDD.DBRELINFO();
 					dbri.itmCobExpr = AsCodeBlock(uCobKey);
@@ -760,7 +760,7 @@ namespace VulcanRTFuncs {
 				dwField = FieldPosSym(symField);
 				if (dwField == 0) {
 					VODBSetSelect((int)tempSelect);
-					throw Vulcan.Error.VODBError(1u, 1009u, new Vulcan.__Array(new Vulcan.__Usual[] { symField }));
+					throw Vulcan.Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_WRONGFIELDNAME, new Vulcan.__Array(new Vulcan.__Usual[] { symField }));
 				}
 				uRet = FieldPut(new Vulcan.__Usual[] { dwField, uValue });
 			} finally {

@@ -121,7 +121,7 @@ namespace VulcanRTFuncs
             errInfo.Clear();
             errInfo.SubSystem = "BASE";
             errInfo.Severity = 2;
-            errInfo.GenCode = 7;
+            errInfo.GenCode = (uint)Vulcan.Runtime.GenCodes.EG_SYNTAX;
             errInfo.SubCode = subcode;
             errInfo.FuncSym = funcName;
         }
