@@ -510,7 +510,7 @@ namespace VulcanRTFuncs
 		internal static double TruncateToDecimals(__VOFloat xd, uint nDec) {
 			string result = "";
 			bool fNeg = ((xd) < new __VOFloat(0d, 0, 0));
-			result = (string)FormatDouble((double)xd, (uint)30, nDec);
+			result = (string)FormatDouble((double)xd, 30, nDec);
 			bool lRound = false;
 			if (!String.IsNullOrEmpty(result)) {
 				// check for rounded digit before truncating decimals

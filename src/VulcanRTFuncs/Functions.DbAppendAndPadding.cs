@@ -23,7 +23,7 @@ public sealed partial class Functions {
 			int w = ((string)u).Length;
 				sb = new StringBuilder();
 				for (uint i = 1; i <= ((uint) w); i++) {
-					sb.Append(string.Concat(string.Format("{0:X2}", Asc(SubStr(new __Usual[] { (__Usual) (string) u, (__Usual) i, (__Usual) 1 }))), " "));
+					sb.Append(string.Concat(string.Format("{0:X2}", Asc(SubStr(new __Usual[] { u, i, 1 }))), " "));
 				}
 				a = sb.ToString();
 			}
@@ -105,7 +105,7 @@ public sealed partial class Functions {
 						if (!(oError is Exception)) oError = new IL.VulcanWrappedException(oError);
 						throw (Exception) oError;
 					}
-					DBUseArea(new __Usual[] { (__Usual) true, cDriver, cSourceFile, (__Usual) __UniqueAlias((string) cSourceFile), (__Usual) true, (__Usual) true, __Usual._NIL, __Usual._NIL, acRDDs });
+					DBUseArea(new __Usual[] { true, cDriver, cSourceFile, __UniqueAlias((string) cSourceFile), true, true, __Usual._NIL, __Usual._NIL, acRDDs });
 					nCurrentWorkArea = VODBGetSelect();
 					curArray = new __Array(new __Usual[0]);
 					uint nCount = FCount();

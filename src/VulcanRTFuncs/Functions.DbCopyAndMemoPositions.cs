@@ -74,7 +74,7 @@ namespace VulcanRTFuncs
 				throw Vulcan.Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:ASORT", "aArray", 1u, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  aArray
 							  }));
-			Default(ref startIndex, (Vulcan.__Usual)1);
+			Default(ref startIndex, 1);
 			Default(ref nCount, (Vulcan.__Usual)ALen((Vulcan.__Array)aArray) - startIndex + (Vulcan.__Usual)1);
 			if (Vulcan.__Usual.__InexactNotEquals(cbOrder, Vulcan.__Usual._NIL) && (!cbOrder.IsCodeBlock || ((Vulcan.Codeblock)cbOrder).PCount() != 2))
 				throw Vulcan.Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:ASORT", "cbOrder", 4u, new Vulcan.__Array(new Vulcan.__Usual[] {
@@ -350,7 +350,7 @@ namespace VulcanRTFuncs
 			string cPaste = "";
 			UInt32 dwLenValue = Len(cValue);
 			UInt32 dwLenSayPicture = Len(cSayPicture);
-			UInt32 dwCt = (UInt32)1;
+			UInt32 dwCt = 1;
 			if (SubStr(new __Usual(cSayPicture), new __Usual(1), new __Usual(1)) == "@")
 			{
 				int nEndIndex = (int)At(" ", cSayPicture) - 2;
@@ -887,10 +887,10 @@ namespace VulcanRTFuncs
 					}
 				}
 			}
-			Default(ref lNew, (Vulcan.__Usual)false);
+			Default(ref lNew, false);
 			Default(ref cAlias, (Vulcan.__Usual)"");
 			Default(ref lShare, (Vulcan.__Usual)(SetExclusive()==false));
-			Default(ref lReadOnly, (Vulcan.__Usual)false);
+			Default(ref lReadOnly, false);
 			Default(ref cDelim, (Vulcan.__Usual)"");
 			Default(ref xDriver, (Vulcan.__Usual)RDDSetDefault());
 			
@@ -901,7 +901,7 @@ namespace VulcanRTFuncs
 			while (true)
 			{
 				if (!Empty ( aStru ) )
-					success = DBCreate(new __Usual[] { cName , aStru , (Vulcan.__Usual)aStructRddList.atomRddName[aStructRddList.atomRddName.Length - 1] , lNew , cAlias , cDelim , (Vulcan.__Usual)true });
+					success = DBCreate(new __Usual[] { cName , aStru , (Vulcan.__Usual)aStructRddList.atomRddName[aStructRddList.atomRddName.Length - 1] , lNew , cAlias , cDelim , true });
 				else
 					success = VODBUseArea((bool)lNew, aStructRddList, (string)cName, (string)cAlias, (bool)lShare, (bool)lReadOnly);
 				if (success)

@@ -95,7 +95,7 @@ public sealed partial class Functions {
     return result;
   }
   public static uint Occurs( string cSearch, string cTarget) {
-    return Occurs3(cSearch,cTarget,(uint)0);
+    return Occurs3(cSearch,cTarget,0);
   }
   public static System.String SEval( string cString, Vulcan.Codeblock cbBlock) {
     if ((cString == null))
@@ -155,7 +155,7 @@ public sealed partial class Functions {
   [System.Security.SuppressUnmanagedCodeSecurity()]
   public static unsafe bool FFUnlock( void * pHandle, int lOffset, uint dwLength) {
     bool result;
-    result = UnlockFile((IntPtr)pHandle,(uint)lOffset,(uint)0,dwLength,(uint)0);
+    result = UnlockFile((IntPtr)pHandle,(uint)lOffset,0,dwLength,0);
     if ((!(result))) {
       NetErr(true);
       __SetFError();
@@ -282,7 +282,7 @@ public sealed partial class Functions {
   }
   public static void EnforceNumeric( ref Vulcan.__Usual refu) {
     if ((refu == Vulcan.__Usual._NIL))
-      refu = (Vulcan.__Usual)0;
+      refu = 0;
     else if ((!(refu.IsNumeric)))
       throw Error.DataTypeError( "EnforceNumeric", "refu", 1, new Vulcan.__Array(new Vulcan.__Usual[]{refu}));
   }
@@ -305,7 +305,7 @@ public sealed partial class Functions {
     return c;
   }
   public static unsafe string FReadLine( void * pHandle) {
-    return FReadLine(pHandle,(uint)0);
+    return FReadLine(pHandle,0);
   }
   public static string OS( params object[] args) {
     string cOS = "";
@@ -520,7 +520,7 @@ public sealed partial class Functions {
           oError.CanSubstitute = false;
           throw oError;
         }
-        DBCreate(new Vulcan.__Usual[]{cFile,(Vulcan.__Usual)aStruct,(Vulcan.__Usual)"",(Vulcan.__Usual)true,(Vulcan.__Usual)""});
+        DBCreate(new Vulcan.__Usual[]{cFile,aStruct,"",true,""});
         VODBSelect(nSelect,ref nDestSel);
         joinList.uiDestSel = nDestSel;
         result = DBGoTop();
@@ -532,10 +532,10 @@ public sealed partial class Functions {
             if ((bool)Eval(uCobFor,new Vulcan.__Usual[0]))
               DBJoinAppend(nDestSel,joinList);
             VODBSetSelect((int)nFrom);
-            DBSkip(new Vulcan.__Usual[]{(Vulcan.__Usual)1});
+            DBSkip(new Vulcan.__Usual[]{1});
           }
           VODBSetSelect((int)nSelect);
-          DBSkip(new Vulcan.__Usual[]{(Vulcan.__Usual)1});
+          DBSkip(new Vulcan.__Usual[]{1});
         }
       }
       finally {
@@ -599,7 +599,7 @@ public sealed partial class Functions {
     bool result = false;
     if ((oRDD != null)) {
       if ((nPos < 1))
-        RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBBLOBINFO",(uint)SubCodes.EDB_BLOBPOS,"nPos",(uint)2,new Vulcan.__Array(new Vulcan.__Usual[]{(Vulcan.__Usual)nPos}));
+        RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBBLOBINFO",(uint)SubCodes.EDB_BLOBPOS,"nPos",2,new Vulcan.__Array(new Vulcan.__Usual[]{(Vulcan.__Usual)nPos}));
       else {
         result = oRDD.BlobInfo(nPos - 1,nOrdinal,ref oValue);
         ptrRet = new Vulcan.__Usual(oValue);

@@ -319,7 +319,7 @@ namespace VulcanRTFuncs
 				dbEval.itmBlock = Functions.AsCodeBlock(uBlock);
 				dbEval.dbsci.itmCobFor = Functions.AsCodeBlock(uCobFor);
 				dbEval.dbsci.itmCobWhile = Functions.AsCodeBlock(uCobWhile);
-				dbEval.dbsci.lNext = ((!nNext.IsNil)?((Int32) nNext):(Int32) 0);
+				dbEval.dbsci.lNext = ((!nNext.IsNil)?((Int32) nNext):0);
 				dbEval.dbsci.itmRecID = Vulcan.__Usual.ToObject(nRecNo);
 				dbEval.dbsci.fRest = lRest;
 				
@@ -1158,7 +1158,7 @@ namespace VulcanRTFuncs
                         var oTmp = a.__GetElement((int) nIndex - 1);
                         if (Vulcan.__Usual.__InexactEquals(oTmp, x))
                         {
-                            nFound = (System.UInt32) nIndex;
+                            nFound = nIndex;
                             break;
                         }
                         else
@@ -1177,7 +1177,7 @@ namespace VulcanRTFuncs
                         var oTmp = a.__GetElement((int) nIndex - 1);
                         if (Vulcan.__Usual.__InexactEquals(oTmp, x))
                         {
-                            nFound = (System.UInt32) nIndex;
+                            nFound = nIndex;
                             break;
                         }
                         else

@@ -545,7 +545,7 @@ namespace VulcanRTFuncs
         /// <returns>Array of RDD names</returns>
         public static Vulcan.__Array __RddList(Vulcan.__Usual xDriver)
         {
-            return __RddList(xDriver, (Vulcan.__Usual)false);
+            return __RddList(xDriver, false);
         }
 
         /// <summary>
