@@ -698,10 +698,10 @@ namespace VulcanRTFuncs
 				System.Reflection.BindingFlags.IgnoreCase, null,
 				parameters, null);
 			if (mi != null) {
-				object[] args1 = { args };
+				object[] aInvokeArgs = { args };
 
 				// a method has been found. Use it
-				return (__Usual)(mi.Invoke(mi.IsStatic ? null : obj, args1));
+				return (__Usual)(mi.Invoke(mi.IsStatic ? null : obj, aInvokeArgs));
 			}
 			throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:EVAL", "obj", 1, SR.GetString("ArgNotCodeBlock"), new __Array(new __Usual[] { __Usual.op_Implicit(obj) }));
 		}

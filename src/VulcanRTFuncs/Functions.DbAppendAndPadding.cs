@@ -233,25 +233,23 @@ public sealed partial class Functions {
 		public static __Usual Evaluate(string macroExpression) => Evaluate(macroExpression, true);
 		
 		public static __Usual Evaluate(string macroExpression, bool voCompatibleSyntax) {
-			var mdle = State.AppModule;
-			if (mdle == null) mdle = typeof(Functions).Module;
+			var oModule = State.AppModule;
+			if (oModule == null) oModule = typeof(Functions).Module;
 			bool lRetCode = false;
 			ICodeblock macroBlock;
 			_Codeblock curBlock;
-			Error except;
 			if (State.MacroCompiler != null) {
 			try {
-				macroBlock = State.MacroCompiler.Compile(macroExpression, voCompatibleSyntax, mdle, ref lRetCode);
+				macroBlock = State.MacroCompiler.Compile(macroExpression, voCompatibleSyntax, oModule, ref lRetCode);
 				curBlock = new _Codeblock(macroBlock, macroExpression);
 			}
 			catch (Exception e) 
 			{
-				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:EVALUATE", "macroExpression", (uint) 1U, e.Message, new __Array(new __Usual[] { (__Usual) macroExpression, (__Usual) voCompatibleSyntax }));
+				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:EVALUATE", "macroExpression", 1U, e.Message, new __Array(new __Usual[] { (__Usual) macroExpression, (__Usual) voCompatibleSyntax }));
 			} 
 			}
 			else {
-			except = new Error(32U, "Could not load the macro compiler");
-			throw except;
+			throw new Error((uint)GenCodes.EG_CORRUPTION, "Could not load the macro compiler");
 			}
 			if ((curBlock != null) && (lRetCode == false)) return ((Codeblock) curBlock).Eval();
 			return (__Usual) (Codeblock) curBlock;

@@ -289,9 +289,8 @@ namespace VulcanRTFuncs
 			}
 			finally
 			{
-				StaticLocalInitFlag expr_1D = CopyInitFlag;
-				expr_1D.State = 1;
-				Monitor.Exit(expr_1D);
+				CopyInitFlag.State = 1;
+				Monitor.Exit(CopyInitFlag);
 			}
 			string cNameSpace = "";
 			if (string.IsNullOrEmpty(cName))

@@ -1535,7 +1535,7 @@ namespace VulcanRTFuncs
             }
             if (!lResult && Functions.Used())
             {
-                var gbuRecord = Functions.VODBRecordGet();
+                var aRecord = Functions.VODBRecordGet();
                 var aFieldDef = Functions.DBStruct();
                 System.UInt32 ix = 2;
                 System.UInt32 kx = 1;
@@ -1547,7 +1547,7 @@ namespace VulcanRTFuncs
                 lResult = true;
                 for (kx = ix; kx <= fields; kx++)
                 {
-                    if (gbuRecord[(Int32) kx - 1] != 32)
+                    if (aRecord[(Int32) kx - 1] != 32)
                     {
                         lResult = false;
                         break;
