@@ -562,22 +562,22 @@ namespace VulcanRTFuncs
 
             // ParamCheck
             if (IsArray(xDriver))
-                xType = 5;
+                xType = (uint)Vulcan.UsualType.ARRAY;
             else if (IsString(xDriver))
             {
                 if (((string)xDriver).Length == 0)
                     xDriver = (Vulcan.__Usual)RDDSetDefault();
-                xType = 7;
+                xType = (uint)Vulcan.UsualType.STRING;
             }
             else
             {
                 xDriver = (Vulcan.__Usual)RDDSetDefault();
-                xType = 7;
+                xType = (uint)Vulcan.UsualType.STRING;
             }
 
-            if (xType == 5)            // Array
+            if (xType == (uint)Vulcan.UsualType.ARRAY)
                 aryRet = (Vulcan.__Array)xDriver;
-            else if (xType == 7)       // String
+            else if (xType == (uint)Vulcan.UsualType.STRING)
             {
                 aryRet = new Vulcan.__Array(new Vulcan.__Usual[0]);
                 bool lUseFox;
