@@ -412,11 +412,11 @@ namespace VulcanRTFuncs
 				}
 			}
 			string s = "";
-			bool cMemoNil = false;
+			bool lError = false;
 			if (cMemo.IsString)
 				s = (string)cMemo;
 			else
-				cMemoNil = true;
+				lError = true;
 			int iLineLen;
 			if (lineLen == __Usual._NIL)
 				iLineLen = 79;
@@ -437,7 +437,7 @@ namespace VulcanRTFuncs
 							  }));
 			int iColumn = 0;
 			if (column == __Usual._NIL)
-				cMemoNil = true;
+				lError = true;
 			else if (column.IsNumeric)
 				iColumn = (int)column;
 			else
@@ -464,7 +464,7 @@ namespace VulcanRTFuncs
 							  }));
 			int iStartPos=0, iLen;
 			int iCol=0;
-			if (cMemoNil==false && dwLineNum!=0 && iLineLen>4 && iLineLen<=254)
+			if (lError==false && dwLineNum!=0 && iLineLen>4 && iLineLen<=254)
 			{
 				if (iTabSize >= iLineLen)
 					iTabSize = iLineLen - 1;
@@ -531,11 +531,11 @@ namespace VulcanRTFuncs
 				}
 			}
 			string s = "";
-			bool cMemoNil = false;
+			bool lError = false;
 			if (cMemo.IsString)
 				s = (string)cMemo;
 			else
-				cMemoNil = true;
+				lError = true;
 			
 			int iLineLen;
 			if (lineLen == __Usual._NIL)
@@ -578,7 +578,7 @@ namespace VulcanRTFuncs
 							  }));
 
 			UInt32 dwPos=0;
-			if (cMemoNil==false && dwLineNum!=0 && iLineLen>0 && iLineLen<=254)
+			if (lError==false && dwLineNum!=0 && iLineLen>0 && iLineLen<=254)
 				GetMemoLine(s, dwLineNum, iLineLen, iTabSize, lWrapLines, true, ref dwPos);
 			return dwPos;
 		}
