@@ -28,7 +28,7 @@ namespace VulcanRTFuncs
 			internal static Vulcan.Internal.StaticLocalInitFlag SortInitFlag = new Vulcan.Internal.StaticLocalInitFlag();
 
 		[System.Runtime.CompilerServices.SpecialName]
-			internal static Vulcan.Internal.StaticLocalInitFlag CopyInitFlag = new Vulcan.Internal.StaticLocalInitFlag();
+			internal static Vulcan.Internal.StaticLocalInitFlag TypeCacheInitFlag = new Vulcan.Internal.StaticLocalInitFlag();
 
 		[System.Runtime.CompilerServices.SpecialName]
 			internal static Vulcan.Internal.StaticLocalInitFlag IVarCacheInitFlag = new Vulcan.Internal.StaticLocalInitFlag();

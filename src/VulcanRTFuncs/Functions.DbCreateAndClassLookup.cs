@@ -271,17 +271,17 @@ namespace VulcanRTFuncs
 		internal static Type __FindClass(string cName)
 		{
 			Type result = null;
-			Monitor.Enter(CopyInitFlag);
+			Monitor.Enter(TypeCacheInitFlag);
 			try
 			{
-				if (CopyInitFlag.State == 0)
+				if (TypeCacheInitFlag.State == 0)
 				{
-					CopyInitFlag.State = 2;
+					TypeCacheInitFlag.State = 2;
 					Functions._StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache = new Hashtable();
 				}
 				else
 				{
-					if (CopyInitFlag.State == 2)
+					if (TypeCacheInitFlag.State == 2)
 					{
 						throw new StaticLocalInitException();
 					}
@@ -289,8 +289,8 @@ namespace VulcanRTFuncs
 			}
 			finally
 			{
-				CopyInitFlag.State = 1;
-				Monitor.Exit(CopyInitFlag);
+				TypeCacheInitFlag.State = 1;
+				Monitor.Exit(TypeCacheInitFlag);
 			}
 			string cNameSpace = "";
 			if (string.IsNullOrEmpty(cName))
