@@ -691,7 +691,7 @@ namespace VulcanRTFuncs
 
 		public static unsafe int FTell(void* pHandle)
 		{
-			return FSeek(pHandle, 0, 1);
+			return FSeek(pHandle, 0, FS_RELATIVE);
 		}
 
 		public static string HardCR(string c)

@@ -1018,7 +1018,7 @@ namespace VulcanRTFuncs
 		/// <exclude />
 		public unsafe static uint FRewind(void* pHandle)
 		{
-			return (uint)Functions.FSeek(pHandle, 0, 0u);
+			return (uint)Functions.FSeek(pHandle, 0, FS_SET);
 		}
 
 		/// <summary>Rebuild all opened indexes</summary>
