@@ -37,9 +37,9 @@ namespace VulcanRTFuncs
 					ecEncoding = Encoding.GetEncoding((int)Vulcan.Runtime.State.DosCodePage);
 				var ch = new Char[1];
 				var byTemp = new Byte[1];
-				var deEncoder = ecEncoding.GetDecoder();
+				var oDecoder = ecEncoding.GetDecoder();
 				byTemp[0] = byTmp;
-				deEncoder.GetChars(byTemp, 0, 1, ch, 0);
+				oDecoder.GetChars(byTemp, 0, 1, ch, 0);
 				str = ch[0].ToString();
 			}
 			return str;
@@ -625,9 +625,7 @@ namespace VulcanRTFuncs
 		/// </returns>
 		public static unsafe void * GetNatDllHandle()
 		{
-			var typeError = typeof(Error);
-			var moduleError = typeError.Module;
-			return (void*) Marshal.GetHINSTANCE((Module) moduleError);
+			return (void*) Marshal.GetHINSTANCE(typeof(Error).Module);
 		}
 		
 		/// <summary>
