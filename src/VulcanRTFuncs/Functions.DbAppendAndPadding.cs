@@ -61,7 +61,7 @@ public sealed partial class Functions {
 		[IL.ClipperCallingConvention(new string[] { "cFile", "acFields", "cbForCondition", "cbWhileCondition", "nNext", "nRecord", "lRest", "cDriver", "acRDDs" })]
 		public static bool DBApp(params __Usual[] a) {
 			__Usual cSourceFile = default(__Usual), curArray = default(__Usual), cbForCondition = default(__Usual), cbWhileCondition = default(__Usual), nNext = default(__Usual), nRecord = default(__Usual), lRest = default(__Usual), cDriver = default(__Usual), acRDDs = default(__Usual);
-			uint nCurrentWorkArea = 0U, nSourceWorkArea = 0U;
+			uint nSourceArea = 0U, nTargetArea = 0U;
 			bool lRetVal = false;
 			if ((a != null) && (a.Length > 0)) {
 				cSourceFile = a[0];
@@ -88,12 +88,12 @@ public sealed partial class Functions {
 					}
 				}
 			}
-			bool setAnsi = SetAnsi();
-			__Usual e = (__Usual) __ErrorBlockNoWarning((Codeblock) new Codeblocks.BreakArgBlock());
+			bool lAnsi = SetAnsi();
+			__Usual cbOldError = (__Usual) __ErrorBlockNoWarning((Codeblock) new Codeblocks.BreakArgBlock());
 			try {
 				IL.CompilerServices.EnterBeginSequence();
 				try {
-					nSourceWorkArea = VODBGetSelect();
+					nTargetArea = VODBGetSelect();
 					if (! Used()) {
 						object oError = __Usual.ToObject(BuildDbCmdError());
 						if (!(oError is Exception)) oError = new IL.VulcanWrappedException(oError);
@@ -106,20 +106,20 @@ public sealed partial class Functions {
 						throw (Exception) oError;
 					}
 					DBUseArea(new __Usual[] { true, cDriver, cSourceFile, __UniqueAlias((string) cSourceFile), true, true, __Usual._NIL, __Usual._NIL, acRDDs });
-					nCurrentWorkArea = VODBGetSelect();
+					nSourceArea = VODBGetSelect();
 					curArray = new __Array(new __Usual[0]);
 					uint nCount = FCount();
-					__Array n = DBStruct();
+					__Array aFileStruct = DBStruct();
 					for (uint i = 1U; i <= nCount; i++) AAdd((__Array) curArray, (__Usual) FieldName(i));
-					if (setAnsi && (bool) DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_ISANSI })) SetAnsi(true);
-					aSourceStruct = __DBFLEDIT(aSourceStruct, (__Array) curArray, n);
+					if (lAnsi && (bool) DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_ISANSI })) SetAnsi(true);
+					aSourceStruct = __DBFLEDIT(aSourceStruct, (__Array) curArray, aFileStruct);
 					if (!Empty((__Usual) aSourceStruct)) {
-						lRetVal = DBTrans(new __Usual[] { (__Usual) nSourceWorkArea, (__Usual) aSourceStruct, cbForCondition, cbWhileCondition, nNext, nRecord, lRest });
+						lRetVal = DBTrans(new __Usual[] { (__Usual) nTargetArea, (__Usual) aSourceStruct, cbForCondition, cbWhileCondition, nNext, nRecord, lRest });
 					}
-					if (nCurrentWorkArea != 0U) {
+					if (nSourceArea != 0U) {
 						DBCloseArea();
 					}
-					VODBSetSelect((int) nSourceWorkArea);
+					VODBSetSelect((int) nTargetArea);
 				}
 				finally {
 					IL.CompilerServices.ExitBeginSequence();
@@ -131,17 +131,17 @@ public sealed partial class Functions {
 				else
 					if (!(o is Error) && (o is Exception)) o = Error._WrapRawException((Exception) o);
 				__Usual v = new __Usual(o);
-				if (nCurrentWorkArea != 0U) {
-					VODBSetSelect((int) nCurrentWorkArea);
+				if (nSourceArea != 0U) {
+					VODBSetSelect((int) nSourceArea);
 					DBCloseArea();
 				}
-				VODBSetSelect((int) nSourceWorkArea);
+				VODBSetSelect((int) nTargetArea);
 				((Error) __Usual.ToObject(v)).FuncSym = new __Symbol("DBAPP");
-				Eval(e, new __Usual[] { v });
+				Eval(cbOldError, new __Usual[] { v });
 			}
 			finally {
-				__ErrorBlockNoWarning((Codeblock) e);
-				SetAnsi(setAnsi);
+				__ErrorBlockNoWarning((Codeblock) cbOldError);
+				SetAnsi(lAnsi);
 			}
 			return lRetVal;
 		}
