@@ -31,11 +31,11 @@ namespace VulcanRTFuncs
             bool lOk = false;
 
             if (String.IsNullOrEmpty(cName))
-                RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 1005, "cName", 1, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)cName }));
+                RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", (uint)Vulcan.Runtime.SubCodes.EDB_USE, "cName", 1, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)cName }));
             else if (aStru == null)
-                RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 1005, "aStru", 2);
+                RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", (uint)Vulcan.Runtime.SubCodes.EDB_USE, "aStru", 2);
             else if (lNew && !VODBSelect(0, ref nPrevArea))
-                SetErrorInfo("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 20, 1032);
+                SetErrorInfo("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 20, (uint)Vulcan.Runtime.SubCodes.EDB_NOFREEAREA);
             else
                 lOk = true;
 
@@ -47,14 +47,14 @@ namespace VulcanRTFuncs
             {
                 lOk = TryGetAliasFromFile(cName, ref cAlias);
                 if (!lOk)
-                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 1010, "cAlias", 5, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)cAlias }));
+                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", (uint)Vulcan.Runtime.SubCodes.EDB_BADALIAS, "cAlias", 5, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)cAlias }));
             }
 
             if (lOk)
             {
                 lOk = IsAliasFree(cAlias);
                 if (!lOk)
-                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 1011, "cAlias", 5, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)cAlias }));
+                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", (uint)Vulcan.Runtime.SubCodes.EDB_DUPALIAS, "cAlias", 5, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)cAlias }));
             }
 
             if (lOk)
@@ -62,7 +62,7 @@ namespace VulcanRTFuncs
                 Vulcan.RDD.RDDBase rdd = CreateRddInstance(rddType);
                 if (rdd == null)
                 {
-                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", 1030, "rddType", 3, new Vulcan.__Array(new Vulcan.__Usual[] { __Usual.op_Implicit(rddType) }));
+                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBCREATE", (uint)Vulcan.Runtime.SubCodes.EDB_CREATEINSTANCE, "rddType", 3, new Vulcan.__Array(new Vulcan.__Usual[] { __Usual.op_Implicit(rddType) }));
                     lOk = false;
                 }
                 else
@@ -121,7 +121,7 @@ namespace VulcanRTFuncs
             errInfo.Clear();
             errInfo.SubSystem = "BASE";
             errInfo.Severity = 2;
-            errInfo.GenCode = 7;
+            errInfo.GenCode = (uint)Vulcan.Runtime.GenCodes.EG_SYNTAX;
             errInfo.SubCode = subcode;
             errInfo.FuncSym = funcName;
         }
@@ -545,7 +545,7 @@ namespace VulcanRTFuncs
         /// <returns>Array of RDD names</returns>
         public static Vulcan.__Array __RddList(Vulcan.__Usual xDriver)
         {
-            return __RddList(xDriver, (Vulcan.__Usual)false);
+            return __RddList(xDriver, false);
         }
 
         /// <summary>
@@ -562,22 +562,22 @@ namespace VulcanRTFuncs
 
             // ParamCheck
             if (IsArray(xDriver))
-                xType = 5;
+                xType = (uint)Vulcan.UsualType.ARRAY;
             else if (IsString(xDriver))
             {
                 if (((string)xDriver).Length == 0)
                     xDriver = (Vulcan.__Usual)RDDSetDefault();
-                xType = 7;
+                xType = (uint)Vulcan.UsualType.STRING;
             }
             else
             {
                 xDriver = (Vulcan.__Usual)RDDSetDefault();
-                xType = 7;
+                xType = (uint)Vulcan.UsualType.STRING;
             }
 
-            if (xType == 5)            // Array
+            if (xType == (uint)Vulcan.UsualType.ARRAY)
                 aryRet = (Vulcan.__Array)xDriver;
-            else if (xType == 7)       // String
+            else if (xType == (uint)Vulcan.UsualType.STRING)
             {
                 aryRet = new Vulcan.__Array(new Vulcan.__Usual[0]);
                 bool lUseFox;
@@ -603,7 +603,7 @@ namespace VulcanRTFuncs
                     AAdd(aryRet, (Vulcan.__Usual)"DBFCDX");
             }
 
-            if (UsualType(aHidden) == 5)
+            if (UsualType(aHidden) == (uint)Vulcan.UsualType.ARRAY)
             {
                 uint nLen = ALen((Vulcan.__Array)aHidden);
                 for (uint i = 1; i <= nLen; i++)
@@ -849,7 +849,7 @@ namespace VulcanRTFuncs
         /// <seealso cref="Functions.RecSize"/>
         public static int RecSize()
         {
-            return (int)Functions.DBInfo(7);
+            return (int)Functions.DBInfo((int)Vulcan.RDD.DBInfo.DBI_GETRECSIZE);
         }
 
         /// <summary>
@@ -1235,13 +1235,13 @@ namespace VulcanRTFuncs
                 // get position of the first M field
                 UInt32 maxFields = FCount();
                 for (UInt32 i = 1; i <= maxFields; i++)
-                    if (DBFieldInfo(2, i) == (Vulcan.__Usual)"M")
+                    if (DBFieldInfo((int)Vulcan.RDD.DBFieldInfo.DBS_TYPE, i) == (Vulcan.__Usual)"M")
                     {
                         colPos = i;
                         break;
                     }
             }
-            return DBInfo(104, colPos);
+            return DBInfo((int)Vulcan.RDD.DBInfo.DBI_MEMOFIELD, colPos);
         }
 
         /// <summary>
@@ -1340,7 +1340,7 @@ namespace VulcanRTFuncs
         {
             uint pos = Functions.FieldPos(fieldName);
             if (pos == 0)
-                throw Vulcan.Error.VODBError(1, 1009, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)fieldName }));
+                throw Vulcan.Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_WRONGFIELDNAME, new Vulcan.__Array(new Vulcan.__Usual[] { (Vulcan.__Usual)fieldName }));
 
             Vulcan.__Usual uRet = default(Vulcan.__Usual);
             Functions.VODBFieldGet(pos, ref uRet);

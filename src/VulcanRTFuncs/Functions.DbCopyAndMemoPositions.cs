@@ -28,7 +28,7 @@ namespace VulcanRTFuncs
 			internal static Vulcan.Internal.StaticLocalInitFlag SortInitFlag = new Vulcan.Internal.StaticLocalInitFlag();
 
 		[System.Runtime.CompilerServices.SpecialName]
-			internal static Vulcan.Internal.StaticLocalInitFlag CopyInitFlag = new Vulcan.Internal.StaticLocalInitFlag();
+			internal static Vulcan.Internal.StaticLocalInitFlag TypeCacheInitFlag = new Vulcan.Internal.StaticLocalInitFlag();
 
 		[System.Runtime.CompilerServices.SpecialName]
 			internal static Vulcan.Internal.StaticLocalInitFlag IVarCacheInitFlag = new Vulcan.Internal.StaticLocalInitFlag();
@@ -74,7 +74,7 @@ namespace VulcanRTFuncs
 				throw Vulcan.Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:ASORT", "aArray", 1u, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  aArray
 							  }));
-			Default(ref startIndex, (Vulcan.__Usual)1);
+			Default(ref startIndex, 1);
 			Default(ref nCount, (Vulcan.__Usual)ALen((Vulcan.__Array)aArray) - startIndex + (Vulcan.__Usual)1);
 			if (Vulcan.__Usual.__InexactNotEquals(cbOrder, Vulcan.__Usual._NIL) && (!cbOrder.IsCodeBlock || ((Vulcan.Codeblock)cbOrder).PCount() != 2))
 				throw Vulcan.Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:ASORT", "cbOrder", 4u, new Vulcan.__Array(new Vulcan.__Usual[] {
@@ -175,12 +175,12 @@ namespace VulcanRTFuncs
 					}
 				}
 			}
-			bool scoreBoard = SetAnsi();
-			UInt32 num = VODBGetSelect();
+			bool lAnsi = SetAnsi();
+			UInt32 nSourceArea = VODBGetSelect();
 			bool success = false;
 			Vulcan.__Usual oldBlock = (Vulcan.__Usual)__ErrorBlockNoWarning((Vulcan.Codeblock)new Codeblocks.SilentErrorBlock2());
-			Vulcan.__Array tt;
-			UInt32 nInNumber = 0u;
+			Vulcan.__Array aTargetStruct;
+			UInt32 nTargetArea = 0u;
 			try {
 				Vulcan.Internal.CompilerServices.EnterBeginSequence();
 				try {
@@ -191,35 +191,35 @@ namespace VulcanRTFuncs
 						}
 						throw (Exception)value;
 					}
-					bool lTableAnsi = (bool)DBInfo(new __Usual[] { 25 });
+					bool lTableAnsi = (bool)DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_ISANSI });
 					bool lFileCopy = false;
-					if (Empty(acFields) && IsNil(cbForCondition) && IsNil(cbWhileCondition) && IsNil(nNext) && IsNil(nRecord) && Empty(lRest) && IsNil(cDriver) && IsNil(acRDDs) && lTableAnsi == scoreBoard) {
-						if (DBInfo(new __Usual[] { 38 }) == new Vulcan.__Usual((object)null)) {
-							lFileCopy = (DBOrderInfo(new __Usual[] { 44 }) == (Vulcan.__Usual)0);
+					if (Empty(acFields) && IsNil(cbForCondition) && IsNil(cbWhileCondition) && IsNil(nNext) && IsNil(nRecord) && Empty(lRest) && IsNil(cDriver) && IsNil(acRDDs) && lTableAnsi == lAnsi) {
+						if (DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_MEMOHANDLE }) == new Vulcan.__Usual((object)null)) {
+							lFileCopy = (DBOrderInfo(new __Usual[] { (int)Vulcan.RDD.DBOrderInfo.DBOI_ORDERCOUNT }) == (Vulcan.__Usual)0);
 						}
 					}
 					if (lFileCopy) {
-						success = DBFileCopy(new __Usual[] { DBInfo(new __Usual[] { 23 }), cFile, DBInfo(new __Usual[] { 24 }) });
+						success = DBFileCopy(new __Usual[] { DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_FILEHANDLE }), cFile, DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_FULLPATH }) });
 					} else {
-						tt = __DBFLEDIT(DBStruct(), (Vulcan.__Array)acFields, null);
-						if (Empty((Vulcan.__Usual)tt)) {
-							object ozzie = Vulcan.__Usual.ToObject(BuildArgError(5u, 2u));
-							if (!(ozzie is Exception)) {
-								ozzie = new Vulcan.Internal.VulcanWrappedException(ozzie);
+						aTargetStruct = __DBFLEDIT(DBStruct(), (Vulcan.__Array)acFields, null);
+						if (Empty((Vulcan.__Usual)aTargetStruct)) {
+							object oArgError = Vulcan.__Usual.ToObject(BuildArgError(5u, 2u));
+							if (!(oArgError is Exception)) {
+								oArgError = new Vulcan.Internal.VulcanWrappedException(oArgError);
 							}
-							throw (Exception)ozzie;
+							throw (Exception)oArgError;
 						}
-						DBCreate(new __Usual[] { cFile, (Vulcan.__Usual)tt, cDriver, __Usual._NIL, (Vulcan.__Usual)__UniqueAlias((string)cFile), __Usual._NIL, __Usual._NIL, acRDDs });
-						if (!scoreBoard && (bool)DBInfo(new __Usual[] { 25 }))
+						DBCreate(new __Usual[] { cFile, (Vulcan.__Usual)aTargetStruct, cDriver, __Usual._NIL, (Vulcan.__Usual)__UniqueAlias((string)cFile), __Usual._NIL, __Usual._NIL, acRDDs });
+						if (!lAnsi && (bool)DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_ISANSI }))
 							SetAnsi(true);
 						DBUseArea(new __Usual[] { true, cDriver, cFile, (Vulcan.__Usual)__UniqueAlias((string)cFile), __Usual._NIL, __Usual._NIL, __Usual._NIL, __Usual._NIL, acRDDs });
-						VODBSelect(num, ref nInNumber);
-						success = DBTrans(new __Usual[] { nInNumber, (Vulcan.__Usual)tt, cbForCondition, cbWhileCondition, nNext, nRecord, lRest });
-						if (nInNumber != 0u) {
-							VODBSetSelect((int)nInNumber);
+						VODBSelect(nSourceArea, ref nTargetArea);
+						success = DBTrans(new __Usual[] { nTargetArea, (Vulcan.__Usual)aTargetStruct, cbForCondition, cbWhileCondition, nNext, nRecord, lRest });
+						if (nTargetArea != 0u) {
+							VODBSetSelect((int)nTargetArea);
 							VODBCloseArea();
 						}
-						VODBSetSelect((int)num);
+						VODBSetSelect((int)nSourceArea);
 					}
 				} finally {
 					Vulcan.Internal.CompilerServices.ExitBeginSequence();
@@ -231,17 +231,17 @@ namespace VulcanRTFuncs
 				else if (!(error is Vulcan.Error) && error is Exception)
 					error = Vulcan.Error._WrapRawException((Exception)error);
 				Vulcan.__Usual oError = new Vulcan.__Usual(error);
-				if (nInNumber != 0u) {
-					VODBSetSelect((int)nInNumber);
+				if (nTargetArea != 0u) {
+					VODBSetSelect((int)nTargetArea);
 					VODBCloseArea();
 				}
-				VODBSetSelect((int)num);
-				SetAnsi(scoreBoard);
+				VODBSetSelect((int)nSourceArea);
+				SetAnsi(lAnsi);
 				((Vulcan.Error)Vulcan.__Usual.ToObject(oError)).FuncSym = new Vulcan.__Symbol("DBCOPY");
 				Eval(oldBlock, new __Usual[] { oError });
 			} finally {
 				__ErrorBlockNoWarning((Vulcan.Codeblock)oldBlock);
-				SetAnsi(scoreBoard);
+				SetAnsi(lAnsi);
 			}
 			bool result = success;
 			return result;
@@ -292,11 +292,11 @@ namespace VulcanRTFuncs
 			if (IsNil(uOrder)) {
 				uOrder = 0;
 			}
-			__Usual alias_7 = DBOrderInfo(new __Usual[] { 2, "", uOrder });
-			if (IsNil(alias_7)) {
-				alias_7 = "";
+			__Usual uKey = DBOrderInfo(new __Usual[] { (int)Vulcan.RDD.DBOrderInfo.DBOI_EXPRESSION, "", uOrder });
+			if (IsNil(uKey)) {
+				uKey = "";
 			}
-			return alias_7;
+			return uKey;
 		}
 
 		public static UInt32 MBAtLine2(string cSearch, string cTarget)
@@ -350,7 +350,7 @@ namespace VulcanRTFuncs
 			string cPaste = "";
 			UInt32 dwLenValue = Len(cValue);
 			UInt32 dwLenSayPicture = Len(cSayPicture);
-			UInt32 dwCt = (UInt32)1;
+			UInt32 dwCt = 1;
 			if (SubStr(new __Usual(cSayPicture), new __Usual(1), new __Usual(1)) == "@")
 			{
 				int nEndIndex = (int)At(" ", cSayPicture) - 2;
@@ -412,94 +412,94 @@ namespace VulcanRTFuncs
 				}
 			}
 			string s = "";
-			bool cMemoNil = false;
+			bool lError = false;
 			if (cMemo.IsString)
 				s = (string)cMemo;
 			else
-				cMemoNil = true;
-			int num;
+				lError = true;
+			int iLineLen;
 			if (lineLen == __Usual._NIL)
-				num = 79;
+				iLineLen = 79;
 			else if (lineLen.IsNumeric)
-				num = (int)lineLen;
+				iLineLen = (int)lineLen;
 			else
 				throw Vulcan.Error.DataTypeError("MLcToPos", "nLineLen", 2, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  lineLen
 							  }));
-			UInt32 num2;
+			UInt32 dwLineNum;
 			if (lineNum == __Usual._NIL)
-				num2 = 1;
+				dwLineNum = 1;
 			else if (lineNum.IsNumeric)
-				num2=(UInt32)(Int32)lineNum;
+				dwLineNum=(UInt32)(Int32)lineNum;
 			else
 				throw Vulcan.Error.DataTypeError("MLcToPos", "nLineNum", 3, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  lineNum
 							  }));
-			int num3 = 0;
+			int iColumn = 0;
 			if (column == __Usual._NIL)
-				cMemoNil = true;
+				lError = true;
 			else if (column.IsNumeric)
-				num3 = (int)column;
+				iColumn = (int)column;
 			else
 				throw Vulcan.Error.DataTypeError("MLcToPos", "nColumn", 4, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  column
 							  }));
-			int num4;
+			int iTabSize;
 			if (tabSize == __Usual._NIL)
-				num4 = 4;
+				iTabSize = 4;
 			else if (tabSize.IsNumeric)
-				num4 = (int)tabSize;
+				iTabSize = (int)tabSize;
 			else
 				throw Vulcan.Error.DataTypeError("MLcToPos", "nTabSize", 5, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  tabSize
 							  }));
-			bool flag4;
+			bool lWrapLines;
 			if (wrap == __Usual._NIL)
-				flag4 = true;
+				lWrapLines = true;
 			else if (wrap.IsLogic)
-				flag4 = (bool)wrap;
+				lWrapLines = (bool)wrap;
 			else
 				throw Vulcan.Error.DataTypeError("MLcToPos", "lWrap", 6, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  wrap
 							  }));
-			int iStartPos=0, iCharSetLength;
-			int pos3=0;
-			if (cMemoNil==false && num2!=0 && num>4 && num<=254)
+			int iStartPos=0, iLen;
+			int iCol=0;
+			if (lError==false && dwLineNum!=0 && iLineLen>4 && iLineLen<=254)
 			{
-				if (num4 >= num)
-					num4 = num - 1;
-				iCharSetLength = 1;
-				--num2;
-				while((num2 != 0) && (iCharSetLength != 0))
+				if (iTabSize >= iLineLen)
+					iTabSize = iLineLen - 1;
+				iLen = 1;
+				--dwLineNum;
+				while((dwLineNum != 0) && (iLen != 0))
 				{
-					iCharSetLength = WrapLineLength(s, iStartPos, num, num4, flag4);
-					iStartPos += iCharSetLength;
-					--num2;
+					iLen = WrapLineLength(s, iStartPos, iLineLen, iTabSize, lWrapLines);
+					iStartPos += iLen;
+					--dwLineNum;
 				}
-				int wordLen = 0;
-				if ((IsLineBreak(s, iStartPos, ref wordLen) && wordLen == 0x8d0a))
+				int iCrLf = 0;
+				if ((IsLineBreak(s, iStartPos, ref iCrLf) && iCrLf == 0x8d0a))
 					iStartPos += 2;
-				while(pos3 < num3)
+				while(iCol < iColumn)
 				{
-					char flag3;
+					char cChar;
 					if (iStartPos < s.Length)
-						flag3 = s[iStartPos];
+						cChar = s[iStartPos];
 					else
-						flag3 = (char)26;
-					if (IsLineBreak(s, iStartPos, ref wordLen) || flag3 == (char)0x1a)
+						cChar = '\x1a';
+					if (IsLineBreak(s, iStartPos, ref iCrLf) || cChar == '\x1a')
 					{
-						pos3 = num3;
+						iCol = iColumn;
 					}
-					else if (flag3 == (char)9)
+					else if (cChar == '\t')
 					{
-						pos3 = NextTabStop(pos3, num4);
-						if (pos3 <= num3)
+						iCol = NextTabStop(iCol, iTabSize);
+						if (iCol <= iColumn)
 							++iStartPos;
 					}
 					else
 					{
 						++iStartPos;
-						++pos3;
+						++iCol;
 					}
 				}
 			}
@@ -531,56 +531,56 @@ namespace VulcanRTFuncs
 				}
 			}
 			string s = "";
-			bool cMemoNil = false;
+			bool lError = false;
 			if (cMemo.IsString)
 				s = (string)cMemo;
 			else
-				cMemoNil = true;
+				lError = true;
 			
-			int num;
+			int iLineLen;
 			if (lineLen == __Usual._NIL)
-				num = 79;
+				iLineLen = 79;
 			else if (lineLen.IsNumeric)
-				num = (int)lineLen;
+				iLineLen = (int)lineLen;
 			else
 				throw Vulcan.Error.DataTypeError("MLPos", "nLineLen", 2, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  lineLen
 							  }));
 			
-			UInt32 num2;
+			UInt32 dwLineNum;
 			if (lineNum == __Usual._NIL)
-				num2 = 1;
+				dwLineNum = 1;
 			else if (lineNum.IsNumeric)
-				num2=(UInt32)(Int32)lineNum;
+				dwLineNum=(UInt32)(Int32)lineNum;
 			else
 				throw Vulcan.Error.DataTypeError("MLPos", "nLineNum", 3, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  lineNum
 							  }));
 			
-			int num3;
+			int iTabSize;
 			if (tabSize == __Usual._NIL)
-				num3 = 4;
+				iTabSize = 4;
 			else if (tabSize.IsNumeric)
-				num3 = (int)tabSize;
+				iTabSize = (int)tabSize;
 			else
 				throw Vulcan.Error.DataTypeError("MLPos", "nTabSize", 4, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  tabSize
 							  }));
 			
-			bool flag4;
+			bool lWrapLines;
 			if (wrap == __Usual._NIL)
-				flag4 = true;
+				lWrapLines = true;
 			else if (wrap.IsLogic)
-				flag4 = (bool)wrap;
+				lWrapLines = (bool)wrap;
 			else
 				throw Vulcan.Error.DataTypeError("MLPos", "lWrap", 5, new Vulcan.__Array(new Vulcan.__Usual[] {
 							  wrap
 							  }));
 
-			UInt32 pos2=0;
-			if (cMemoNil==false && num2!=0 && num>0 && num<=254)
-				GetMemoLine(s, num2, num, num3, flag4, true, ref pos2);
-			return pos2;
+			UInt32 dwPos=0;
+			if (lError==false && dwLineNum!=0 && iLineLen>0 && iLineLen<=254)
+				GetMemoLine(s, dwLineNum, iLineLen, iTabSize, lWrapLines, true, ref dwPos);
+			return dwPos;
 		}
 
 		public static bool VODBFieldGet(UInt32 dwFieldPos, ref Vulcan.__Usual uRetVal)
@@ -691,7 +691,7 @@ namespace VulcanRTFuncs
 
 		public static unsafe int FTell(void* pHandle)
 		{
-			return FSeek(pHandle, 0, 1);
+			return FSeek(pHandle, 0, FS_RELATIVE);
 		}
 
 		public static string HardCR(string c)
@@ -887,10 +887,10 @@ namespace VulcanRTFuncs
 					}
 				}
 			}
-			Default(ref lNew, (Vulcan.__Usual)false);
+			Default(ref lNew, false);
 			Default(ref cAlias, (Vulcan.__Usual)"");
 			Default(ref lShare, (Vulcan.__Usual)(SetExclusive()==false));
-			Default(ref lReadOnly, (Vulcan.__Usual)false);
+			Default(ref lReadOnly, false);
 			Default(ref cDelim, (Vulcan.__Usual)"");
 			Default(ref xDriver, (Vulcan.__Usual)RDDSetDefault());
 			
@@ -901,7 +901,7 @@ namespace VulcanRTFuncs
 			while (true)
 			{
 				if (!Empty ( aStru ) )
-					success = DBCreate(new __Usual[] { cName , aStru , (Vulcan.__Usual)aStructRddList.atomRddName[aStructRddList.atomRddName.Length - 1] , lNew , cAlias , cDelim , (Vulcan.__Usual)true });
+					success = DBCreate(new __Usual[] { cName , aStru , (Vulcan.__Usual)aStructRddList.atomRddName[aStructRddList.atomRddName.Length - 1] , lNew , cAlias , cDelim , true });
 				else
 					success = VODBUseArea((bool)lNew, aStructRddList, (string)cName, (string)cAlias, (bool)lShare, (bool)lReadOnly);
 				if (success)
@@ -927,10 +927,10 @@ namespace VulcanRTFuncs
 
 		public static UInt32 RAtLine(string cSearch, string cTarget)
 		{
-			UInt32 pos2 = RAt(cSearch, cTarget);
-			if (pos2 == 0)
+			UInt32 dwPos = RAt(cSearch, cTarget);
+			if (dwPos == 0)
 				return 0;
-			return Math.Max(1u, MemLines(Left(cTarget, pos2 - 1)));
+			return Math.Max(1u, MemLines(Left(cTarget, dwPos - 1)));
 		}
 
 		[CLSCompliant(false)]

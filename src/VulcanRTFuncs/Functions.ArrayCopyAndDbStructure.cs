@@ -178,7 +178,7 @@ namespace VulcanRTFuncs
 				filt.itmCobExpr = AsCodeBlock(uCobFilter);
 				bool Ret = AllowAccess(rdd, uCobFilter);
 				if (!Ret)
-					SetErrorInfo("VULCANRTFUNCS.FUNCTIONS:VODBSETFILTER", EG_ARG, 1012);
+					SetErrorInfo("VULCANRTFUNCS.FUNCTIONS:VODBSETFILTER", EG_ARG, (uint)SubCodes.EDB_FILTER);
 				else
 					Ret = rdd.SetFilter(filt);
 				return Ret;
@@ -357,7 +357,7 @@ namespace VulcanRTFuncs
 			}
 			NetErr(false);
 			if (String.IsNullOrEmpty(cOrdBag)) {
-				RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBORDLISTADD", 1008, "cOrdBag", 1,
+				RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBORDLISTADD", (uint)SubCodes.EDB_ORDERBAG, "cOrdBag", 1,
 						  new __Array(cOrdBag));
 				return false;
 			}
@@ -479,8 +479,8 @@ namespace VulcanRTFuncs
 			}
 			catch (Exception vwe) {
 				object vwev = (vwe is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException)(vwe)).WrappedException : vwe);
-				object vwev1 = (vwev is VulcanWrappedException ? ((VulcanWrappedException)(vwev)).value : ((vwev is Error) || !(vwev is Exception) ? vwev : Error._WrapRawException((Exception)vwev)));
-				__Usual oErr = new __Usual(vwev1);
+				object oErrorValue = (vwev is VulcanWrappedException ? ((VulcanWrappedException)(vwev)).value : ((vwev is Error) || !(vwev is Exception) ? vwev : Error._WrapRawException((Exception)vwev)));
+				__Usual oErr = new __Usual(oErrorValue);
 				if (nArea != 0 && VODBGetSelect() != nArea) {
 					DBCloseArea();
 					VODBSetSelect((int)nArea);
@@ -510,7 +510,7 @@ namespace VulcanRTFuncs
 		internal static double TruncateToDecimals(__VOFloat xd, uint nDec) {
 			string result = "";
 			bool fNeg = ((xd) < new __VOFloat(0d, 0, 0));
-			result = (string)FormatDouble((double)xd, (uint)30, nDec);
+			result = (string)FormatDouble((double)xd, 30, nDec);
 			bool lRound = false;
 			if (!String.IsNullOrEmpty(result)) {
 				// check for rounded digit before truncating decimals
@@ -698,10 +698,10 @@ namespace VulcanRTFuncs
 				System.Reflection.BindingFlags.IgnoreCase, null,
 				parameters, null);
 			if (mi != null) {
-				object[] args1 = { args };
+				object[] aInvokeArgs = { args };
 
 				// a method has been found. Use it
-				return (__Usual)(mi.Invoke(mi.IsStatic ? null : obj, args1));
+				return (__Usual)(mi.Invoke(mi.IsStatic ? null : obj, aInvokeArgs));
 			}
 			throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:EVAL", "obj", 1, SR.GetString("ArgNotCodeBlock"), new __Array(new __Usual[] { __Usual.op_Implicit(obj) }));
 		}
@@ -757,8 +757,8 @@ namespace VulcanRTFuncs
 
 		// DBFLEDIT.PRG
 		public static __Array __DBFLEDIT(__Array aStruct, __Array aNames, __Array aMatch) {
-			FieldNameContext A080 = new FieldNameContext();
-			A080.cName = "";
+			FieldNameContext oNameContext = new FieldNameContext();
+			oNameContext.cName = "";
 
 			if (Empty(aNames)) {
 				return aStruct;
@@ -779,9 +779,9 @@ namespace VulcanRTFuncs
 			}
 			aNames = temp;
 			temp = new __Array();
-			Codeblock f = new Codeblocks.FieldNameMatchBlock(A080);
+			Codeblock f = new Codeblocks.FieldNameMatchBlock(oNameContext);
 			for (uint i = 1; i <= len; i++) {
-				A080.cName = (string)aNames.__GetElement((int)i - 1);
+				oNameContext.cName = (string)aNames.__GetElement((int)i - 1);
 				uint res = AScan(aStruct, f);
 				if (res != 0)
 					if (matchType) {

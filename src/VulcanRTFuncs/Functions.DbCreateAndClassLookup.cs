@@ -239,15 +239,15 @@ namespace VulcanRTFuncs
 						wrapped = Error._WrapRawException((Exception)wrapped);
 					}
 				}
-				__Usual exception2 = new __Usual(wrapped);
+				__Usual oError = new __Usual(wrapped);
 				if (Used())
 				{
 					VODBCloseArea();
 				}
-				((Error)__Usual.ToObject(exception2)).FuncSym = new __Symbol("_DBCREATE");
+				((Error)__Usual.ToObject(oError)).FuncSym = new __Symbol("_DBCREATE");
 				Eval(cbErrorBlock, new __Usual[]
 				{
-					exception2
+					oError
 				});
 			}
 			finally
@@ -271,17 +271,17 @@ namespace VulcanRTFuncs
 		internal static Type __FindClass(string cName)
 		{
 			Type result = null;
-			Monitor.Enter(CopyInitFlag);
+			Monitor.Enter(TypeCacheInitFlag);
 			try
 			{
-				if (CopyInitFlag.State == 0)
+				if (TypeCacheInitFlag.State == 0)
 				{
-					CopyInitFlag.State = 2;
+					TypeCacheInitFlag.State = 2;
 					Functions._StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache = new Hashtable();
 				}
 				else
 				{
-					if (CopyInitFlag.State == 2)
+					if (TypeCacheInitFlag.State == 2)
 					{
 						throw new StaticLocalInitException();
 					}
@@ -289,9 +289,8 @@ namespace VulcanRTFuncs
 			}
 			finally
 			{
-				StaticLocalInitFlag expr_1D = CopyInitFlag;
-				expr_1D.State = 1;
-				Monitor.Exit(expr_1D);
+				TypeCacheInitFlag.State = 1;
+				Monitor.Exit(TypeCacheInitFlag);
 			}
 			string cNameSpace = "";
 			if (string.IsNullOrEmpty(cName))
@@ -347,7 +346,7 @@ namespace VulcanRTFuncs
 				Runtime.State.PushCurrentWorkarea(index);
 				return;
 			}
-			throw Error.VODBError(1u, 1010u, new __Array(new __Usual[]
+			throw Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_BADALIAS, new __Array(new __Usual[]
 			{
 				alias
 			}));
@@ -526,15 +525,15 @@ namespace VulcanRTFuncs
 			}
 			if (l != null && r != null)
 			{
-				int e2 = r.Length;
-				if (e2 == 0)
+				int nRightLen = r.Length;
+				if (nRightLen == 0)
 				{
 					return true;
 				}
-				else if (e2 <= l.Length)
+				else if (nRightLen <= l.Length)
 				{
 					// use Ordinal instead of InvariantCulture as IC doesn't consider character '\0' !!!
-					return string.Compare(l, 0, r, 0, e2, StringComparison.Ordinal) == 0;
+					return string.Compare(l, 0, r, 0, nRightLen, StringComparison.Ordinal) == 0;
 				}
 			}
 			else
@@ -589,7 +588,7 @@ namespace VulcanRTFuncs
 					cOrdBag = a[1];
 				}
 			}
-			return (uint)DBOrderInfo(3, cOrdBag, xOrder, __Usual._NIL);
+			return (uint)DBOrderInfo((int)Vulcan.RDD.DBOrderInfo.DBOI_POSITION, cOrdBag, xOrder, __Usual._NIL);
 		}
 
 		/// <summary>Turn off relations</summary>
@@ -737,7 +736,7 @@ namespace VulcanRTFuncs
 			uint wField = FieldPosSym(symField);
 			if (wField == 0u)
 			{
-				throw Error.VODBError(1u, 1009u, new __Array(new __Usual[]
+				throw Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_WRONGFIELDNAME, new __Array(new __Usual[]
 				{
 					symField
 				}));
@@ -817,15 +816,15 @@ namespace VulcanRTFuncs
 		public static string __Str3(__VOFloat nNumber, uint nLength, uint nDecimals)
 		{
 			string result = "";
-			bool flag = false;
+			bool lSepChanged = false;
 			uint sep = 0u;
 			if (SetDecimalSep() != 46)
 			{
-				flag = true;
+				lSepChanged = true;
 				sep = SetDecimalSep(46u);
 			}
 			result = Functions.Str3(nNumber, nLength, nDecimals);
-			if (flag)
+			if (lSepChanged)
 			{
 				SetDecimalSep(sep);
 			}
@@ -944,28 +943,28 @@ namespace VulcanRTFuncs
 		}
 
 		/// <exclude />
-		internal static int FindPatternOffset(string c1, string c2, int uiLen, int c2offset)
+		internal static int FindPatternOffset(string cSearch, string cTarget, int uiLen, int nTargetOffset)
 		{
 			int i = 0;
-			if (c1 == "" || c2 == "")
+			if (cSearch == "" || cTarget == "")
 			{
 				return 0;
 			}
-			uint PCount2 = (uint)Math.Max(0, uiLen - c1.Length + 1);
+			uint nTries = (uint)Math.Max(0, uiLen - cSearch.Length + 1);
 			bool hit;
 			for (;;)
 			{
-				if (PCount2 == 0u)
+				if (nTries == 0u)
 				{
 					hit = false;
 					break;
 				}
-				if (c1[0] == c2[i + c2offset])
+				if (cSearch[0] == cTarget[i + nTargetOffset])
 				{
 					hit = true;
-					for (int j = 0; j < c1.Length; j++)
+					for (int j = 0; j < cSearch.Length; j++)
 					{
-						if (c1[j] != c2[i + j + c2offset])
+						if (cSearch[j] != cTarget[i + j + nTargetOffset])
 						{
 							hit = false;
 							break;
@@ -977,7 +976,7 @@ namespace VulcanRTFuncs
 					}
 				}
 				i++;
-				PCount2 -= 1u;
+				nTries -= 1u;
 			}
 			if (hit)
 			{
@@ -1019,7 +1018,7 @@ namespace VulcanRTFuncs
 		/// <exclude />
 		public unsafe static uint FRewind(void* pHandle)
 		{
-			return (uint)Functions.FSeek(pHandle, 0, 0u);
+			return (uint)Functions.FSeek(pHandle, 0, FS_SET);
 		}
 
 		/// <summary>Rebuild all opened indexes</summary>

@@ -209,17 +209,17 @@ namespace VulcanRTFuncs {
 				meth = type.GetMethod(funcname, System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public, null, System.Reflection.CallingConventions.Standard, new Type[] { typeof(Vulcan.__Usual[]) }, null);
 				if (meth != null) {
 					found = true;
-					Vulcan.__Usual[] a1 = new Vulcan.__Usual[args.Count];
+					Vulcan.__Usual[] aFuncArgs = new Vulcan.__Usual[args.Count];
 					for (i = 1; i <= args.Count; i++)
-						a1[i - 1] = args.__GetElement(i - 1);
-					funcret = __Usual.op_Implicit(meth.Invoke(null, new object[] { a1 }));
+						aFuncArgs[i - 1] = args.__GetElement(i - 1);
+					funcret = __Usual.op_Implicit(meth.Invoke(null, new object[] { aFuncArgs }));
 				}
 			}
 			return found;
 		}
 
 		/// <summary>Get the current Order Bag extension.</summary>
-		public static string OrdBagExt() => (string)DBOrderInfo(new Vulcan.__Usual[] { 8 });
+		public static string OrdBagExt() => (string)DBOrderInfo(new Vulcan.__Usual[] { (int)Vulcan.RDD.DBOrderInfo.DBOI_BAGEXT });
 
 		[Obsolete("'CreateGCDump()' is not supported", true)]
 		public static unsafe uint CreateGCDump(void* pDump, uint nValType) => 0;
@@ -242,7 +242,7 @@ namespace VulcanRTFuncs {
 			if (IsNil(cOrdBag))
 				cOrdBag = "";
 
-			return DBOrderInfo(new Vulcan.__Usual[] { 6, cOrdBag, uOrd });
+			return DBOrderInfo(new Vulcan.__Usual[] { (int)Vulcan.RDD.DBOrderInfo.DBOI_NUMBER, cOrdBag, uOrd });
 		}
 
 		public static string VODBRDDName() {
@@ -299,7 +299,7 @@ namespace VulcanRTFuncs {
 			if (!IsString(cFor))
 				cFor = Vulcan.__Usual._NIL;
 
-			return DBOrderInfo(new Vulcan.__Usual[] { 1, cOrdBag, uOrd, cFor });
+			return DBOrderInfo(new Vulcan.__Usual[] { (int)Vulcan.RDD.DBOrderInfo.DBOI_CONDITION, cOrdBag, uOrd, cFor });
 		}
 
 		public static bool VODBSeek(Vulcan.__Usual xValue, bool lSoft) => VODBSeek(xValue, lSoft, false);
@@ -311,7 +311,7 @@ namespace VulcanRTFuncs {
 			bool llSeekResult = false;
 			if (rdd != null) {
 				if (IsNil(xValue) || IsString(xValue) && ((string)xValue).Length > 256) {
-					RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSEEK", 1001u, "xValue", 1u, new Vulcan.__Array(new Vulcan.__Usual[] { xValue }));
+					RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSEEK", (uint)Vulcan.Runtime.SubCodes.EDB_SEEK, "xValue", 1u, new Vulcan.__Array(new Vulcan.__Usual[] { xValue }));
 				} else {
 					Vulcan.RDD.DBSEEKINFO dbsi = new Vulcan.RDD.DBSEEKINFO();
 					dbsi.lpval = Vulcan.__Usual.ToObject(xValue);
@@ -400,11 +400,11 @@ namespace VulcanRTFuncs {
 			Vulcan.__Array aList = null;
 			Vulcan.__Usual nCount = 0;
 
-			if (!VODBInfo(31u, ref nCount)) {
+			if (!VODBInfo((uint)Vulcan.RDD.DBInfo.DBI_LOCKCOUNT, ref nCount)) {
 				// Error Block called
 				DoError("DBRLOCKLIST");
 			} else {
-				uint[] pLocklist = (uint[])Vulcan.__Usual.ToObject(DBInfo(new Vulcan.__Usual[] { 8 }));
+				uint[] pLocklist = (uint[])Vulcan.__Usual.ToObject(DBInfo(new Vulcan.__Usual[] { (int)Vulcan.RDD.DBInfo.DBI_GETLOCKARRAY }));
 				aList = ArrayNew(new Vulcan.__Usual[] { nCount });
 				for (uint dw = 1; dw <= (uint)nCount; dw++)
 					aList.__SetElement(pLocklist[(int)dw - 1], (int)dw - 1);
@@ -427,7 +427,7 @@ namespace VulcanRTFuncs {
 				cOrdBag = "";
 
 			Vulcan.__Usual cRetVal = default;
-			if (!VODBOrderInfo(2u, (string)cOrdBag, uOrd, ref cRetVal))
+			if (!VODBOrderInfo((uint)Vulcan.RDD.DBOrderInfo.DBOI_EXPRESSION, (string)cOrdBag, uOrd, ref cRetVal))
 				cRetVal = "";
 
 			return (string)cRetVal;
@@ -533,7 +533,7 @@ namespace VulcanRTFuncs {
 			oCurr = GetCurrentWorkarea("VULCANRTFUNCS.FUNCTIONS:VODBSETRELATION");
 			if (oCurr != null) {
 				if (string.IsNullOrEmpty(cAlias) || (oRDD = AreaFromAlias(cAlias)) == null) {
-					RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSETRELATION", 1004u, "cAlias", 1u, new Vulcan.__Array(new Vulcan.__Usual[] { cAlias }));
+					RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSETRELATION", (uint)Vulcan.Runtime.SubCodes.EDB_RELATION, "cAlias", 1u, new Vulcan.__Array(new Vulcan.__Usual[] { cAlias }));
 				} else {
 					Vulcan.RDD.DBRELINFO dbri = new Vulcan.RDD.DBRELINFO();
 					dbri.itmCobExpr = AsCodeBlock(uCobKey);
@@ -760,7 +760,7 @@ namespace VulcanRTFuncs {
 				dwField = FieldPosSym(symField);
 				if (dwField == 0) {
 					VODBSetSelect((int)tempSelect);
-					throw Vulcan.Error.VODBError(1u, 1009u, new Vulcan.__Array(new Vulcan.__Usual[] { symField }));
+					throw Vulcan.Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_WRONGFIELDNAME, new Vulcan.__Array(new Vulcan.__Usual[] { symField }));
 				}
 				uRet = FieldPut(new Vulcan.__Usual[] { dwField, uValue });
 			} finally {

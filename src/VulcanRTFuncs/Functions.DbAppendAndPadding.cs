@@ -23,7 +23,7 @@ public sealed partial class Functions {
 			int w = ((string)u).Length;
 				sb = new StringBuilder();
 				for (uint i = 1; i <= ((uint) w); i++) {
-					sb.Append(string.Concat(string.Format("{0:X2}", Asc(SubStr(new __Usual[] { (__Usual) (string) u, (__Usual) i, (__Usual) 1 }))), " "));
+					sb.Append(string.Concat(string.Format("{0:X2}", Asc(SubStr(new __Usual[] { u, i, 1 }))), " "));
 				}
 				a = sb.ToString();
 			}
@@ -61,7 +61,7 @@ public sealed partial class Functions {
 		[IL.ClipperCallingConvention(new string[] { "cFile", "acFields", "cbForCondition", "cbWhileCondition", "nNext", "nRecord", "lRest", "cDriver", "acRDDs" })]
 		public static bool DBApp(params __Usual[] a) {
 			__Usual cSourceFile = default(__Usual), curArray = default(__Usual), cbForCondition = default(__Usual), cbWhileCondition = default(__Usual), nNext = default(__Usual), nRecord = default(__Usual), lRest = default(__Usual), cDriver = default(__Usual), acRDDs = default(__Usual);
-			uint nCurrentWorkArea = 0U, nSourceWorkArea = 0U;
+			uint nSourceArea = 0U, nTargetArea = 0U;
 			bool lRetVal = false;
 			if ((a != null) && (a.Length > 0)) {
 				cSourceFile = a[0];
@@ -88,12 +88,12 @@ public sealed partial class Functions {
 					}
 				}
 			}
-			bool setAnsi = SetAnsi();
-			__Usual e = (__Usual) __ErrorBlockNoWarning((Codeblock) new Codeblocks.BreakArgBlock());
+			bool lAnsi = SetAnsi();
+			__Usual cbOldError = (__Usual) __ErrorBlockNoWarning((Codeblock) new Codeblocks.BreakArgBlock());
 			try {
 				IL.CompilerServices.EnterBeginSequence();
 				try {
-					nSourceWorkArea = VODBGetSelect();
+					nTargetArea = VODBGetSelect();
 					if (! Used()) {
 						object oError = __Usual.ToObject(BuildDbCmdError());
 						if (!(oError is Exception)) oError = new IL.VulcanWrappedException(oError);
@@ -105,21 +105,21 @@ public sealed partial class Functions {
 						if (!(oError is Exception)) oError = new IL.VulcanWrappedException(oError);
 						throw (Exception) oError;
 					}
-					DBUseArea(new __Usual[] { (__Usual) true, cDriver, cSourceFile, (__Usual) __UniqueAlias((string) cSourceFile), (__Usual) true, (__Usual) true, __Usual._NIL, __Usual._NIL, acRDDs });
-					nCurrentWorkArea = VODBGetSelect();
+					DBUseArea(new __Usual[] { true, cDriver, cSourceFile, __UniqueAlias((string) cSourceFile), true, true, __Usual._NIL, __Usual._NIL, acRDDs });
+					nSourceArea = VODBGetSelect();
 					curArray = new __Array(new __Usual[0]);
 					uint nCount = FCount();
-					__Array n = DBStruct();
+					__Array aFileStruct = DBStruct();
 					for (uint i = 1U; i <= nCount; i++) AAdd((__Array) curArray, (__Usual) FieldName(i));
-					if (setAnsi && (bool) DBInfo(new __Usual[] { (__Usual) 25 })) SetAnsi(true);
-					aSourceStruct = __DBFLEDIT(aSourceStruct, (__Array) curArray, n);
+					if (lAnsi && (bool) DBInfo(new __Usual[] { (int)Vulcan.RDD.DBInfo.DBI_ISANSI })) SetAnsi(true);
+					aSourceStruct = __DBFLEDIT(aSourceStruct, (__Array) curArray, aFileStruct);
 					if (!Empty((__Usual) aSourceStruct)) {
-						lRetVal = DBTrans(new __Usual[] { (__Usual) nSourceWorkArea, (__Usual) aSourceStruct, cbForCondition, cbWhileCondition, nNext, nRecord, lRest });
+						lRetVal = DBTrans(new __Usual[] { (__Usual) nTargetArea, (__Usual) aSourceStruct, cbForCondition, cbWhileCondition, nNext, nRecord, lRest });
 					}
-					if (nCurrentWorkArea != 0U) {
+					if (nSourceArea != 0U) {
 						DBCloseArea();
 					}
-					VODBSetSelect((int) nSourceWorkArea);
+					VODBSetSelect((int) nTargetArea);
 				}
 				finally {
 					IL.CompilerServices.ExitBeginSequence();
@@ -131,17 +131,17 @@ public sealed partial class Functions {
 				else
 					if (!(o is Error) && (o is Exception)) o = Error._WrapRawException((Exception) o);
 				__Usual v = new __Usual(o);
-				if (nCurrentWorkArea != 0U) {
-					VODBSetSelect((int) nCurrentWorkArea);
+				if (nSourceArea != 0U) {
+					VODBSetSelect((int) nSourceArea);
 					DBCloseArea();
 				}
-				VODBSetSelect((int) nSourceWorkArea);
+				VODBSetSelect((int) nTargetArea);
 				((Error) __Usual.ToObject(v)).FuncSym = new __Symbol("DBAPP");
-				Eval(e, new __Usual[] { v });
+				Eval(cbOldError, new __Usual[] { v });
 			}
 			finally {
-				__ErrorBlockNoWarning((Codeblock) e);
-				SetAnsi(setAnsi);
+				__ErrorBlockNoWarning((Codeblock) cbOldError);
+				SetAnsi(lAnsi);
 			}
 			return lRetVal;
 		}
@@ -233,25 +233,23 @@ public sealed partial class Functions {
 		public static __Usual Evaluate(string macroExpression) => Evaluate(macroExpression, true);
 		
 		public static __Usual Evaluate(string macroExpression, bool voCompatibleSyntax) {
-			var mdle = State.AppModule;
-			if (mdle == null) mdle = typeof(Functions).Module;
+			var oModule = State.AppModule;
+			if (oModule == null) oModule = typeof(Functions).Module;
 			bool lRetCode = false;
 			ICodeblock macroBlock;
 			_Codeblock curBlock;
-			Error except;
 			if (State.MacroCompiler != null) {
 			try {
-				macroBlock = State.MacroCompiler.Compile(macroExpression, voCompatibleSyntax, mdle, ref lRetCode);
+				macroBlock = State.MacroCompiler.Compile(macroExpression, voCompatibleSyntax, oModule, ref lRetCode);
 				curBlock = new _Codeblock(macroBlock, macroExpression);
 			}
 			catch (Exception e) 
 			{
-				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:EVALUATE", "macroExpression", (uint) 1U, e.Message, new __Array(new __Usual[] { (__Usual) macroExpression, (__Usual) voCompatibleSyntax }));
+				throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:EVALUATE", "macroExpression", 1U, e.Message, new __Array(new __Usual[] { (__Usual) macroExpression, (__Usual) voCompatibleSyntax }));
 			} 
 			}
 			else {
-			except = new Error(32U, "Could not load the macro compiler");
-			throw except;
+			throw new Error((uint)GenCodes.EG_CORRUPTION, "Could not load the macro compiler");
 			}
 			if ((curBlock != null) && (lRetCode == false)) return ((Codeblock) curBlock).Eval();
 			return (__Usual) (Codeblock) curBlock;
@@ -307,7 +305,7 @@ public sealed partial class Functions {
 
 		public static string FieldName(uint dwPos) {
 			__Usual cRetVal = default(__Usual);
-			if (VODBFieldInfo(1, dwPos, ref cRetVal)==false) cRetVal = "";
+			if (VODBFieldInfo((uint)Vulcan.RDD.DBFieldInfo.DBS_NAME, dwPos, ref cRetVal)==false) cRetVal = "";
 			return (string) cRetVal;
 		}
 
@@ -477,8 +475,8 @@ bool OrdCreate(params __Usual[] a) {
 				 if (IsNil(order)) 
 				 {
 				 	errInfo = _VODBErrInfoPtr();
-				 	errInfo.GenCode=1;
-				 	errInfo.SubCode=1006;
+				 	errInfo.GenCode=EG_ARG;
+				 	errInfo.SubCode=(uint)SubCodes.EDB_ORDERNAME;
 				 	errInfo.Severity=2;
 				 	errInfo.Arg=name.ToString();
 				 	errInfo.CanDefault = true;
@@ -492,8 +490,8 @@ bool OrdCreate(params __Usual[] a) {
 				if (IsNil(blockExpression))
 				{
 					errInfo = _VODBErrInfoPtr();
-					errInfo.GenCode=1;
-					errInfo.SubCode=1022;
+					errInfo.GenCode=EG_ARG;
+					errInfo.SubCode=(uint)SubCodes.EDB_KEYEXPR;
 					errInfo.Severity=2;
 					errInfo.CanDefault = true;
 					DoError("OrdCreate");
@@ -660,7 +658,7 @@ __Usual BLOBImport(params __Usual[] a) {
 					lRetVal=rda.PutValue(nFieldPos-1, value);
 				}
 				if (!lRetVal)
-				if (State.ErrInfo.SubCode == 1122)
+				if (State.ErrInfo.SubCode == (uint)SubCodes.ERDD_DATATYPE)
 					DoError("VODBFIELDPUT");
 			}
 			return lRetVal;

@@ -37,9 +37,9 @@ namespace VulcanRTFuncs
 					ecEncoding = Encoding.GetEncoding((int)Vulcan.Runtime.State.DosCodePage);
 				var ch = new Char[1];
 				var byTemp = new Byte[1];
-				var deEncoder = ecEncoding.GetDecoder();
+				var oDecoder = ecEncoding.GetDecoder();
 				byTemp[0] = byTmp;
-				deEncoder.GetChars(byTemp, 0, 1, ch, 0);
+				oDecoder.GetChars(byTemp, 0, 1, ch, 0);
 				str = ch[0].ToString();
 			}
 			return str;
@@ -319,7 +319,7 @@ namespace VulcanRTFuncs
 				dbEval.itmBlock = Functions.AsCodeBlock(uBlock);
 				dbEval.dbsci.itmCobFor = Functions.AsCodeBlock(uCobFor);
 				dbEval.dbsci.itmCobWhile = Functions.AsCodeBlock(uCobWhile);
-				dbEval.dbsci.lNext = ((!nNext.IsNil)?((Int32) nNext):(Int32) 0);
+				dbEval.dbsci.lNext = ((!nNext.IsNil)?((Int32) nNext):0);
 				dbEval.dbsci.itmRecID = Vulcan.__Usual.ToObject(nRecNo);
 				dbEval.dbsci.fRest = lRest;
 				
@@ -437,7 +437,7 @@ namespace VulcanRTFuncs
 				{
 					Functions.VODBSetSelect((Int32) nSelect);
 					aArgs = new Vulcan.__Array(new Vulcan.__Usual[] { symField });
-					throw Error.VODBError(1, 1009, aArgs);
+					throw Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_WRONGFIELDNAME, aArgs);
 				}
 				
 				retValue = Functions.FieldGet(nPosition);
@@ -484,14 +484,14 @@ namespace VulcanRTFuncs
 			var cNextName = "";
 			if (cName == Vulcan.__Usual._NIL)
 				cName = "a";
-			var n1 = Functions.ALen((Vulcan.__Array) aTest);
-			for (System.UInt32 i = 1; i <= n1; i++)
+			var nLen = Functions.ALen((Vulcan.__Array) aTest);
+			for (System.UInt32 i = 1; i <= nLen; i++)
 			{
 				cLong = (String)(cName + "[" + Functions.NTrim(i) + "]");
 				// use a temp object otherwise we do the element access twice
 				var oTemp = ((Vulcan.__Array) aTest).__GetElement((int) i - 1);
-				var n2 = Functions.UsualType(oTemp);
-				if (n2 == 5)
+				var nType = Functions.UsualType(oTemp);
+				if (nType == (uint)Vulcan.UsualType.ARRAY)
 					cNextName = cLong;
 				cLong += " = ";
 				cLong += Functions.AsString(oTemp);
@@ -499,10 +499,10 @@ namespace VulcanRTFuncs
 				cLong += Functions.ValType(oTemp);
 				cLong += ")";
 				Functions.QOut(cLong);
-				if (n2 == 5)
+				if (nType == (uint)Vulcan.UsualType.ARRAY)
 					Functions.ShowArray(oTemp, cNextName);
 			}
-			return n1;
+			return nLen;
 		}
 		
 		/// <summary>
@@ -625,9 +625,7 @@ namespace VulcanRTFuncs
 		/// </returns>
 		public static unsafe void * GetNatDllHandle()
 		{
-			var typeError = typeof(Error);
-			var moduleError = typeError.Module;
-			return (void*) Marshal.GetHINSTANCE((Module) moduleError);
+			return (void*) Marshal.GetHINSTANCE(typeof(Error).Module);
 		}
 		
 		/// <summary>
@@ -1158,7 +1156,7 @@ namespace VulcanRTFuncs
                         var oTmp = a.__GetElement((int) nIndex - 1);
                         if (Vulcan.__Usual.__InexactEquals(oTmp, x))
                         {
-                            nFound = (System.UInt32) nIndex;
+                            nFound = nIndex;
                             break;
                         }
                         else
@@ -1170,14 +1168,14 @@ namespace VulcanRTFuncs
             }
             else
             {
-                for (var nIndex_2 = nStart; nIndex_2 >= nSize; nIndex_2--)
+                for (var nIndex = nStart; nIndex >= nSize; nIndex--)
                 {
                     if (nCount != 0)
                     {
-                        var oTmp_2 = a.__GetElement((int) nIndex_2 - 1);
-                        if (Vulcan.__Usual.__InexactEquals(oTmp_2, x))
+                        var oTmp = a.__GetElement((int) nIndex - 1);
+                        if (Vulcan.__Usual.__InexactEquals(oTmp, x))
                         {
-                            nFound = (System.UInt32) nIndex_2;
+                            nFound = nIndex;
                             break;
                         }
                         else
@@ -1480,16 +1478,16 @@ namespace VulcanRTFuncs
         /// </returns>
         public static System.Boolean IsClassOf(System.String cName, System.String cSuperName)
         {
-            var oType1 = Functions.__FindClass(cName);
-            var oType2 = Functions.__FindClass(cSuperName);
+            var oClass = Functions.__FindClass(cName);
+            var oSuperClass = Functions.__FindClass(cSuperName);
 
-            if (oType1 == null)
+            if (oClass == null)
                 return false;
-            if (oType2 == null)
+            if (oSuperClass == null)
                 return false;
-            if (oType1 == oType2)
+            if (oClass == oSuperClass)
                 return true;
-            return oType1.IsSubclassOf(oType2);
+            return oClass.IsSubclassOf(oSuperClass);
         }
 
         /// <summary>
@@ -1535,7 +1533,7 @@ namespace VulcanRTFuncs
             }
             if (!lResult && Functions.Used())
             {
-                var gbuRecord = Functions.VODBRecordGet();
+                var aRecord = Functions.VODBRecordGet();
                 var aFieldDef = Functions.DBStruct();
                 System.UInt32 ix = 2;
                 System.UInt32 kx = 1;
@@ -1547,7 +1545,7 @@ namespace VulcanRTFuncs
                 lResult = true;
                 for (kx = ix; kx <= fields; kx++)
                 {
-                    if (gbuRecord[(Int32) kx - 1] != 32)
+                    if (aRecord[(Int32) kx - 1] != 32)
                     {
                         lResult = false;
                         break;
