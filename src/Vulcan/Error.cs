@@ -90,7 +90,7 @@ namespace Vulcan {
 		public static Error ArgumentError( string cFuncName, string cArgName, uint  iArgNum, __Array aArgs)
 		{
             // Uses ErrString(1) as the description and otherwise behaves as the overload below.
-            return ArgumentError(cFuncName, cArgName, iArgNum, VulcanRTFuncs.Functions.ErrString(1) , aArgs);
+            return ArgumentError(cFuncName, cArgName, iArgNum, VulcanRTFuncs.Functions.ErrString((uint)GenCodes.EG_ARG) , aArgs);
 		}
 		public static Error ArgumentError( string cFuncName, string cArgName, uint  iArgNum, string cDescription, __Array aArgs)
 		{
@@ -99,7 +99,7 @@ namespace Vulcan {
 			// follow overwrite both, leaving the ArgumentException as InnerException.
 			Error oErr=new Error( new System.ArgumentException() );
 			oErr.Severity = 2;
-			oErr.GenCode =  1;
+			oErr.GenCode = (uint)GenCodes.EG_ARG;
 			oErr.SubSystem = "BASE";
 			oErr.FuncSym = (__Symbol) cFuncName;
 			oErr.Arg = cArgName;
@@ -122,8 +122,8 @@ namespace Vulcan {
             Error oErr     =new Error(ex);
 		    // GenCode 59 and its ErrString text replace the generic settings of Error(Exception),
 		    // while ex stays reachable as InnerException and is printed at the end of Message.
-		    oErr.GenCode   = 59;
-		    oErr.Description = VulcanRTFuncs.Functions.ErrString(59);
+		    oErr.GenCode   = (uint)GenCodes.EG_UNKNOWN;
+		    oErr.Description = VulcanRTFuncs.Functions.ErrString((uint)GenCodes.EG_UNKNOWN);
 		    oErr.Severity  = 2;
 		    return oErr;
 		}
@@ -165,7 +165,7 @@ namespace Vulcan {
 		{
 			Error oErr=new Error(ex);
 			oErr.Severity = 2;
-			oErr.GenCode =  33;
+			oErr.GenCode = (uint)GenCodes.EG_DATATYPE;
 			oErr.SubSystem = "BASE";
 			oErr.FuncSym = (__Symbol)cFuncName;
 			oErr.Description = SR.GetString("DatatypeError");
@@ -180,7 +180,7 @@ namespace Vulcan {
 		{
 			Error oErr=new Error( new System.ArgumentException() );
 			oErr.Severity = 2;
-			oErr.GenCode =  1;
+			oErr.GenCode = (uint)GenCodes.EG_ARG;
 			oErr.SubSystem = "BASE";
 			oErr.FuncSym = (__Symbol) cOpName;
 			// bLeftOperand true gives Arg "left operand" and ArgNum 1, false gives "right operand"
@@ -196,7 +196,7 @@ namespace Vulcan {
 			// Unlike the other argument factories, no Args array is set here.
 			Error oErr=new Error( new System.ArgumentNullException() );
 			oErr.Severity = 2;
-			oErr.GenCode =  1;
+			oErr.GenCode = (uint)GenCodes.EG_ARG;
 			oErr.SubSystem = "BASE";
 			oErr.FuncSym = (__Symbol) cFuncName;
 			oErr.Arg = cArgName;
@@ -266,7 +266,7 @@ namespace Vulcan {
 			// element of Args.
 			Error oErr=new Error( new System.ArgumentException() );
 			oErr.Severity = 2;
-			oErr.GenCode =  1;
+			oErr.GenCode = (uint)GenCodes.EG_ARG;
 			oErr.SubSystem = "BASE";
 			oErr.FuncSym = (__Symbol) cOpName;
 			oErr.Arg = "operand";
@@ -279,7 +279,7 @@ namespace Vulcan {
 		{
 			Error oErr=new Error( new System.InvalidCastException() );
 			oErr.Severity = 2;
-			oErr.GenCode =  33;
+			oErr.GenCode = (uint)GenCodes.EG_DATATYPE;
 			oErr.SubSystem = "BASE";
 			// FuncSym combines the requested type name, e.g. cRequestedType "LOGIC" gives "USUAL
 			// => LOGIC"; ArgTypeType comes from the argument's SystemType and, like
@@ -289,7 +289,7 @@ namespace Vulcan {
 			oErr.ArgNum = 1;
 			oErr.ArgTypeType = arg.SystemType;
 			oErr.ArgTypeReqType = requestedType;
-			oErr.Description = VulcanRTFuncs.Functions.ErrString(33);
+			oErr.Description = VulcanRTFuncs.Functions.ErrString((uint)GenCodes.EG_DATATYPE);
 			oErr.Args = new __Array( new __Usual[]{arg} );
 			return oErr;
 		}
@@ -299,7 +299,7 @@ namespace Vulcan {
 			oErr.Severity = 2;
 			// GenCode 33 as in the conversion factories, but the description comes from the
 			// DatatypeError resource rather than ErrString.
-			oErr.GenCode =  33;
+			oErr.GenCode = (uint)GenCodes.EG_DATATYPE;
 			oErr.SubSystem = "BASE";
 			oErr.FuncSym = (__Symbol)cFuncName;
 			oErr.Arg	= cArgName;

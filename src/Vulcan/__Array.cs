@@ -277,7 +277,7 @@ namespace Vulcan
 				// nesting level.
 				if ( curObj.UsualType != UsualType.ARRAY )
 					// Pass a 1 ("Number of subscripts does not match dimensions of array") error
-					throw new Vulcan.Error( 1) ;
+					throw new Vulcan.Error((uint)GenCodes.EG_ARG) ;
 				_curArr = (__Array) curObj;
 			}
 			// t leaves the loop equal to numIndices, so index[t-1] is the last subscript.
@@ -324,7 +324,7 @@ namespace Vulcan
 					// nesting level.
 					//
 					// Finally the element must be an array (1 is "Number of subscripts does not match dimensions of array")
-					throw new Vulcan.Error( 1) ;
+					throw new Vulcan.Error((uint)GenCodes.EG_ARG) ;
 				_curArr = (__Array) _curObj;
 			}
             // The lock that counts is the one on the innermost array holding the target slot, so
