@@ -208,10 +208,9 @@ namespace Vulcan
 			size = ranks[currentRank - 1];
             array = new __Array( size );
 
-		    int curRank = currentRank;
 		    // At the last rank the slots get default(__Usual); every other level builds a fresh
 		    // nested array per slot through recursion, so no two slots share a sub-array.
-		    if (curRank == ranks.Length)
+		    if (currentRank == ranks.Length)
             {
                 for (t = 1; t <= size; t++)
                 {
@@ -220,12 +219,12 @@ namespace Vulcan
             }
 		    else
 		    {
-		        int r1;
+		        int nextRank;
 
-		        r1 = curRank + 1;
+		        nextRank = currentRank + 1;
 		        for (t = 1; t <= size; t++)
 		        {
-		            array.Add(new __Usual(__ArrayNewHelper(ranks, r1)));
+		            array.Add(new __Usual(__ArrayNewHelper(ranks, nextRank)));
 		        }
 		    }
 		    return array;

@@ -487,11 +487,11 @@ namespace Vulcan
         /// </summary>
         public static unsafe void __ReleasePSZs(object o, EventArgs args)
         {
-            foreach (DictionaryEntry x2 in _pszlist)
+            foreach (DictionaryEntry entry in _pszlist)
             {
                 try
                 {
-                    ((PszPointer)x2.Value).Free();
+                    ((PszPointer)entry.Value).Free();
                 }
                 catch
                 {
