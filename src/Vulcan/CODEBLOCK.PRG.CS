@@ -55,7 +55,7 @@ public abstract class Codeblock : ICodeblock
 	[DebuggerStepThrough]
     protected static __Usual _BlockArg(__Usual[] args, int index)
     {
-        return index >= args.Length ? __Usual._NIL : args[index + 1 - 1];
+        return index >= args.Length ? __Usual._NIL : args[index];
     }
 
     /// <inheritdoc />

@@ -1735,7 +1735,7 @@ namespace Vulcan
                     }
                     else
                     {
-                        if (t.IsPointer && (object)v != null &&
+                        if (t.IsPointer && v != null &&
                             v.GetType() == typeof(System.Reflection.Pointer))
                         {
                             _usualType = UsualType.PTR;
