@@ -82,12 +82,9 @@ namespace Vulcan
         /// </summary>
         public string Accept()
         {
-            AcceptDialog d = this;
-            string result = "";
-
-            d.ShowDialog();
-            result = InputText.Text;
-            d.Dispose();
+            ShowDialog();
+            string result = InputText.Text;
+            Dispose();
             return result;
         }
 

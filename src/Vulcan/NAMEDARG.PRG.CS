@@ -12,7 +12,6 @@ public class NamedArg
 
     public NamedArg(string symArgName, __Usual uValue)
     {
-        ArgName = "";
         ArgName = symArgName;
         Value = uValue;
     }
