@@ -20,7 +20,7 @@ namespace Vulcan
     public unsafe bool IsEmpty
     {
     get {
-      bool bDone = true;
+      bool lEmpty = true;
       if(this.m_value != null) {
       int i = 1;
       for(; true; ) {
@@ -28,12 +28,12 @@ namespace Vulcan
         if (chOne == 0) break;
         i++;
         if ((chOne != ' ') && (chOne != '\r') && (chOne != '\n') && (chOne != '\t')) {
-        bDone = false;
+        lEmpty = false;
         break;
         }
       }
       }
-      return bDone;
+      return lEmpty;
     }
     }
     
