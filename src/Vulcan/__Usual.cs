@@ -449,7 +449,7 @@ namespace Vulcan
                 else if (u._usualType == UsualType.LOGIC)
                     lReturn = u._valueNoGC.l ? 1 : 0;
                 else if (u._usualType == UsualType.PTR)
-                    lReturn = ((IntPtr)u._valueNoGC.p).ToInt32();
+                    lReturn = u._valueNoGC.p.ToInt32();
                 else if (u._usualType == UsualType.NIL)
                     lReturn = 0;
                 else
@@ -481,7 +481,7 @@ namespace Vulcan
                 else if ((u._usualType == UsualType.LOGIC))
                     lReturn = (u._valueNoGC.l) ? (uint)1 : (uint)0;
                 else if (u._usualType == UsualType.PTR)
-                    lReturn = (uint)((IntPtr)u._valueNoGC.p).ToInt32();
+                    lReturn = (uint)u._valueNoGC.p.ToInt32();
                 else if (u._usualType == UsualType.NIL)
                     lReturn = 0;
                 else
@@ -846,7 +846,7 @@ namespace Vulcan
                 else if (rightOperandType == UsualType.INT64)
                     uReturn = (__Usual)(leftOperand._valueNoGC.i - rightOperand._valueNoGC.i64);
                 else if (rightOperandType == UsualType.FLOAT)
-                    uReturn = (__Usual)((__VOFloat)(leftOperand._valueNoGC.i) - (__VOFloat)(rightOperand._valueNoGC.f));
+                    uReturn = (__Usual)((__VOFloat)(leftOperand._valueNoGC.i) - rightOperand._valueNoGC.f);
                 else
                     throw Error.UsualBinaryOpError("-", false, SR.GetString("ArgNotNumeric"), leftOperand, rightOperand);
             else if (leftOperandType == UsualType.INT64)
@@ -855,7 +855,7 @@ namespace Vulcan
                 else if (rightOperandType == UsualType.INT64)
                     uReturn = (__Usual)(leftOperand._valueNoGC.i64 - rightOperand._valueNoGC.i64);
                 else if (rightOperandType == UsualType.FLOAT)
-                    uReturn = (__Usual)((__VOFloat)(leftOperand._valueNoGC.i64) - (__VOFloat)(rightOperand._valueNoGC.f));
+                    uReturn = (__Usual)((__VOFloat)(leftOperand._valueNoGC.i64) - rightOperand._valueNoGC.f);
                 else
                     throw Error.UsualBinaryOpError("-", false, SR.GetString("ArgNotNumeric"), leftOperand, rightOperand);
             else if (leftOperandType == UsualType.FLOAT)
@@ -864,7 +864,7 @@ namespace Vulcan
                 else if (rightOperandType == UsualType.INT64)
                     uReturn = (__Usual)(leftOperand._valueNoGC.f - (__VOFloat)rightOperand._valueNoGC.i64);
                 else if (rightOperandType == UsualType.FLOAT)
-                    uReturn = (__Usual)(leftOperand._valueNoGC.f - (__VOFloat)rightOperand._valueNoGC.f);
+                    uReturn = (__Usual)(leftOperand._valueNoGC.f - rightOperand._valueNoGC.f);
                 else
                     throw Error.UsualBinaryOpError("-", false, SR.GetString("ArgNotNumeric"), leftOperand, rightOperand);
             else if (leftOperandType == UsualType.STRING)
@@ -959,7 +959,7 @@ namespace Vulcan
                 else if (rightOperandType == UsualType.INT64)
                     uReturn = (__Usual)(leftOperand._valueNoGC.i % rightOperand._valueNoGC.i64);
                 else if (rightOperandType == UsualType.FLOAT)
-                    uReturn = (__Usual)((__VOFloat)(leftOperand._valueNoGC.i) % (__VOFloat)(rightOperand._valueNoGC.f));
+                    uReturn = (__Usual)((__VOFloat)(leftOperand._valueNoGC.i) % rightOperand._valueNoGC.f);
                 else
                     throw Error.UsualBinaryOpError("%", false, SR.GetString("ArgNotNumeric"), leftOperand, rightOperand);
             else if (leftOperandType == UsualType.INT64)
@@ -1460,7 +1460,7 @@ namespace Vulcan
                 else if (tCode == TypeCode.Int64)
                 {
                     _usualType = UsualType.INT64;
-                    _valueNoGC.i64 = (long)((Int64)v);
+                    _valueNoGC.i64 = (Int64)v;
                 }
                 else if (tCode == TypeCode.SByte)
                 {
@@ -1624,12 +1624,12 @@ namespace Vulcan
                 else if (tCode == TypeCode.Int32)
                 {
                     _usualType = UsualType.INT;
-                    _valueNoGC.i = (int)((Int32)v);
+                    _valueNoGC.i = (Int32)v;
                 }
                 else if (tCode == TypeCode.Int64)
                 {
                     _usualType = UsualType.INT64;
-                    _valueNoGC.i64 = (long)((Int64)v);
+                    _valueNoGC.i64 = (Int64)v;
                 }
                 else if (tCode == TypeCode.SByte)
                 {
