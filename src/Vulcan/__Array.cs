@@ -208,10 +208,9 @@ namespace Vulcan
 			size = ranks[currentRank - 1];
             array = new __Array( size );
 
-		    int curRank = currentRank;
 		    // At the last rank the slots get default(__Usual); every other level builds a fresh
 		    // nested array per slot through recursion, so no two slots share a sub-array.
-		    if (curRank == ranks.Length)
+		    if (currentRank == ranks.Length)
             {
                 for (t = 1; t <= size; t++)
                 {
@@ -220,12 +219,12 @@ namespace Vulcan
             }
 		    else
 		    {
-		        int r1;
+		        int nextRank;
 
-		        r1 = curRank + 1;
+		        nextRank = currentRank + 1;
 		        for (t = 1; t <= size; t++)
 		        {
-		            array.Add(new __Usual(__ArrayNewHelper(ranks, r1)));
+		            array.Add(new __Usual(__ArrayNewHelper(ranks, nextRank)));
 		        }
 		    }
 		    return array;
@@ -277,7 +276,7 @@ namespace Vulcan
 				// nesting level.
 				if ( curObj.UsualType != UsualType.ARRAY )
 					// Pass a 1 ("Number of subscripts does not match dimensions of array") error
-					throw new Vulcan.Error( 1) ;
+					throw new Vulcan.Error((uint)GenCodes.EG_ARG) ;
 				_curArr = (__Array) curObj;
 			}
 			// t leaves the loop equal to numIndices, so index[t-1] is the last subscript.
@@ -324,7 +323,7 @@ namespace Vulcan
 					// nesting level.
 					//
 					// Finally the element must be an array (1 is "Number of subscripts does not match dimensions of array")
-					throw new Vulcan.Error( 1) ;
+					throw new Vulcan.Error((uint)GenCodes.EG_ARG) ;
 				_curArr = (__Array) _curObj;
 			}
             // The lock that counts is the one on the innermost array holding the target slot, so
