@@ -180,14 +180,7 @@ public class OleAutoObject
                 args = new object[1] ;
             }
             args[args.Length - 1] =  __Usual.ToObject(uValue);
-            try
-            {
-                oType.InvokeMember(cName, BindingFlags, null , oComObject,  args);
-            }
-            catch (Exception e )
-            {
-                throw  e;
-            }
+            oType.InvokeMember(cName, BindingFlags, null , oComObject,  args);
         }
         return ;
     }

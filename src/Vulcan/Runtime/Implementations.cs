@@ -36,17 +36,9 @@ namespace Vulcan.Runtime
 				// Guess the name
 				string s = typeof(MacroCompilerWrapper).Assembly.FullName;
 				s = "VulcanMacroCompiler" + s.Substring(s.IndexOf(','));
-				// Now load the assembly
-				try
-				{
-					assembly = System.Reflection.Assembly.Load(s);
-				}
-				catch
-				{
-					// A failed load is passed on, so State.MacroCompiler records the failure and
-					// stays null instead of holding a compiler that cannot compile.
-					throw;
-				}
+				// Now load the assembly. A failed load is passed on, so State.MacroCompiler records
+				// the failure and stays null instead of holding a compiler that cannot compile.
+				assembly = System.Reflection.Assembly.Load(s);
 			}
 			if (assembly != null)
 			{
