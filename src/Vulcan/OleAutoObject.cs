@@ -328,11 +328,11 @@ public class OleAutoObject
                 }
                 catch (ArgumentException)
                 {
-                    throw Error.VOError( 1u, cMsg, "args", 4u, new __Array(args) );
+                    throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, "args", 4u, new __Array(args) );
                 }
                 catch (System.Reflection.TargetException)
                 {
-                    throw Error.VOError( 1u, cMsg, "args", 4u, new __Array(args) );
+                    throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, "args", 4u, new __Array(args) );
                 }
                 catch (MissingMethodException)
                 {
@@ -340,7 +340,7 @@ public class OleAutoObject
                 }
                 catch (Exception)
                 {
-                    throw Error.VOError( 1u, cMsg, "args", 4u, new __Array(args) );
+                    throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, "args", 4u, new __Array(args) );
                 }
 
             }
@@ -403,7 +403,7 @@ public class OleAutoObject
                             }
                             if (!fFound)
                             {
-                                throw Error.VOError( 1u, cMsg, namedParameter, (uint)i, new __Array(new __Usual[] { __Usual.op_Implicit((object)oNamed) }) );
+                                throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, namedParameter, (uint)i, new __Array(new __Usual[] { __Usual.op_Implicit((object)oNamed) }) );
                             }
                         }
                         else
@@ -452,11 +452,11 @@ public class OleAutoObject
                         }
                         catch (ArgumentException)
                         {
-                            throw Error.VOError( 1u, cMsg, cMsg, 1u, new __Array(args) );
+                            throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, cMsg, 1u, new __Array(args) );
                         }
                         catch (System.Reflection.TargetException)
                         {
-                            throw Error.VOError( 1u, cMsg, cMsg, 1u, new __Array(args) );
+                            throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, cMsg, 1u, new __Array(args) );
                         }
                         catch (MissingMethodException)
                         {
@@ -469,7 +469,7 @@ public class OleAutoObject
                     }
                     if (!fOk)
                     {
-                        throw Error.VOError( 1u, cMsg, cMsg, 1u, new __Array(args) );
+                        throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, cMsg, 1u, new __Array(args) );
                     }
                 }
             }

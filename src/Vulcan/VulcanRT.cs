@@ -543,7 +543,7 @@ namespace Vulcan
                 return (__Usual)this.Subtract((double)days);
             else if (days.IsDate)
                 return (__Usual)this.Subtract((__VODate)days);
-            throw new Error(1u, "days", SR.GetString(SR.Date_Subtract));
+            throw new Error((uint)Vulcan.Runtime.GenCodes.EG_ARG, "days", SR.GetString(SR.Date_Subtract));
         }
 
         public int Subtract(__VODate d)
@@ -581,7 +581,7 @@ namespace Vulcan
             else if (days.IsFloat)
                 return this.Add((double)days);
             else
-                throw new Error(1u, "days", SR.GetString(SR.Date_Add));
+                throw new Error((uint)Vulcan.Runtime.GenCodes.EG_ARG, "days", SR.GetString(SR.Date_Add));
         }
 
         #endregion
@@ -943,7 +943,7 @@ namespace Vulcan
             }
             else
             {
-                throw new Error(1u, "n", SR.GetString(SR.ArgNotNumeric));
+                throw new Error((uint)Vulcan.Runtime.GenCodes.EG_ARG, "n", SR.GetString(SR.ArgNotNumeric));
             }
             return retVal;
         }
@@ -1186,7 +1186,7 @@ namespace Vulcan
             }
             else
             {
-                throw new Error(1u, "n", SR.GetString(SR.ArgNotNumeric));
+                throw new Error((uint)Vulcan.Runtime.GenCodes.EG_ARG, "n", SR.GetString(SR.ArgNotNumeric));
             }
             return retVal;
         }

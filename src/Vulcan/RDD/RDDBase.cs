@@ -2377,7 +2377,7 @@ namespace Vulcan.RDD
 
             this.SysName(ref err.SubSystem);
             err.Severity = 2; // Error
-            err.GenCode = 1; // indicates we passed an argument that was inappropriate. (See EG_ARG in Gencodes.vh)
+            err.GenCode = (uint)GenCodes.EG_ARG; // indicates we passed an argument that was inappropriate.
             err.SubCode = (uint)subcode;
             err.FileName = m_dbfName;
         }
@@ -2389,7 +2389,7 @@ namespace Vulcan.RDD
 
             this.SysName(ref err.SubSystem);
             err.Severity = 2; // Error
-            err.GenCode = 1; // indicates we passed an argument that was inappropriate.
+            err.GenCode = (uint)GenCodes.EG_ARG; // indicates we passed an argument that was inappropriate.
             err.SubCode = (uint)subcode;
             err.FileName = m_dbfName;
             // The offending value travels in Args as a one-element array; AddField passes the
@@ -2404,7 +2404,7 @@ namespace Vulcan.RDD
 
             this.SysName(ref err.SubSystem);
             err.Severity = 2; // Error
-            err.GenCode = 1; // indicates we passed an argument that was inappropriate.
+            err.GenCode = (uint)GenCodes.EG_ARG; // indicates we passed an argument that was inappropriate.
             err.SubCode = (uint)subcode;
             err.FileName = m_dbfName;
             err.InnerExcept = ex;
@@ -2421,7 +2421,7 @@ namespace Vulcan.RDD
 
             this.SysName(ref err.SubSystem);
             err.Severity = 2; // Error
-            err.GenCode = 33; // See gencode.vh
+            err.GenCode = (uint)GenCodes.EG_DATATYPE;
             err.SubCode = (uint)subcode;
             err.FileName = m_dbfName;
             // Records the type that was received and the type that was required, in place of an

@@ -120,7 +120,7 @@ namespace Vulcan.Runtime {
 		{
 			ErrorInfo errInfo = new ErrorInfo();
 			errInfo.SubCode = (uint) errCode;
-			errInfo.GenCode = 32u;
+			errInfo.GenCode = (uint)GenCodes.EG_CORRUPTION;
 			errInfo.raise();
 			throw new Error(errInfo);
 		}

@@ -355,8 +355,8 @@ namespace Vulcan.Runtime
                         _MacroCompiler = null;
                         ErrInfo.Description = ex.Message;
                         ErrInfo.SubSystem = "VulcanRT";
-                        ErrInfo.GenCode = 32;
-                        ErrInfo.SubCode = 1030;
+                        ErrInfo.GenCode = (uint)GenCodes.EG_CORRUPTION;
+                        ErrInfo.SubCode = (uint)SubCodes.EDB_CREATEINSTANCE;
                         ErrInfo.Severity = 3;
                         ErrInfo.CanDefault = false;
                     }
