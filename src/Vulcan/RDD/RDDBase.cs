@@ -2128,10 +2128,10 @@ namespace Vulcan.RDD
                 {
                     if (State.MacroCompiler != null)
                     {
-                        bool vulcanSynta = false;
+                        bool isCodeblock = false;
                         // The macro compiler receives the syntax mode set through
                         // DBI_VO_MACRO_SYNTAX.
-                        this.m_valResult = State.MacroCompiler.Compile(lpbExpr, m_voCompatibleMacroSyntax, null, ref vulcanSynta);
+                        this.m_valResult = State.MacroCompiler.Compile(lpbExpr, m_voCompatibleMacroSyntax, null, ref isCodeblock);
                         fResult = true;
                     }
                     else
@@ -2583,7 +2583,7 @@ namespace Vulcan.RDD
         /// </summary>
         public uint RT_AutoShare
         {
-            get { return (uint)(int)State.AutoShare; }
+            get { return (uint)State.AutoShare; }
         }
 
         #endregion
@@ -2633,7 +2633,7 @@ namespace Vulcan.RDD
 
         public static uint RT_DosCodePage
         {
-            get { return (uint)State.DosCodePage; }
+            get { return State.DosCodePage; }
         }
 
         #endregion
@@ -2794,7 +2794,7 @@ namespace Vulcan.RDD
 
         public static uint RT_WinCodePage
         {
-            get { return (uint)State.WinCodePage; }
+            get { return State.WinCodePage; }
         }
 
         #endregion
