@@ -35,21 +35,15 @@ public class OleAutoObject
 
     public static object OleIvarGet(object oObject, string strName)
     {
-        object oRetVal;
-        oRetVal = __OleIvarGet(oObject, oObject.GetType(), strName, null);
-        return oRetVal;
+        return __OleIvarGet(oObject, oObject.GetType(), strName, null);
     }
     public static object OleIvarGet(object oObject, string symName, __Usual[] dims)
     {
-        object oRetVal;
-        oRetVal = __OleIvarGet(oObject, oObject.GetType() , symName,dims);
-        return oRetVal;
+        return __OleIvarGet(oObject, oObject.GetType() , symName,dims);
     }
     public static object OleIvarGet(object oObject, string symName, __Usual index)
     {
-        object oRetVal;
-        oRetVal = __OleIvarGet(oObject, oObject.GetType() , symName, new __Usual[] { index});
-        return oRetVal;
+        return __OleIvarGet(oObject, oObject.GetType() , symName, new __Usual[] { index});
     }
     public int dwVars
     {
@@ -148,8 +142,7 @@ public class OleAutoObject
 
     public static void __OleIVarPut(object oComObject, Type oType, string cName, __Usual uValue, __Usual[] dims)
     {
-        string cMsg = "";
-        cMsg = "VULCAN.OLEAUTOOBJECT:__OLEIVARPUT";
+        string cMsg = "VULCAN.OLEAUTOOBJECT:__OLEIVARPUT";
         if (oComObject == null)
         {
             throw Error.NullArgumentError( cMsg, nameof(oComObject), 1 );
@@ -207,9 +200,7 @@ public class OleAutoObject
     }
     public static object OleUnWrapObject(object oObject)
     {
-        object oRetVal;
-        oRetVal =  OleUnWrapObject(oObject, oObject == null ? null : oObject.GetType());
-        return oRetVal;
+        return OleUnWrapObject(oObject, oObject == null ? null : oObject.GetType());
     }
     public static object OleUnWrapObject(object oObject, Type t)
     {
@@ -292,9 +283,7 @@ public class OleAutoObject
     public static unsafe object OleSend(object oComObject, Type oType, string cName, __Usual[] args)
     {
         object oRetVal = null;
-        string cMsg = "";
-
-        cMsg = "VULCAN.OLEAUTOOBJECT:OLESEND";
+        string cMsg = "VULCAN.OLEAUTOOBJECT:OLESEND";
         if (oComObject == null)
         {
             throw Error.NullArgumentError( "VULCAN.OLEAUTOOBJECT:OLESEND", nameof(oComObject), 1 );
@@ -519,8 +508,7 @@ public class OleAutoObject
     public static object __OleIvarGet(object oComObject, Type oType, string cName, __Usual[] dims)
     {
         object oRetVal;
-        string cMsg = "";
-        cMsg = "VULCAN.OLEAUTOOBJECT:__OLEIVARGET";
+        string cMsg = "VULCAN.OLEAUTOOBJECT:__OLEIVARGET";
         if (oComObject == null)
             throw Error.NullArgumentError( cMsg, nameof(oComObject), 1);
 
