@@ -351,18 +351,18 @@ public class OleAutoObject
                 {
                     System.Reflection.ParameterInfo oParam;
                     string namedParameter = "";
-                    int cSize = aParams.Length;
-                    int num;
+                    int nParams = aParams.Length;
+                    int nArgs;
 
                     object[] oArg;
-                    oArg = new object[cSize];
+                    oArg = new object[nParams];
                     if (args != null)
-                        num = Math.Min(args.Length, cSize);
+                        nArgs = Math.Min(args.Length, nParams);
                     else
-                        num = 0;
-                    int nUsed = num;
+                        nArgs = 0;
+                    int nUsed = nArgs;
 
-                    for (int i = 1; i <= num; i++)
+                    for (int i = 1; i <= nArgs; i++)
                     {
                         object oVar;
                         oVar = OleAutoObject.OleUnWrapObject(__Usual.ToObject(args[i-1]));
@@ -380,7 +380,7 @@ public class OleAutoObject
                             var oNamed = (NamedArg) oVar;
                             namedParameter = oNamed.ArgName;
                             bool fFound = false;
-                            for (int j = 1; j <= cSize; j++)
+                            for (int j = 1; j <= nParams; j++)
                             {
                                 oParam = aParams[j-1];
                                 if (String.Compare(oParam.Name, namedParameter, System.StringComparison.OrdinalIgnoreCase) == 0)
@@ -401,7 +401,7 @@ public class OleAutoObject
                         }
                     }
                     //set all non-used parameters with defaults:
-                    for (int i = nUsed + 1; i <= cSize; i++)
+                    for (int i = nUsed + 1; i <= nParams; i++)
                     {
                         if (oArg[i-1] == null)
                         {
@@ -414,7 +414,7 @@ public class OleAutoObject
                     {
                         oRetVal = oMethodInfo.Invoke(oComObject,oArg);
                         fOk = true;
-                        for (int i = 1; i <= num; i++)
+                        for (int i = 1; i <= nArgs; i++)
                         {
                             oParam = aParams[i-1];
                             if ((oParam.Attributes & System.Reflection.ParameterAttributes.Out) != 0)
