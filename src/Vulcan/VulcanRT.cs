@@ -915,8 +915,7 @@ namespace Vulcan
 
         public static __VOFloat operator ++(__VOFloat val)
         {
-            var n = new __VOFloat(((__VOFloat)val._value + new __VOFloat(1, 0, 0)).Value, val._digits, val._decimals);
-            return n;
+            return new __VOFloat(((__VOFloat)val._value + new __VOFloat(1, 0, 0)).Value, val._digits, val._decimals);
         }
         #endregion
 
@@ -1009,8 +1008,7 @@ namespace Vulcan
 
         public static __VOFloat operator -(__VOFloat val)
         {
-            var n = new __VOFloat(-1 * val._value, val._digits, val._decimals);
-            return n;
+            return new __VOFloat(-1 * val._value, val._digits, val._decimals);
         }
 
         public long ToInt64(IFormatProvider provider)
@@ -1019,8 +1017,7 @@ namespace Vulcan
         }
         public static __VOFloat operator +(__VOFloat val)
         {
-            var n = val;
-            return n;
+            return val;
         }
 
         public int ToInt32(IFormatProvider provider)
@@ -1206,8 +1203,7 @@ namespace Vulcan
 
         public static __VOFloat operator --(__VOFloat val)
         {
-            var n = new __VOFloat(((__VOFloat)val._value - new __VOFloat(1, 0, 0)).Value, val._digits, val._decimals);
-            return n;
+            return new __VOFloat(((__VOFloat)val._value - new __VOFloat(1, 0, 0)).Value, val._digits, val._decimals);
         }
         public static __VOFloat operator +(__VOFloat f, __VOFloat n)
         {
