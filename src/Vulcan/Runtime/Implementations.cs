@@ -16,7 +16,7 @@ namespace Vulcan.Runtime
 		}
 
 		private object oMc   = null;
-		private System.Reflection.MethodInfo mi;
+		private System.Reflection.MethodInfo compileMethod;
 
 		internal MacroCompilerWrapper()
 		{
@@ -44,7 +44,7 @@ namespace Vulcan.Runtime
 			{
 				Type t = assembly.GetType("Vulcan.MacroCompiler");
 				oMc = t.InvokeMember(null, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.CreateInstance | System.Reflection.BindingFlags.DeclaredOnly, null, null, null);
-				mi = oMc.GetType().GetMethod("Compile");
+				compileMethod = oMc.GetType().GetMethod("Compile");
 			}
 		}
 		public ICodeblock Compile(string macro, bool voCompatibleSyntax, System.Reflection.Module module, ref bool isCodeblock)
@@ -52,7 +52,7 @@ namespace Vulcan.Runtime
 			object o = null;
 			try
 			{
-				o = mi.Invoke(oMc, new object[] { macro, voCompatibleSyntax, module });
+				o = compileMethod.Invoke(oMc, new object[] { macro, voCompatibleSyntax, module });
 			}
 			catch (System.Reflection.TargetInvocationException e)
 			{
