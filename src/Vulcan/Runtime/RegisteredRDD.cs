@@ -27,13 +27,13 @@ namespace Vulcan.Runtime
         static RegisteredRDD()
         {
             RDDs = new Hashtable();
-            Add(new RegisteredRDD("VulcanRDD", (__Usual)"DBF", "Vulcan.RDD.DBF"));
-            Add(new RegisteredRDD("VulcanRDD", (__Usual)"CAVODBF", "Vulcan.RDD.DBF"));
-            Add(new RegisteredRDD("VulcanRDD", (__Usual)"DBFNTX", "Vulcan.RDD.DBFNTX"));
-            Add(new RegisteredRDD("VulcanRDD", (__Usual)"DBFBLOB", "Vulcan.RDD.DBFBLOB"));
-            Add(new RegisteredRDD("VulcanRDD", (__Usual)"DBFMEMO", "Vulcan.RDD.DBFMEMO"));
-            Add(new RegisteredRDD("VulcanDBFCDX", (__Usual)"_DBFCDX", "Vulcan.RDD._DBFCDX"));
-            Add(new RegisteredRDD("VulcanDBFFPT", (__Usual)"DBFCDX", "Vulcan.RDD.DBFCDX"));
+            Add(new RegisteredRDD("VulcanRDD", "DBF", "Vulcan.RDD.DBF"));
+            Add(new RegisteredRDD("VulcanRDD", "CAVODBF", "Vulcan.RDD.DBF"));
+            Add(new RegisteredRDD("VulcanRDD", "DBFNTX", "Vulcan.RDD.DBFNTX"));
+            Add(new RegisteredRDD("VulcanRDD", "DBFBLOB", "Vulcan.RDD.DBFBLOB"));
+            Add(new RegisteredRDD("VulcanRDD", "DBFMEMO", "Vulcan.RDD.DBFMEMO"));
+            Add(new RegisteredRDD("VulcanDBFCDX", "_DBFCDX", "Vulcan.RDD._DBFCDX"));
+            Add(new RegisteredRDD("VulcanDBFFPT", "DBFCDX", "Vulcan.RDD.DBFCDX"));
         }
 
         /// <summary>
@@ -57,9 +57,7 @@ namespace Vulcan.Runtime
 
         public static bool Add(RegisteredRDD oRDD)
         {
-            string cName = "";
-
-            cName = oRDD.RddName.ToUpperInvariant();
+            string cName = oRDD.RddName.ToUpperInvariant();
             // An existing name is kept and the new entry ignored, so the first registration wins.
             if (RDDs.ContainsKey(cName))
             {
