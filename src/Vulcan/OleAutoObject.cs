@@ -286,7 +286,7 @@ public class OleAutoObject
         string cMsg = "VULCAN.OLEAUTOOBJECT:OLESEND";
         if (oComObject == null)
         {
-            throw Error.NullArgumentError( "VULCAN.OLEAUTOOBJECT:OLESEND", nameof(oComObject), 1 );
+            throw Error.NullArgumentError( cMsg, nameof(oComObject), 1 );
         }
 
 
