@@ -135,8 +135,7 @@ namespace Vulcan.RDD
 		}
 		
 		public override void Lock(long position, long length){
-			bool r = false;
-			r = LockFile(hnd, (int) position, (int) (position >> 32), (int) length, (int) (length >> 32));
+			bool r = LockFile(hnd, (int) position, (int) (position >> 32), (int) length, (int) (length >> 32));
 			if (r == false)
 				throw new IOException ("Lock: File lock failed");
 		}
