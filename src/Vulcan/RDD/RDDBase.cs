@@ -2726,7 +2726,7 @@ namespace Vulcan.RDD
 
         #endregion
 
-        #region RT_NetwareLocking
+        #region RT_HPLocking
         public static bool RT_HPLocking
         {
             get { return State.HPLocking; }
