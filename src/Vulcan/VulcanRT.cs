@@ -543,7 +543,7 @@ namespace Vulcan
                 return (__Usual)this.Subtract((double)days);
             else if (days.IsDate)
                 return (__Usual)this.Subtract((__VODate)days);
-            throw new Error(1u, "days", SR.GetString(SR.Date_Subtract));
+            throw new Error((uint)Vulcan.Runtime.GenCodes.EG_ARG, "days", SR.GetString(SR.Date_Subtract));
         }
 
         public int Subtract(__VODate d)
@@ -581,7 +581,7 @@ namespace Vulcan
             else if (days.IsFloat)
                 return this.Add((double)days);
             else
-                throw new Error(1u, "days", SR.GetString(SR.Date_Add));
+                throw new Error((uint)Vulcan.Runtime.GenCodes.EG_ARG, "days", SR.GetString(SR.Date_Add));
         }
 
         #endregion
@@ -915,8 +915,7 @@ namespace Vulcan
 
         public static __VOFloat operator ++(__VOFloat val)
         {
-            var n = new __VOFloat(((__VOFloat)val._value + new __VOFloat(1, 0, 0)).Value, val._digits, val._decimals);
-            return n;
+            return new __VOFloat(((__VOFloat)val._value + new __VOFloat(1, 0, 0)).Value, val._digits, val._decimals);
         }
         #endregion
 
@@ -943,7 +942,7 @@ namespace Vulcan
             }
             else
             {
-                throw new Error(1u, "n", SR.GetString(SR.ArgNotNumeric));
+                throw new Error((uint)Vulcan.Runtime.GenCodes.EG_ARG, "n", SR.GetString(SR.ArgNotNumeric));
             }
             return retVal;
         }
@@ -1009,8 +1008,7 @@ namespace Vulcan
 
         public static __VOFloat operator -(__VOFloat val)
         {
-            var n = new __VOFloat(-1 * val._value, val._digits, val._decimals);
-            return n;
+            return new __VOFloat(-1 * val._value, val._digits, val._decimals);
         }
 
         public long ToInt64(IFormatProvider provider)
@@ -1019,8 +1017,7 @@ namespace Vulcan
         }
         public static __VOFloat operator +(__VOFloat val)
         {
-            var n = val;
-            return n;
+            return val;
         }
 
         public int ToInt32(IFormatProvider provider)
@@ -1186,7 +1183,7 @@ namespace Vulcan
             }
             else
             {
-                throw new Error(1u, "n", SR.GetString(SR.ArgNotNumeric));
+                throw new Error((uint)Vulcan.Runtime.GenCodes.EG_ARG, "n", SR.GetString(SR.ArgNotNumeric));
             }
             return retVal;
         }
@@ -1206,8 +1203,7 @@ namespace Vulcan
 
         public static __VOFloat operator --(__VOFloat val)
         {
-            var n = new __VOFloat(((__VOFloat)val._value - new __VOFloat(1, 0, 0)).Value, val._digits, val._decimals);
-            return n;
+            return new __VOFloat(((__VOFloat)val._value - new __VOFloat(1, 0, 0)).Value, val._digits, val._decimals);
         }
         public static __VOFloat operator +(__VOFloat f, __VOFloat n)
         {

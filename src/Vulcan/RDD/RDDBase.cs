@@ -2128,10 +2128,10 @@ namespace Vulcan.RDD
                 {
                     if (State.MacroCompiler != null)
                     {
-                        bool vulcanSynta = false;
+                        bool isCodeblock = false;
                         // The macro compiler receives the syntax mode set through
                         // DBI_VO_MACRO_SYNTAX.
-                        this.m_valResult = State.MacroCompiler.Compile(lpbExpr, m_voCompatibleMacroSyntax, null, ref vulcanSynta);
+                        this.m_valResult = State.MacroCompiler.Compile(lpbExpr, m_voCompatibleMacroSyntax, null, ref isCodeblock);
                         fResult = true;
                     }
                     else
@@ -2377,7 +2377,7 @@ namespace Vulcan.RDD
 
             this.SysName(ref err.SubSystem);
             err.Severity = 2; // Error
-            err.GenCode = 1; // indicates we passed an argument that was inappropriate. (See EG_ARG in Gencodes.vh)
+            err.GenCode = (uint)GenCodes.EG_ARG; // indicates we passed an argument that was inappropriate.
             err.SubCode = (uint)subcode;
             err.FileName = m_dbfName;
         }
@@ -2389,7 +2389,7 @@ namespace Vulcan.RDD
 
             this.SysName(ref err.SubSystem);
             err.Severity = 2; // Error
-            err.GenCode = 1; // indicates we passed an argument that was inappropriate.
+            err.GenCode = (uint)GenCodes.EG_ARG; // indicates we passed an argument that was inappropriate.
             err.SubCode = (uint)subcode;
             err.FileName = m_dbfName;
             // The offending value travels in Args as a one-element array; AddField passes the
@@ -2404,7 +2404,7 @@ namespace Vulcan.RDD
 
             this.SysName(ref err.SubSystem);
             err.Severity = 2; // Error
-            err.GenCode = 1; // indicates we passed an argument that was inappropriate.
+            err.GenCode = (uint)GenCodes.EG_ARG; // indicates we passed an argument that was inappropriate.
             err.SubCode = (uint)subcode;
             err.FileName = m_dbfName;
             err.InnerExcept = ex;
@@ -2421,7 +2421,7 @@ namespace Vulcan.RDD
 
             this.SysName(ref err.SubSystem);
             err.Severity = 2; // Error
-            err.GenCode = 33; // See gencode.vh
+            err.GenCode = (uint)GenCodes.EG_DATATYPE;
             err.SubCode = (uint)subcode;
             err.FileName = m_dbfName;
             // Records the type that was received and the type that was required, in place of an
@@ -2583,7 +2583,7 @@ namespace Vulcan.RDD
         /// </summary>
         public uint RT_AutoShare
         {
-            get { return (uint)(int)State.AutoShare; }
+            get { return (uint)State.AutoShare; }
         }
 
         #endregion
@@ -2633,7 +2633,7 @@ namespace Vulcan.RDD
 
         public static uint RT_DosCodePage
         {
-            get { return (uint)State.DosCodePage; }
+            get { return State.DosCodePage; }
         }
 
         #endregion
@@ -2726,7 +2726,7 @@ namespace Vulcan.RDD
 
         #endregion
 
-        #region RT_NetwareLocking
+        #region RT_HPLocking
         public static bool RT_HPLocking
         {
             get { return State.HPLocking; }
@@ -2794,7 +2794,7 @@ namespace Vulcan.RDD
 
         public static uint RT_WinCodePage
         {
-            get { return (uint)State.WinCodePage; }
+            get { return State.WinCodePage; }
         }
 
         #endregion

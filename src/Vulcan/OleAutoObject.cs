@@ -35,21 +35,15 @@ public class OleAutoObject
 
     public static object OleIvarGet(object oObject, string strName)
     {
-        object oRetVal;
-        oRetVal = __OleIvarGet(oObject, oObject.GetType(), strName, null);
-        return oRetVal;
+        return __OleIvarGet(oObject, oObject.GetType(), strName, null);
     }
     public static object OleIvarGet(object oObject, string symName, __Usual[] dims)
     {
-        object oRetVal;
-        oRetVal = __OleIvarGet(oObject, oObject.GetType() , symName,dims);
-        return oRetVal;
+        return __OleIvarGet(oObject, oObject.GetType() , symName,dims);
     }
     public static object OleIvarGet(object oObject, string symName, __Usual index)
     {
-        object oRetVal;
-        oRetVal = __OleIvarGet(oObject, oObject.GetType() , symName, new __Usual[] { index});
-        return oRetVal;
+        return __OleIvarGet(oObject, oObject.GetType() , symName, new __Usual[] { index});
     }
     public int dwVars
     {
@@ -148,8 +142,7 @@ public class OleAutoObject
 
     public static void __OleIVarPut(object oComObject, Type oType, string cName, __Usual uValue, __Usual[] dims)
     {
-        string cMsg = "";
-        cMsg = "VULCAN.OLEAUTOOBJECT:__OLEIVARPUT";
+        string cMsg = "VULCAN.OLEAUTOOBJECT:__OLEIVARPUT";
         if (oComObject == null)
         {
             throw Error.NullArgumentError( cMsg, nameof(oComObject), 1 );
@@ -180,14 +173,7 @@ public class OleAutoObject
                 args = new object[1] ;
             }
             args[args.Length - 1] =  __Usual.ToObject(uValue);
-            try
-            {
-                oType.InvokeMember(cName, BindingFlags, null , oComObject,  args);
-            }
-            catch (Exception e )
-            {
-                throw  e;
-            }
+            oType.InvokeMember(cName, BindingFlags, null , oComObject,  args);
         }
         return ;
     }
@@ -214,9 +200,7 @@ public class OleAutoObject
     }
     public static object OleUnWrapObject(object oObject)
     {
-        object oRetVal;
-        oRetVal =  OleUnWrapObject(oObject, oObject == null ? null : oObject.GetType());
-        return oRetVal;
+        return OleUnWrapObject(oObject, oObject == null ? null : oObject.GetType());
     }
     public static object OleUnWrapObject(object oObject, Type t)
     {
@@ -299,12 +283,10 @@ public class OleAutoObject
     public static unsafe object OleSend(object oComObject, Type oType, string cName, __Usual[] args)
     {
         object oRetVal = null;
-        string cMsg = "";
-
-        cMsg = "VULCAN.OLEAUTOOBJECT:OLESEND";
+        string cMsg = "VULCAN.OLEAUTOOBJECT:OLESEND";
         if (oComObject == null)
         {
-            throw Error.NullArgumentError( "VULCAN.OLEAUTOOBJECT:OLESEND", nameof(oComObject), 1 );
+            throw Error.NullArgumentError( cMsg, nameof(oComObject), 1 );
         }
 
 
@@ -335,11 +317,11 @@ public class OleAutoObject
                 }
                 catch (ArgumentException)
                 {
-                    throw Error.VOError( 1u, cMsg, "args", 4u, new __Array(args) );
+                    throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, "args", 4u, new __Array(args) );
                 }
                 catch (System.Reflection.TargetException)
                 {
-                    throw Error.VOError( 1u, cMsg, "args", 4u, new __Array(args) );
+                    throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, "args", 4u, new __Array(args) );
                 }
                 catch (MissingMethodException)
                 {
@@ -347,7 +329,7 @@ public class OleAutoObject
                 }
                 catch (Exception)
                 {
-                    throw Error.VOError( 1u, cMsg, "args", 4u, new __Array(args) );
+                    throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, "args", 4u, new __Array(args) );
                 }
 
             }
@@ -369,18 +351,18 @@ public class OleAutoObject
                 {
                     System.Reflection.ParameterInfo oParam;
                     string namedParameter = "";
-                    int cSize = aParams.Length;
-                    int num;
+                    int nParams = aParams.Length;
+                    int nArgs;
 
                     object[] oArg;
-                    oArg = new object[cSize];
+                    oArg = new object[nParams];
                     if (args != null)
-                        num = Math.Min(args.Length, cSize);
+                        nArgs = Math.Min(args.Length, nParams);
                     else
-                        num = 0;
-                    int nUsed = num;
+                        nArgs = 0;
+                    int nUsed = nArgs;
 
-                    for (int i = 1; i <= num; i++)
+                    for (int i = 1; i <= nArgs; i++)
                     {
                         object oVar;
                         oVar = OleAutoObject.OleUnWrapObject(__Usual.ToObject(args[i-1]));
@@ -398,7 +380,7 @@ public class OleAutoObject
                             var oNamed = (NamedArg) oVar;
                             namedParameter = oNamed.ArgName;
                             bool fFound = false;
-                            for (int j = 1; j <= cSize; j++)
+                            for (int j = 1; j <= nParams; j++)
                             {
                                 oParam = aParams[j-1];
                                 if (String.Compare(oParam.Name, namedParameter, System.StringComparison.OrdinalIgnoreCase) == 0)
@@ -410,7 +392,7 @@ public class OleAutoObject
                             }
                             if (!fFound)
                             {
-                                throw Error.VOError( 1u, cMsg, namedParameter, (uint)i, new __Array(new __Usual[] { __Usual.op_Implicit((object)oNamed) }) );
+                                throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, namedParameter, (uint)i, new __Array(new __Usual[] { __Usual.op_Implicit((object)oNamed) }) );
                             }
                         }
                         else
@@ -419,7 +401,7 @@ public class OleAutoObject
                         }
                     }
                     //set all non-used parameters with defaults:
-                    for (int i = nUsed + 1; i <= cSize; i++)
+                    for (int i = nUsed + 1; i <= nParams; i++)
                     {
                         if (oArg[i-1] == null)
                         {
@@ -432,7 +414,7 @@ public class OleAutoObject
                     {
                         oRetVal = oMethodInfo.Invoke(oComObject,oArg);
                         fOk = true;
-                        for (int i = 1; i <= num; i++)
+                        for (int i = 1; i <= nArgs; i++)
                         {
                             oParam = aParams[i-1];
                             if ((oParam.Attributes & System.Reflection.ParameterAttributes.Out) != 0)
@@ -459,11 +441,11 @@ public class OleAutoObject
                         }
                         catch (ArgumentException)
                         {
-                            throw Error.VOError( 1u, cMsg, cMsg, 1u, new __Array(args) );
+                            throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, cMsg, 1u, new __Array(args) );
                         }
                         catch (System.Reflection.TargetException)
                         {
-                            throw Error.VOError( 1u, cMsg, cMsg, 1u, new __Array(args) );
+                            throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, cMsg, 1u, new __Array(args) );
                         }
                         catch (MissingMethodException)
                         {
@@ -476,7 +458,7 @@ public class OleAutoObject
                     }
                     if (!fOk)
                     {
-                        throw Error.VOError( 1u, cMsg, cMsg, 1u, new __Array(args) );
+                        throw Error.VOError( (uint)GenCodes.EG_ARG, cMsg, cMsg, 1u, new __Array(args) );
                     }
                 }
             }
@@ -526,8 +508,7 @@ public class OleAutoObject
     public static object __OleIvarGet(object oComObject, Type oType, string cName, __Usual[] dims)
     {
         object oRetVal;
-        string cMsg = "";
-        cMsg = "VULCAN.OLEAUTOOBJECT:__OLEIVARGET";
+        string cMsg = "VULCAN.OLEAUTOOBJECT:__OLEIVARGET";
         if (oComObject == null)
             throw Error.NullArgumentError( cMsg, nameof(oComObject), 1);
 

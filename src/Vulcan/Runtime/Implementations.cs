@@ -16,7 +16,7 @@ namespace Vulcan.Runtime
 		}
 
 		private object oMc   = null;
-		private System.Reflection.MethodInfo mi;
+		private System.Reflection.MethodInfo compileMethod;
 
 		internal MacroCompilerWrapper()
 		{
@@ -36,23 +36,15 @@ namespace Vulcan.Runtime
 				// Guess the name
 				string s = typeof(MacroCompilerWrapper).Assembly.FullName;
 				s = "VulcanMacroCompiler" + s.Substring(s.IndexOf(','));
-				// Now load the assembly
-				try
-				{
-					assembly = System.Reflection.Assembly.Load(s);
-				}
-				catch
-				{
-					// A failed load is passed on, so State.MacroCompiler records the failure and
-					// stays null instead of holding a compiler that cannot compile.
-					throw;
-				}
+				// Now load the assembly. A failed load is passed on, so State.MacroCompiler records
+				// the failure and stays null instead of holding a compiler that cannot compile.
+				assembly = System.Reflection.Assembly.Load(s);
 			}
 			if (assembly != null)
 			{
 				Type t = assembly.GetType("Vulcan.MacroCompiler");
 				oMc = t.InvokeMember(null, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.CreateInstance | System.Reflection.BindingFlags.DeclaredOnly, null, null, null);
-				mi = oMc.GetType().GetMethod("Compile");
+				compileMethod = oMc.GetType().GetMethod("Compile");
 			}
 		}
 		public ICodeblock Compile(string macro, bool voCompatibleSyntax, System.Reflection.Module module, ref bool isCodeblock)
@@ -60,7 +52,7 @@ namespace Vulcan.Runtime
 			object o = null;
 			try
 			{
-				o = mi.Invoke(oMc, new object[] { macro, voCompatibleSyntax, module });
+				o = compileMethod.Invoke(oMc, new object[] { macro, voCompatibleSyntax, module });
 			}
 			catch (System.Reflection.TargetInvocationException e)
 			{
