@@ -1,15 +1,16 @@
 /*
- * Predefined code blocks for error handling, plus a base object class. Each BreakArg, SilentError
- * and ErrorBlockHandler block takes one argument and passes it to the runtime's _Break. The
- * TrueBlock classes take no argument and always return true. Within each kind the blocks differ
- * only in name. VObject gives subclasses a Destroy hook that its finalizer also calls.
+ * Predefined code blocks for the DB functions, each named after the function that uses it, plus
+ * a base object class. Each ...ErrorBlock (and UnusedBreakArgBlock) takes one argument and passes
+ * it to the runtime's _Break. The ...ForBlock, ...WhileBlock and UnusedTrueBlock classes take no
+ * argument and always return true. Within each kind the blocks differ only in name. VObject gives
+ * subclasses a Destroy hook that its finalizer also calls.
  */
 namespace Codeblocks
 {
     using System.Diagnostics;
     using Vulcan;
 
-    internal sealed class BreakArgBlock : Codeblock
+    internal sealed class DBAppErrorBlock : Codeblock
     {
         /// <summary>
         /// Returns whatever the runtime's _Break gives back for the value.
@@ -23,16 +24,16 @@ namespace Codeblocks
         }
 
         /// <summary>
-        /// The base value is 1 here and 0 for the TrueBlock classes, matching how many arguments
+        /// The base value is 1 here and 0 for the always-true blocks, matching how many arguments
         /// each Eval reads.
         /// </summary>
         [DebuggerNonUserCode]
-        internal BreakArgBlock() : base(1)
+        internal DBAppErrorBlock() : base(1)
         {
         }
     }
 
-    internal sealed class BreakArgBlock2 : Codeblock
+    internal sealed class DBJoinErrorBlock : Codeblock
     {
         private __Usual BreakArg(__Usual o) { return VulcanRTFuncs.Functions._Break(o); }
 
@@ -42,16 +43,12 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal BreakArgBlock2() : base(1)
+        internal DBJoinErrorBlock() : base(1)
         {
         }
     }
 
-    /// <summary>
-    /// Despite its name, this block does the same as the BreakArg blocks: it calls _Break on its
-    /// first argument.
-    /// </summary>
-    internal sealed class SilentErrorBlock : Codeblock
+    internal sealed class DBAppSDFErrorBlock : Codeblock
     {
         private __Usual BreakArg(__Usual o) { return VulcanRTFuncs.Functions._Break(o); }
 
@@ -61,12 +58,12 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal SilentErrorBlock() : base(1)
+        internal DBAppSDFErrorBlock() : base(1)
         {
         }
     }
 
-    internal sealed class SilentErrorBlock2 : Codeblock
+    internal sealed class DBCopyErrorBlock : Codeblock
     {
         private __Usual BreakArg(__Usual o) { return VulcanRTFuncs.Functions._Break(o); }
 
@@ -76,12 +73,12 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal SilentErrorBlock2() : base(1)
+        internal DBCopyErrorBlock() : base(1)
         {
         }
     }
 
-    internal sealed class BreakArgBlock5 : Codeblock
+    internal sealed class DBCopyDelimErrorBlock : Codeblock
     {
         private __Usual BreakArg(__Usual o) { return VulcanRTFuncs.Functions._Break(o); }
 
@@ -91,12 +88,12 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal BreakArgBlock5() : base(1)
+        internal DBCopyDelimErrorBlock() : base(1)
         {
         }
     }
 
-    internal sealed class SilentErrorBlock3 : Codeblock
+    internal sealed class DBCopySDFErrorBlock : Codeblock
     {
         private __Usual BreakArg(__Usual o) { return VulcanRTFuncs.Functions._Break(o); }
 
@@ -106,7 +103,7 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal SilentErrorBlock3() : base(1)
+        internal DBCopySDFErrorBlock() : base(1)
         {
         }
     }
@@ -114,7 +111,7 @@ namespace Codeblocks
     /// <summary>
     /// Same body as the other one-argument blocks.
     /// </summary>
-    internal sealed class ErrorBlockHandler : Codeblock
+    internal sealed class DBCopyXStructErrorBlock : Codeblock
     {
         private __Usual BreakArg(__Usual o) { return VulcanRTFuncs.Functions._Break(o); }
 
@@ -124,12 +121,12 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal ErrorBlockHandler() : base(1)
+        internal DBCopyXStructErrorBlock() : base(1)
         {
         }
     }
 
-    internal sealed class TrueBlock : Codeblock
+    internal sealed class DBJoinForBlock : Codeblock
     {
         private __Usual ReturnTrue() { return true; }
 
@@ -140,12 +137,12 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal TrueBlock() : base(0)
+        internal DBJoinForBlock() : base(0)
         {
         }
     }
 
-    internal sealed class BreakArgBlock8 : Codeblock
+    internal sealed class UnusedBreakArgBlock : Codeblock
     {
         private __Usual BreakArg(__Usual o) { return VulcanRTFuncs.Functions._Break(o); }
 
@@ -155,12 +152,12 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal BreakArgBlock8() : base(1)
+        internal UnusedBreakArgBlock() : base(1)
         {
         }
     }
 
-    internal sealed class TrueBlock2 : Codeblock
+    internal sealed class UnusedTrueBlock : Codeblock
     {
         private __Usual ReturnTrue() { return true; }
 
@@ -170,12 +167,12 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal TrueBlock2() : base(0)
+        internal UnusedTrueBlock() : base(0)
         {
         }
     }
 
-    internal sealed class BreakArgBlock9 : Codeblock
+    internal sealed class DBSortErrorBlock : Codeblock
     {
         private __Usual BreakArg(__Usual o) { return VulcanRTFuncs.Functions._Break(o); }
 
@@ -185,12 +182,12 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal BreakArgBlock9() : base(1)
+        internal DBSortErrorBlock() : base(1)
         {
         }
     }
 
-    internal sealed class TrueBlock3 : Codeblock
+    internal sealed class DBTotalWhileBlock : Codeblock
     {
         private __Usual ReturnTrue() { return true; }
 
@@ -200,12 +197,12 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal TrueBlock3() : base(0)
+        internal DBTotalWhileBlock() : base(0)
         {
         }
     }
 
-    internal sealed class TrueBlock4 : Codeblock
+    internal sealed class DBTotalForBlock : Codeblock
     {
         private __Usual ReturnTrue() { return true; }
 
@@ -215,7 +212,7 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal TrueBlock4() : base(0)
+        internal DBTotalForBlock() : base(0)
         {
         }
     }

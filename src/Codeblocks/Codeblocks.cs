@@ -5,7 +5,7 @@ using Vulcan;
 namespace Codeblocks
 {
 	[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-	internal sealed class BreakBlockOne : Codeblock
+	internal sealed class DBTotalErrorBlock : Codeblock
 	{
 		private __Usual BreakWith(__Usual o)
 		{
@@ -14,19 +14,19 @@ namespace Codeblocks
 
 		public override __Usual Eval(params __Usual[] a)
 		{
-			BreakBlockOne block = this;
+			DBTotalErrorBlock block = this;
 			return block.BreakWith(Codeblock._BlockArg(a, 0));
 		}
 
 		[DebuggerNonUserCode]
-		internal BreakBlockOne()
+		internal DBTotalErrorBlock()
 			: base(1)
 		{
 		}
 	}
 
 	[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-	internal sealed class BreakBlockTwo : Codeblock
+	internal sealed class UnusedBreakBlock : Codeblock
 	{
 		private __Usual BreakWith(__Usual o)
 		{
@@ -35,19 +35,19 @@ namespace Codeblocks
 
 		public override __Usual Eval(params __Usual[] a)
 		{
-			BreakBlockTwo block = this;
+			UnusedBreakBlock block = this;
 			return block.BreakWith(Codeblock._BlockArg(a, 0));
 		}
 
 		[DebuggerNonUserCode]
-		internal BreakBlockTwo()
+		internal UnusedBreakBlock()
 			: base(1)
 		{
 		}
 	}
 
 	[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-	internal sealed class BreakBlockThree : Codeblock
+	internal sealed class DBCreateErrorBlock : Codeblock
 	{
 		private __Usual BreakWith(__Usual o)
 		{
@@ -56,12 +56,12 @@ namespace Codeblocks
 
 		public override __Usual Eval(params __Usual[] a)
 		{
-			BreakBlockThree block = this;
+			DBCreateErrorBlock block = this;
 			return block.BreakWith(Codeblock._BlockArg(a, 0));
 		}
 
 		[DebuggerNonUserCode]
-		internal BreakBlockThree()
+		internal DBCreateErrorBlock()
 			: base(1)
 		{
 		}

@@ -87,13 +87,13 @@ namespace VulcanRTFuncs
 			// A supplied WHILE condition forces REST scope, so processing starts at the current
 			// record instead of the top.
 			if (IsNil(uCobWhile))
-				uCobWhile = (__Usual)(Codeblock)new Codeblocks.TrueBlock3();
+				uCobWhile = (__Usual)(Codeblock)new Codeblocks.DBTotalWhileBlock();
 			else
 				lRest = true;
-			// A missing FOR block is replaced by Codeblocks.TrueBlock4 so the inner loop can
+			// A missing FOR block is replaced by Codeblocks.DBTotalForBlock so the inner loop can
 			// evaluate the FOR test unconditionally.
 			if (IsNil(uCobFor))
-				uCobFor = (__Usual)(Codeblock)new Codeblocks.TrueBlock4();
+				uCobFor = (__Usual)(Codeblock)new Codeblocks.DBTotalForBlock();
 			// REST defaults to false only after the WHILE and NEXT rules have had a chance to set
 			// it.
 			if (IsNil(lRest))
@@ -141,7 +141,7 @@ namespace VulcanRTFuncs
 			__Array aFieldsToTotal = ArrayNew(new __Usual[] {(int)cntFields});
 			// Swaps in a break-raising error block; the previous block is kept so it can receive
 			// any caught error and be restored before returning.
-			oldError = (__Usual)__ErrorBlockNoWarning((Codeblock)new Codeblocks.BreakBlockOne());
+			oldError = (__Usual)__ErrorBlockNoWarning((Codeblock)new Codeblocks.DBTotalErrorBlock());
 			try
 			{
 				// EnterBeginSequence is paired with ExitBeginSequence in the finally, so the exit
@@ -1106,7 +1106,7 @@ namespace VulcanRTFuncs
 			Default(ref lRest, (__Usual)false);
 			// Installs a break-raising error block whose previous value is restored at the end and
 			// receives any caught error.
-			__Usual oldError = (__Usual)__ErrorBlockNoWarning((Codeblock)new Codeblocks.BreakArgBlock9());
+			__Usual oldError = (__Usual)__ErrorBlockNoWarning((Codeblock)new Codeblocks.DBSortErrorBlock());
 			__Array aStruct;
 			_FIELDNAMES fnTarget = default(_FIELDNAMES);
 			_FIELDNAMES fnSort = default(_FIELDNAMES);
@@ -1345,7 +1345,7 @@ namespace VulcanRTFuncs
 			bool bResult = default;
 			// Installs a break-raising error block; the previous block is restored at the end and
 			// receives any caught error.
-			oldError = (__Usual)__ErrorBlockNoWarning((Codeblock)new Codeblocks.BreakArgBlock5());
+			oldError = (__Usual)__ErrorBlockNoWarning((Codeblock)new Codeblocks.DBCopyDelimErrorBlock());
 			try
 			{
 				CompilerServices.EnterBeginSequence();

@@ -504,7 +504,7 @@ namespace VulcanRTFuncs
             string cAlias = "";
             bool lAnsi = SetAnsi();
             uint nArea = VODBGetSelect();
-            __Usual oError = (__Usual)__ErrorBlockNoWarning(new Codeblocks.SilentErrorBlock3());
+            __Usual oError = (__Usual)__ErrorBlockNoWarning(new Codeblocks.DBCopySDFErrorBlock());
             __Array aStruct;
             uint nNewArea = 0;
             bool lRet = false;

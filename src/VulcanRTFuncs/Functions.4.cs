@@ -440,7 +440,7 @@ namespace VulcanRTFuncs
 		}
 
 		public static bool DBCopyXStruct(string cFile) {
-			Codeblock errHandler = (Codeblock)__ErrorBlockNoWarning((Codeblock)new Codeblocks.ErrorBlockHandler());
+			Codeblock errHandler = (Codeblock)__ErrorBlockNoWarning((Codeblock)new Codeblocks.DBCopyXStructErrorBlock());
 			uint nArea = default(uint);
 			bool lRet = false;
 			try {

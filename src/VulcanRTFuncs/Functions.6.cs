@@ -141,7 +141,7 @@ namespace VulcanRTFuncs
 			{
 				DBCloseArea();
 			}
-			__Usual cbErrorBlock = __ErrorBlockNoWarning(new BreakBlockThree());
+			__Usual cbErrorBlock = __ErrorBlockNoWarning(new DBCreateErrorBlock());
 			try
 			{
 				Vulcan.Internal.CompilerServices.EnterBeginSequence();

@@ -89,7 +89,7 @@ public sealed partial class Functions {
 				}
 			}
 			bool setAnsi = SetAnsi();
-			__Usual e = (__Usual) __ErrorBlockNoWarning((Codeblock) new Codeblocks.BreakArgBlock());
+			__Usual e = (__Usual) __ErrorBlockNoWarning((Codeblock) new Codeblocks.DBAppErrorBlock());
 			try {
 				IL.CompilerServices.EnterBeginSequence();
 				try {

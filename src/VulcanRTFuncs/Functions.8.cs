@@ -178,7 +178,7 @@ namespace VulcanRTFuncs
 			bool scoreBoard = SetAnsi();
 			UInt32 num = VODBGetSelect();
 			bool success = false;
-			Vulcan.__Usual oldBlock = (Vulcan.__Usual)__ErrorBlockNoWarning((Vulcan.Codeblock)new Codeblocks.SilentErrorBlock2());
+			Vulcan.__Usual oldBlock = (Vulcan.__Usual)__ErrorBlockNoWarning((Vulcan.Codeblock)new Codeblocks.DBCopyErrorBlock());
 			Vulcan.__Array tt;
 			UInt32 nInNumber = 0u;
 			try {

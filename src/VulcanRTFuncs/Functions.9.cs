@@ -489,8 +489,8 @@ public sealed partial class Functions {
       }
     }
     if (IsNil(uCobFor))
-      uCobFor = (Vulcan.__Usual)(Vulcan.Codeblock)new Codeblocks.TrueBlock();
-    Vulcan.__Usual cbOldError = (Vulcan.__Usual)__ErrorBlockNoWarning((Vulcan.Codeblock)new Codeblocks.BreakArgBlock2());
+      uCobFor = (Vulcan.__Usual)(Vulcan.Codeblock)new Codeblocks.DBJoinForBlock();
+    Vulcan.__Usual cbOldError = (Vulcan.__Usual)__ErrorBlockNoWarning((Vulcan.Codeblock)new Codeblocks.DBJoinErrorBlock());
     uint nSelect = 0;
     uint nFrom;
     Vulcan._JOINLIST joinList = default(Vulcan._JOINLIST);

@@ -582,7 +582,7 @@ if (a!=null && a.Length > 0)
 } } } } } }
 
 bool lOldAnsi = SetAnsi();
-Codeblock error = (Codeblock)__ErrorBlockNoWarning(new Codeblocks.SilentErrorBlock());
+Codeblock error = (Codeblock)__ErrorBlockNoWarning(new Codeblocks.DBAppSDFErrorBlock());
 
 var lRetVal = false;
 uint nFromArea = VODBGetSelect();
