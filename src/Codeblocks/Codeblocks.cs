@@ -14,8 +14,7 @@ namespace Codeblocks
 
 		public override __Usual Eval(params __Usual[] a)
 		{
-			DBTotalErrorBlock block = this;
-			return block.BreakWith(Codeblock._BlockArg(a, 0));
+			return this.BreakWith(Codeblock._BlockArg(a, 0));
 		}
 
 		[DebuggerNonUserCode]
@@ -35,8 +34,7 @@ namespace Codeblocks
 
 		public override __Usual Eval(params __Usual[] a)
 		{
-			UnusedBreakBlock block = this;
-			return block.BreakWith(Codeblock._BlockArg(a, 0));
+			return this.BreakWith(Codeblock._BlockArg(a, 0));
 		}
 
 		[DebuggerNonUserCode]
@@ -56,8 +54,7 @@ namespace Codeblocks
 
 		public override __Usual Eval(params __Usual[] a)
 		{
-			DBCreateErrorBlock block = this;
-			return block.BreakWith(Codeblock._BlockArg(a, 0));
+			return this.BreakWith(Codeblock._BlockArg(a, 0));
 		}
 
 		[DebuggerNonUserCode]
