@@ -179,7 +179,7 @@ internal class FileFinder
 		if (curFile > 0)
 		{
 			aFiles[curFile - 1].Refresh();
-			wAttr = (uint) ((int) aFiles[curFile - 1].Attributes);
+			wAttr = (uint) aFiles[curFile - 1].Attributes;
 		}
 
 		return wAttr;

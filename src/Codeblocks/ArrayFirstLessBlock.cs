@@ -36,7 +36,7 @@ namespace Codeblocks
             // __GetElement takes a zero-based index, so 0 is the first element; both arguments
             // must hold __Array values for the casts, and < is the __Usual operator, e.g. rows
             // starting 3 and 5 yield true.
-            return (__Usual)(((__Array)x).__GetElement(0) < ((__Array)y).__GetElement(0));
+            return ((__Array)x).__GetElement(0) < ((__Array)y).__GetElement(0);
         }
 
 
