@@ -43,7 +43,7 @@ namespace BrateRa.Exe {
 		// Einstieg
 		[STAThread]
 		public static int Start(string[] asCmdLine) {
-            Module1.InitializeRuntime();
+            RuntimeInit.InitializeRuntime();
             string sKopf = "\r\n\r\n"+"Copyright (c) 2013 Max Mustermann, Musterstadt.\r\n\r\n" +"http://www.mustermann.example/GCR";
 
             int iErgebnis;

@@ -6,7 +6,7 @@ using Vulcan.Runtime;
 using VulcanRTFuncs;
 
 
-	internal class Module1 
+	internal class RuntimeInit 
 	{
 
 		internal static void InitializeRuntime()
