@@ -89,7 +89,7 @@ public sealed partial class Functions {
 				}
 			}
 			bool lAnsi = SetAnsi();
-			__Usual cbOldError = (__Usual) __ErrorBlockNoWarning((Codeblock) new Codeblocks.BreakArgBlock());
+			__Usual cbOldError = (__Usual) __ErrorBlockNoWarning((Codeblock) new Codeblocks.DBAppErrorBlock());
 			try {
 				IL.CompilerServices.EnterBeginSequence();
 				try {

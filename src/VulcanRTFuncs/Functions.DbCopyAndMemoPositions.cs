@@ -178,7 +178,7 @@ namespace VulcanRTFuncs
 			bool lAnsi = SetAnsi();
 			UInt32 nSourceArea = VODBGetSelect();
 			bool success = false;
-			Vulcan.__Usual oldBlock = (Vulcan.__Usual)__ErrorBlockNoWarning((Vulcan.Codeblock)new Codeblocks.SilentErrorBlock2());
+			Vulcan.__Usual oldBlock = (Vulcan.__Usual)__ErrorBlockNoWarning((Vulcan.Codeblock)new Codeblocks.DBCopyErrorBlock());
 			Vulcan.__Array aTargetStruct;
 			UInt32 nTargetArea = 0u;
 			try {
