@@ -25,7 +25,7 @@ namespace Codeblocks
 	}
 
 	[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
-	internal sealed class UnusedBreakBlock : Codeblock
+	internal sealed class BreakBlock : Codeblock
 	{
 		private __Usual BreakWith(__Usual o)
 		{
@@ -38,7 +38,7 @@ namespace Codeblocks
 		}
 
 		[DebuggerNonUserCode]
-		internal UnusedBreakBlock()
+		internal BreakBlock()
 			: base(1)
 		{
 		}

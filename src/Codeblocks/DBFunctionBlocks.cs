@@ -1,7 +1,7 @@
 /*
  * Predefined code blocks for the DB functions, each named after the function that uses it, plus
- * a base object class. Each ...ErrorBlock (and UnusedBreakArgBlock) takes one argument and passes
- * it to the runtime's _Break. The ...ForBlock, ...WhileBlock and UnusedTrueBlock classes take no
+ * a base object class. Each ...ErrorBlock (and BreakArgBlock) takes one argument and passes
+ * it to the runtime's _Break. The ...ForBlock, ...WhileBlock and TrueBlock classes take no
  * argument and always return true. Within each kind the blocks differ only in name. VObject gives
  * subclasses a Destroy hook that its finalizer also calls.
  */
@@ -142,7 +142,7 @@ namespace Codeblocks
         }
     }
 
-    internal sealed class UnusedBreakArgBlock : Codeblock
+    internal sealed class BreakArgBlock : Codeblock
     {
         private __Usual BreakArg(__Usual o) { return VulcanRTFuncs.Functions._Break(o); }
 
@@ -152,12 +152,12 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal UnusedBreakArgBlock() : base(1)
+        internal BreakArgBlock() : base(1)
         {
         }
     }
 
-    internal sealed class UnusedTrueBlock : Codeblock
+    internal sealed class TrueBlock : Codeblock
     {
         private __Usual ReturnTrue() { return true; }
 
@@ -167,7 +167,7 @@ namespace Codeblocks
         }
 
         [DebuggerNonUserCode]
-        internal UnusedTrueBlock() : base(0)
+        internal TrueBlock() : base(0)
         {
         }
     }
