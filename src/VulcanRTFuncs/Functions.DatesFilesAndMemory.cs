@@ -8,7 +8,8 @@ using Vulcan.Runtime;
 namespace VulcanRTFuncs
 {
 	/// <summary>
-	/// Functions that the other parts of the class call and that had no body of their own.
+	/// Small array, string and number functions, date reading, work-area commands, low-level
+	/// file reads and writes, memory blocks, showing a bitmap, and macro and environment helpers.
 	/// </summary>
 	public sealed partial class Functions
 	{
