@@ -75,7 +75,7 @@ namespace VulcanRTFuncs
 			uint dwArea = 0u;
 			// Receives the work area of the newly created target file through VODBSelect below;
 			// the cleanup closes an area only when this is non-zero.
-			uint dwPos = 0u;
+			uint targetWa = 0u;
 			// Initialised to default so the catch block can pass it to _freeFieldNames even when
 			// the failure happens before allocation.
 			_FIELDNAMES fnTo = default(_FIELDNAMES);
@@ -122,19 +122,13 @@ namespace VulcanRTFuncs
 			// loop can read them by number.
 			__Array aFieldsT = new __Array();
 			uint cntFields = Len(aFields);
+			// The 1-based counter i is mapped to the 0-based array index i - 1; the same
+			// pattern is used in every loop below.
+			for (uint i = 1u; i <= cntFields; i += 1)
 			{
-				uint _temp;
-				// The 1-based counter i is mapped to the 0-based array index i - 1; the same
-				// pattern is used in every loop below.
-				for (_temp = 1u; _temp <= cntFields; _temp += 1)
-				{
-					#pragma warning disable 219
-					uint i = _temp;
-					#pragma warning restore 219
-					// Names are trimmed before lookup, so " AMOUNT " matches the field AMOUNT; an
-					// unknown name yields position 0.
-					AAdd(aFieldsT, FieldPos(AllTrim((string)((__Array)aFields).__GetElement((int)i - 1))));
-				}
+				// Names are trimmed before lookup, so " AMOUNT " matches the field AMOUNT; an
+				// unknown name yields position 0.
+				AAdd(aFieldsT, FieldPos(AllTrim((string)((__Array)aFields).__GetElement((int)i - 1))));
 			}
 			// One accumulator per requested field; all of them are reset to 0 at the start of each
 			// key group.
@@ -157,24 +151,18 @@ namespace VulcanRTFuncs
 					// and after every write to the target.
 					dwArea = VODBGetSelect();
 					// The target structure is rebuilt from the source fields, leaving out those
-					// whose info value for code 2 equals "M"; each entry holds the field name and
-					// the info values for codes 2, 3 and 4.
+					// whose type (DBS_TYPE) is "M"; each entry holds the field name, type, length
+					// and decimals.
 					aStruct = new __Array();
 					cntFields = FCount();
+					for (uint i = 1u; i <= cntFields; i += 1)
 					{
-						uint _temp;
-						for (_temp = 1u; _temp <= cntFields; _temp += 1)
-						{
-							#pragma warning disable 219
-							uint i = _temp;
-							#pragma warning restore 219
-							if (__Usual.__InexactNotEquals(DBFieldInfo(new __Usual[] {2, i}), "M"))
-								AAdd(aStruct, new __Array(new __Usual[] {FieldName(i), DBFieldInfo(new __Usual[] {2, i}), DBFieldInfo(new __Usual[] {3, i}), DBFieldInfo(new __Usual[] {4, i})}));
-						}
+						if (__Usual.__InexactNotEquals(DBFieldInfo(new __Usual[] {(int)Vulcan.RDD.DBFieldInfo.DBS_TYPE, i}), "M"))
+							AAdd(aStruct, new __Array(new __Usual[] {FieldName(i), DBFieldInfo(new __Usual[] {(int)Vulcan.RDD.DBFieldInfo.DBS_TYPE, i}), DBFieldInfo(new __Usual[] {(int)Vulcan.RDD.DBFieldInfo.DBS_LEN, i}), DBFieldInfo(new __Usual[] {(int)Vulcan.RDD.DBFieldInfo.DBS_DEC, i})}));
 					}
 					// some fields?
 					if (Empty(aStruct))
-						throw MakeBreakException(BuildArgError(5u, 3u));
+						throw MakeBreakException(BuildArgError((uint)Vulcan.UsualType.ARRAY, 3u));
 					// The field-name list built from the target structure drives VODBTransRec and
 					// must be freed on both the success and the error path.
 					fnTo = _allocFieldNames(aStruct);
@@ -186,8 +174,8 @@ namespace VulcanRTFuncs
 					// reselected next.
 					DBCreate(new __Usual[] {cFile, aStruct, xDriver, true});
 					// Switches back to the source area and stores the previously selected area,
-					// the new target, in dwPos.
-					VODBSelect(dwArea, ref dwPos);
+					// the new target, in targetWa.
+					VODBSelect(dwArea, ref targetWa);
 					cnt = Len(aFieldsT);
 					// Each pass of the outer loop handles one run of consecutive records sharing a
 					// key value. It stops at end of file, when the NEXT count reaches 0, or when
@@ -197,7 +185,7 @@ namespace VulcanRTFuncs
 						// Records whether this group already has a target record; the first
 						// FOR-matching record creates it, and later matches only add to the
 						// totals.
-						bool bRetryOld = false;
+						bool groupHasRecord = false;
 						AFill(aFieldsToTotal, 0);
 						// remember the key value
 						__Usual last = Eval((Codeblock)bKey);
@@ -212,27 +200,21 @@ namespace VulcanRTFuncs
 							if ((bool)Eval((Codeblock)uCobFor))
 							{
 								// don't change the target's record buffer until we know we need it
-								if (!bRetryOld)
+								if (!groupHasRecord)
 								{
 									// Copies the current source record into the target through
 									// fnTo, so the non-totalled fields of the new record come from
 									// the group's first matching record.
-									bRtVal = VODBTransRec(dwPos, fnTo);
-									bRetryOld = true;
+									bRtVal = VODBTransRec(targetWa, fnTo);
+									groupHasRecord = true;
 								}
 								// total the current record
+								for (uint i = 1u; i <= cnt; i += 1)
 								{
-									uint _temp;
-									for (_temp = 1u; _temp <= cnt; _temp += 1)
-									{
-										#pragma warning disable 219
-										uint i = _temp;
-										#pragma warning restore 219
-										// Adds the current record's value of each listed field to
-										// its accumulator, reading from the source area, which is
-										// still selected.
-										aFieldsToTotal.__SetElement(aFieldsToTotal.__GetElement((int)i - 1) + FieldGet((uint)aFieldsT.__GetElement((int)i - 1)), (int)i - 1);
-									}
+									// Adds the current record's value of each listed field to
+									// its accumulator, reading from the source area, which is
+									// still selected.
+									aFieldsToTotal.__SetElement(aFieldsToTotal.__GetElement((int)i - 1) + FieldGet((uint)aFieldsT.__GetElement((int)i - 1)), (int)i - 1);
 								}
 							}
 							// Moves to the next record; the loop condition then re-evaluates WHILE
@@ -241,22 +223,16 @@ namespace VulcanRTFuncs
 							DBSkip(new __Usual[] {(int)1, false});
 						}
 						// add total to file
-						if (bRetryOld)
+						if (groupHasRecord)
 						{
 							// Selects the target so the totals overwrite the fields of the record
 							// just appended by VODBTransRec, then returns to the source. Example:
 							// keys A, A, B with amounts 10, 5, 7 give target records A = 15 and B
 							// = 7. A group with no FOR match adds nothing to the target.
-							VODBSetSelect((int)dwPos);
+							VODBSetSelect((int)targetWa);
+							for (uint i = 1u; i <= cnt; i += 1)
 							{
-								uint _temp;
-								for (_temp = 1u; _temp <= cnt; _temp += 1)
-								{
-									#pragma warning disable 219
-									uint i = _temp;
-									#pragma warning restore 219
-									FieldPut(aFieldsT.__GetElement((int)i - 1), aFieldsToTotal.__GetElement((int)i - 1));
-								}
+								FieldPut(aFieldsT.__GetElement((int)i - 1), aFieldsToTotal.__GetElement((int)i - 1));
 							}
 							VODBSetSelect((int)dwArea);
 						}
@@ -264,9 +240,9 @@ namespace VulcanRTFuncs
 					// Normal-path cleanup: free the name list, close the target area if one was
 					// captured, and leave the source area selected.
 					_freeFieldNames(fnTo);
-					if (dwPos != 0u)
+					if (targetWa != 0u)
 					{
-						VODBSetSelect((int)dwPos);
+						VODBSetSelect((int)targetWa);
 						VODBCloseArea();
 					}
 					VODBSetSelect((int)dwArea);
@@ -282,9 +258,9 @@ namespace VulcanRTFuncs
 				// the function name and passed to the caller's previous error block.
 				__Usual e = UnwrapCaughtException(__exE);
 				_freeFieldNames(fnTo);
-				if (dwPos != 0u)
+				if (targetWa != 0u)
 				{
-					VODBSetSelect((int)dwPos);
+					VODBSetSelect((int)targetWa);
 					VODBCloseArea();
 				}
 				if (dwArea != 0u)
@@ -602,7 +578,7 @@ namespace VulcanRTFuncs
 			if (nArea == 0)
 				nArea = Vulcan.Runtime.State.CurrentWorkarea;
 			else if (nArea > RDDBase.MaxWorkareas)
-				RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBALIAS", 1031u, "nArea", 1u, new __Array(new __Usual[] {nArea}));
+				RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBALIAS", (uint)Vulcan.Runtime.SubCodes.EDB_AREANUMBER, "nArea", 1u, new __Array(new __Usual[] {nArea}));
 			if (RDDBase.GetArea(nArea) == null)
 				SetErrorInfo("VULCANRTFUNCS.FUNCTIONS:VODBALIAS");
 			else
@@ -909,7 +885,7 @@ namespace VulcanRTFuncs
 			// An unknown field name raises error 1009 before anything is written.
 			uint fieldPos = FieldPos(fieldName);
 			if (fieldPos == 0)
-				throw Error.VODBError(1u, 1009u, new __Array(new __Usual[] {fieldName}));
+				throw Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_WRONGFIELDNAME, new __Array(new __Usual[] {fieldName}));
 			// A failed write goes through DoError, but the value passed in is still returned, so
 			// the return value does not show success.
 			if (!VODBFieldPut(fieldPos, value))
@@ -1127,7 +1103,7 @@ namespace VulcanRTFuncs
 					fnTarget = _allocFieldNames(aStruct);
 					// fields specified ?
 					if (Empty(aFields))
-						throw MakeBreakException(BuildArgError(5u, 2u));
+						throw MakeBreakException(BuildArgError((uint)Vulcan.UsualType.ARRAY, 2u));
 					// Sort keys come from aFields, while fnTarget covers every field of the
 					// structure, so all fields are copied and only the listed ones order the
 					// records.
@@ -1337,11 +1313,9 @@ namespace VulcanRTFuncs
 			// The source area is saved so it can be reselected after the target is created and
 			// closed.
 			uint dwArea = VODBGetSelect();
-			#pragma warning disable 219
-			uint r;
-			#pragma warning restore 219
+			uint dotPos;
 			uint targetWa = 0u;
-			bool oldUseAnsi;
+			bool sourceIsAnsi;
 			bool bResult = default;
 			// Installs a break-raising error block; the previous block is restored at the end and
 			// receives any caught error.
@@ -1359,23 +1333,23 @@ namespace VulcanRTFuncs
 					aStruct = __DBFLEDIT(DBStruct(), (__Array)acFields, null);
 					// fields specified ?
 					if (Empty(aStruct))
-						throw MakeBreakException(BuildArgError(5u, 3u));
+						throw MakeBreakException(BuildArgError((uint)Vulcan.UsualType.ARRAY, 3u));
 					if (Empty(cTargetFile))
-						throw MakeBreakException(BuildArgError(7u, 1u));
+						throw MakeBreakException(BuildArgError((uint)Vulcan.UsualType.STRING, 1u));
 					// At returns 0 when the name has no dot, and only then is ".TXT" appended.
 					// Example: "out" becomes "out.TXT", while "out.csv" is kept.
-					r = At(".", (string)cTargetFile);
-					if (Empty((__Usual)r))
+					dotPos = At(".", (string)cTargetFile);
+					if (Empty((__Usual)dotPos))
 						cTargetFile += (__Usual)".TXT";
-					// The DBInfo value for code 25 is read from the source area before the target
-					// exists.
-					oldUseAnsi = (bool)DBInfo(new __Usual[] {25});
+					// Whether the source is ANSI (DBI_ISANSI) is read from the source area before the
+					// target exists.
+					sourceIsAnsi = (bool)DBInfo(new __Usual[] {(int)Vulcan.RDD.DBInfo.DBI_ISANSI});
 					// The target uses the DELIM driver with a unique alias derived from the file
 					// name, so it cannot clash with an alias that is already open.
 					DBCreate(new __Usual[] {cTargetFile, aStruct, "DELIM", true, __UniqueAlias((string)cTargetFile), cDelim});
 					// SetAnsi is switched on for the transfer only when the source reported true
 					// and it was off globally; the saved value is restored after the catch.
-					if (!oldAnsi && oldUseAnsi)
+					if (!oldAnsi && sourceIsAnsi)
 					{
 						SetAnsi(true);
 					}
@@ -1475,36 +1449,24 @@ namespace VulcanRTFuncs
 			// ones marked with IsVOInstanceAttribute are kept.
 			FieldInfo[] fields = t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 			int elementCount = fields.Length;
+			for (int i = 1; i <= elementCount; i += 1)
 			{
-				int _temp;
-				for (_temp = 1; _temp <= elementCount; _temp += 1)
-				{
-					#pragma warning disable 219
-					int i = _temp;
-					#pragma warning restore 219
-					FieldInfo fi = fields[i - 1];
-					// AScan returns 0 when the symbol is not yet in the list, which keeps names
-					// unique.
-					if (fi.IsPublic || (fi.IsFamily && fi.IsDefined(typeof(IsVOInstanceAttribute), false)))
-						if (AScan(new __Usual[] {res, (__Symbol)fi.Name}) == 0u)
-							AAdd(res, (__Symbol)fi.Name);
-				}
+				FieldInfo fi = fields[i - 1];
+				// AScan returns 0 when the symbol is not yet in the list, which keeps names
+				// unique.
+				if (fi.IsPublic || (fi.IsFamily && fi.IsDefined(typeof(IsVOInstanceAttribute), false)))
+					if (AScan(new __Usual[] {res, (__Symbol)fi.Name}) == 0u)
+						AAdd(res, (__Symbol)fi.Name);
 			}
 			// Public instance properties are appended after the fields; a property that shares a
 			// name with a listed field is not added again.
 			PropertyInfo[] properties = t.GetProperties(BindingFlags.Public | BindingFlags.Instance);
 			elementCount = properties.Length;
+			for (int i = 1; i <= elementCount; i += 1)
 			{
-				int _temp;
-				for (_temp = 1; _temp <= elementCount; _temp += 1)
-				{
-					#pragma warning disable 219
-					int i = _temp;
-					#pragma warning restore 219
-					PropertyInfo fi = properties[i - 1];
-					if (AScan(new __Usual[] {res, (__Symbol)fi.Name}) == 0u)
-						AAdd(res, (__Symbol)fi.Name);
-				}
+				PropertyInfo pi = properties[i - 1];
+				if (AScan(new __Usual[] {res, (__Symbol)pi.Name}) == 0u)
+					AAdd(res, (__Symbol)pi.Name);
 			}
 			return res;
 		}
