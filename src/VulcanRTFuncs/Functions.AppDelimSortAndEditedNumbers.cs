@@ -64,16 +64,16 @@ namespace VulcanRTFuncs
 
 					// Detect and respond to empty arrays returned from __DBFLEDIT().
 					if (Empty((__Usual)aTypes))
-						throw WrapBreakValue(BuildArgError(5u, 3u));
+						throw WrapBreakValue(BuildArgError((uint)Vulcan.UsualType.ARRAY, 3u));
 
 					if (Empty(cFile))
-						throw WrapBreakValue(BuildArgError(7u, 1u));
+						throw WrapBreakValue(BuildArgError((uint)Vulcan.UsualType.STRING, 1u));
 
 					uint kPos = At(".", (string)cFile);
 					if (Empty((__Usual)kPos))
 						cFile += (__Usual)".TXT";
 
-					bool lSetAnsi = (bool)DBInfo((__Usual)25);
+					bool lSetAnsi = (bool)DBInfo((__Usual)(int)Vulcan.RDD.DBInfo.DBI_ISANSI);
 
 					DBCreate(cFile,    // Filename
 						(__Usual)aTypes,   // DBSTRUCT()
@@ -130,7 +130,7 @@ namespace VulcanRTFuncs
 		{
 			uint dwPos = FieldPosSym(symField);
 			if (dwPos == 0u)
-				throw Vulcan.Error.VODBError(1u, 1009u, new __Array(new __Usual[] { symField }));
+				throw Vulcan.Error.VODBError(EG_ARG, (uint)SubCodes.EDB_WRONGFIELDNAME, new __Array(new __Usual[] { symField }));
 			return FieldGet(dwPos);
 		}
 
@@ -189,15 +189,15 @@ namespace VulcanRTFuncs
 				bool lSame = BuildFieldTransferMap(dbsrt.dbtri, fNames, oRdd, oRddDest);
 				if (dbsrt.dbtri.uiItemCount == 0)
 				{
-					RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSORT", 1041u, "fNames", 1u);
+					RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSORT", (uint)SubCodes.EDB_FIELDMAP, "fNames", 1u);
 				}
 				else
 				{
-					dbsrt.dbtri.uiFlags = lSame ? 1u : 0u;
+					dbsrt.dbtri.uiFlags = lSame ? (uint)DBTRANSINFO.DBTF_MATCH : 0u;
 					if (lSame && oRdd.Info(Vulcan.RDD.DBInfo.DBI_CANPUTREC, ref uCanPutRec))
 					{
 						if ((bool)uCanPutRec)
-							dbsrt.dbtri.uiFlags |= 2;
+							dbsrt.dbtri.uiFlags |= DBTRANSINFO.DBTF_PUTREC;
 					}
 					if (IsCodeBlock(uCobFor))
 						dbsrt.dbtri.dbsci.itmCobFor = (ICodeblock)__Usual.ToObject(uCobFor);
@@ -226,7 +226,7 @@ namespace VulcanRTFuncs
 						oRdd.FieldIndex(aFields[0], ref uiItem);
 						if (uiItem == 0u)
 						{
-							RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSORT", 1009u, "fSortNames", 8u, new __Array(new __Usual[] { fSortNames.lpbName[i - 1] }));
+							RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSORT", (uint)SubCodes.EDB_WRONGFIELDNAME, "fSortNames", 8u, new __Array(new __Usual[] { fSortNames.lpbName[i - 1] }));
 							lSuccess = false;
 							break;
 						}
@@ -591,7 +591,7 @@ namespace VulcanRTFuncs
 			}
 			else
 			{
-				throw Vulcan.Error.VODBError(1u, 1010u, new __Array(new __Usual[] { alias }));
+				throw Vulcan.Error.VODBError(EG_ARG, (uint)SubCodes.EDB_BADALIAS, new __Array(new __Usual[] { alias }));
 			}
 
 			return value;
@@ -631,7 +631,7 @@ namespace VulcanRTFuncs
 				}
 				catch (Vulcan.Error e)
 				{
-					if (e.GenCode == 14u || e.SubCode == 1009u)
+					if (e.GenCode == 14u || e.SubCode == (uint)SubCodes.EDB_WRONGFIELDNAME)
 						cRetVal = "U";
 					else
 						cRetVal = "UE";
@@ -686,7 +686,7 @@ namespace VulcanRTFuncs
 			Vulcan.Error oError = ErrorBuild(_VODBErrInfoPtr());
 
 			oError.GenCode = 35u;
-			oError.SubCode = 1050u;
+			oError.SubCode = (uint)SubCodes.EDB_NOTABLE;
 			oError.SubSystem = "DBCMD";
 			oError.Severity = 2u;
 			oError.CanDefault = false;
@@ -830,20 +830,20 @@ namespace VulcanRTFuncs
 			int nLoopCounter = nStart;
 			bool lStop = true;
 			int nCount = 0;
-			int cc;
-			int p = 0;
+			int nChar;
+			int nLastBlank = 0;
 			int nLineBreak = 0;
 			while (lStop && nLoopCounter < nMemoLen && nCount <= nLineLen)
 			{
-				cc = cMemo[nLoopCounter];
-				if (cc == 9)
+				nChar = cMemo[nLoopCounter];
+				if (nChar == 9)
 				{
-					p = nLoopCounter;
+					nLastBlank = nLoopCounter;
 					nCount = NextTabStop(nCount, nTabSize);
 				}
-				else if (cc == 32)
+				else if (nChar == 32)
 				{
-					p = nLoopCounter;
+					nLastBlank = nLoopCounter;
 					nCount++;
 				}
 				else if (IsLineBreak(cMemo, nLoopCounter, ref nLineBreak))
@@ -864,8 +864,8 @@ namespace VulcanRTFuncs
 			{
 				if (lWrap)
 				{
-					if (p > 0)
-						nLoopCounter = p + 1;
+					if (nLastBlank > 0)
+						nLoopCounter = nLastBlank + 1;
 					else
 						nLoopCounter--;
 				}
@@ -977,7 +977,7 @@ namespace VulcanRTFuncs
 			if (IsNumeric(uOrder))
 			{
 				__Usual uTag = __Usual._NIL;
-				VODBOrderInfo(5u, "", uOrder, ref uTag);
+				VODBOrderInfo((uint)Vulcan.RDD.DBOrderInfo.DBOI_NAME, "", uOrder, ref uTag);
 				uOrder = uTag;
 			}
 			return OrdDestroy(uOrder, cOrdBag);
@@ -1015,7 +1015,7 @@ namespace VulcanRTFuncs
 
 			if (!IsLogic(lDescend))
 				lDescend = __Usual._NIL;
-			return (bool)DBOrderInfo(22, cOrdBag, xOrder, lDescend);
+			return (bool)DBOrderInfo((int)Vulcan.RDD.DBOrderInfo.DBOI_ISDESC, cOrdBag, xOrder, lDescend);
 		}
 
 		[ClipperCallingConvention(new string[] { })]
