@@ -171,7 +171,7 @@ namespace VulcanRTFuncs
             }
             if (nArea > RDDBase.MaxWorkareas)
             {
-                RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBALIASSYM", 1031, "nArea", 1, new __Array(new __Usual[] { nArea }));
+                RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBALIASSYM", (uint)SubCodes.EDB_AREANUMBER, "nArea", 1, new __Array(new __Usual[] { nArea }));
             }
             else
             {
@@ -277,7 +277,7 @@ namespace VulcanRTFuncs
         }
         public static __VODate LUpdate()
         {
-            return (__VODate)DBInfo(4);
+            return (__VODate)DBInfo((int)Vulcan.RDD.DBInfo.DBI_LASTUPDATE);
         }
         public static bool SetAnsi(bool d)
         {
@@ -522,13 +522,13 @@ namespace VulcanRTFuncs
                     aStruct = __DBFLEDIT(DBStruct(), (__Array)acFields, null);
                     if(Empty(aStruct))
                     {
-                        object oBreak = __Usual.ToObject(BuildArgError(5u, 2u));
+                        object oBreak = __Usual.ToObject(BuildArgError((uint)Vulcan.UsualType.ARRAY, 2u));
                         if (!(oBreak is Exception)) oBreak = new VulcanWrappedException(oBreak);
                         throw (Exception)oBreak;
                     }
                     if(Empty(cFile))
                     {
-                        object oBreak = __Usual.ToObject(BuildArgError(7u, 1u));
+                        object oBreak = __Usual.ToObject(BuildArgError((uint)Vulcan.UsualType.STRING, 1u));
                         if (!(oBreak is Exception)) oBreak = new VulcanWrappedException(oBreak);
                         throw (Exception)oBreak;
                     }
@@ -539,9 +539,9 @@ namespace VulcanRTFuncs
                     }
                     cAlias = __UniqueAlias((String)cFile);
                     // SET ANSI OFF affects the SDF Driver and ANSI Drivers
-                    bool lJetAnsi = (bool)DBInfo(25);
+                    bool lSourceAnsi = (bool)DBInfo((int)Vulcan.RDD.DBInfo.DBI_ISANSI);
                     DBCreate(cFile, aStruct, "SDF", true, cAlias);
-                    if (!lAnsi && lJetAnsi)
+                    if (!lAnsi && lSourceAnsi)
                     {
                         SetAnsi(true);
                     }
@@ -599,9 +599,9 @@ namespace VulcanRTFuncs
             if (Used())
             {
                 byte[] buffer = VODBRecordGet();
-                int b = buffer.Length;
+                int nLen = buffer.Length;
                 lEmpty = true;
-                for (int i = 2; i <= b; i++)
+                for (int i = 2; i <= nLen; i++)
                 {
                     if (buffer[i - 1] != 32)
                         lEmpty = false;
@@ -652,7 +652,7 @@ namespace VulcanRTFuncs
             {
                 if (IsNil(uRecID))
                 {
-                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBGOTO", 1003, "uRecID", 1, new __Array(new __Usual[] { __Usual._NIL }));
+                    RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBGOTO", (uint)SubCodes.EDB_GOTO, "uRecID", 1, new __Array(new __Usual[] { __Usual._NIL }));
                 }
                 else
                 {
@@ -765,7 +765,7 @@ namespace VulcanRTFuncs
             Err.SubSystem = "DBCMD";
             Err.Severity = 2u;
             Err.GenCode = 35u;
-            Err.SubCode = 1050;
+            Err.SubCode = (uint)SubCodes.EDB_NOTABLE;
             Err.FuncSym = funcName;
         }
         internal static string ComplementChars(string s)
@@ -940,14 +940,14 @@ namespace VulcanRTFuncs
         {
             if (!String.IsNullOrEmpty(c))
             {
-                int i = c.Length;
-                uint dw = 1;
-                for (int j = 0; j < i; j++)
+                int nLen = c.Length;
+                uint nLines = 1;
+                for (int i = 0; i < nLen; i++)
                 {
-                    if (c[j] == '\r')
-                        dw++;
+                    if (c[i] == '\r')
+                        nLines++;
                 }
-                return dw;
+                return nLines;
             }
             else 
                 return 0;
