@@ -567,7 +567,7 @@ namespace VulcanRTFuncs
 		public static string _GetStringDXAX(VOStringResources id) => __CavoStr((uint)id);
 
 		/// <summary>Whether OLE date values come back as DATE (true) or as OleDateTime.</summary>
-		public static bool OleDateTimeAsDate() => _StaticLocal_VulcanRTFuncs_Functions_OleDateTimeAsDate_5_12_lAsDate;
+		public static bool OleDateTimeAsDate() => OleDateAsDate;
 
 		#endregion
 	}

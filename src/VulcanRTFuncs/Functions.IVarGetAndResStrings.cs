@@ -37,29 +37,24 @@ namespace VulcanRTFuncs
 			}
 			finally
 			{
-				StaticLocalInitFlag VPtmp;
-				VPtmp = IVarCacheInitFlag;
-				{
-					VPtmp.State = 1;
-					Monitor.Exit(VPtmp);
-				}
+				IVarCacheInitFlag.State = 1;
+				Monitor.Exit(IVarCacheInitFlag);
 			}
 			System.Type ot = oObject.GetType();
-			bool lc = IsDisabled && !isSelf;
-			Hashtable class1 = null;
+			bool lUseDelegates = IsDisabled && !isSelf;
+			Hashtable typeGetters = null;
 			__IVarGetInfo __ivgi;
 			__Usual result = default;
-			Hashtable VPt1;
-			switch (lc)
+			switch (lUseDelegates)
 			{
 				case true :
 				{
 					if (IVarCache.ContainsKey(ot))
 					{
-						class1 = ((Hashtable)(IVarCache[ot]));
-						if (class1.ContainsKey(cName))
+						typeGetters = ((Hashtable)(IVarCache[ot]));
+						if (typeGetters.ContainsKey(cName))
 						{
-							__ivgi = ((__IVarGetInfo)(class1[cName]));
+							__ivgi = ((__IVarGetInfo)(typeGetters[cName]));
 							if ((__ivgi.oDelegate != null)) return __ivgi.oDelegate(oObject, __ivgi.oRetType);
 							else  if (LateBoundSend(oObject, "NoIVarGet", new __Usual[]{(__Usual)(__Symbol)cName.ToUpperInvariant()}, ref result)) return result;
 								else  throw Vulcan.Error.VOError(
@@ -77,13 +72,12 @@ namespace VulcanRTFuncs
 					}
 					else
 					{
-						class1 = new Hashtable(10);
-						VPt1 = IVarCache;
+						typeGetters = new Hashtable(10);
 						try
 						{
-							lock (VPt1) VPt1.Add(ot,class1);
+							lock (IVarCache) IVarCache.Add(ot,typeGetters);
 						}
-						catch  when (1 != 0)
+						catch
 						{
 						}
 					}
@@ -126,7 +120,7 @@ namespace VulcanRTFuncs
 						}
 
 					}
-					switch ((lc && !ofi.FieldType.IsPointer))
+					switch ((lUseDelegates && !ofi.FieldType.IsPointer))
 					{
 						case true :
 						{
@@ -151,12 +145,11 @@ namespace VulcanRTFuncs
 							}
 							oIL.Emit(OpCodes.Ret);
 							__ivgi.oDelegate = ((__IVarGetDelegate)(oM.CreateDelegate(typeof(__IVarGetDelegate))));
-							VPt1 = class1;
 							try
 							{
-								lock (VPt1) VPt1.Add(cName,__ivgi);
+								lock (typeGetters) typeGetters.Add(cName,__ivgi);
 							}
-							catch  when (1 != 0)
+							catch
 							{
 							}
 							result = __ivgi.oDelegate(oObject, __ivgi.oRetType);
@@ -257,7 +250,7 @@ namespace VulcanRTFuncs
 								}
 
 							}
-							switch ((lc && !omi.ReturnType.IsPointer))
+							switch ((lUseDelegates && !omi.ReturnType.IsPointer))
 							{
 								case true :
 								{
@@ -281,12 +274,11 @@ namespace VulcanRTFuncs
 									}
 									oIL2.Emit(OpCodes.Ret);
 									__ivgi.oDelegate = ((__IVarGetDelegate)(oM2.CreateDelegate(typeof(__IVarGetDelegate))));
-									VPt1 = class1;
 									try
 									{
-										lock (VPt1) VPt1.Add(cName,__ivgi);
+										lock (typeGetters) typeGetters.Add(cName,__ivgi);
 									}
-									catch  when (1 != 0)
+									catch
 									{
 									}
 									result = __ivgi.oDelegate(oObject, __ivgi.oRetType);
@@ -370,8 +362,7 @@ namespace VulcanRTFuncs
 						}
 
 					}
-					RDDBase VPobj;
-					Monitor.Enter(VPobj = rdd);
+					Monitor.Enter(rdd);
 					try
 					{
 						lResult = rdd.OrderInfo(((DBOrderInfo)nOrdinal),oInfo);
@@ -379,8 +370,7 @@ namespace VulcanRTFuncs
 					}
 					finally
 					{
-						Monitor.Exit(VPobj);
-						VPobj = null;
+						Monitor.Exit(rdd);
 					}
 					switch ((nOrdinal == 24))
 					{
@@ -658,7 +648,7 @@ namespace VulcanRTFuncs
 					{
 						oObj = Microsoft.Win32.Registry.GetValue(cKeyValue,cKeyName,null);
 					}
-					catch  when (1 != 0)
+					catch
 					{
 					}
 
@@ -782,7 +772,7 @@ namespace VulcanRTFuncs
 				if ((FieldInitFlag.State == 0))
 				{
 					FieldInitFlag.State = 2;
-					_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral = new __Array(new __Usual[]{});
+					LiteralTable = new __Array(new __Usual[]{});
 				}
 				else  if ((FieldInitFlag.State == 2)) 
 				{
@@ -791,12 +781,8 @@ namespace VulcanRTFuncs
 			}
 			finally
 			{
-				StaticLocalInitFlag VPtmp;
-				VPtmp = FieldInitFlag;
-				{
-					VPtmp.State = 1;
-					Monitor.Exit(VPtmp);
-				}
+				FieldInitFlag.State = 1;
+				Monitor.Exit(FieldInitFlag);
 			}
 			Monitor.Enter(LiteralLoadedInitFlag);
 			try
@@ -804,7 +790,7 @@ namespace VulcanRTFuncs
 				if ((LiteralLoadedInitFlag.State == 0))
 				{
 					LiteralLoadedInitFlag.State = 2;
-					_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1111_9_lInit = false;
+					LiteralTableLoaded = false;
 				}
 				else  if ((LiteralLoadedInitFlag.State == 2)) 
 				{
@@ -813,29 +799,23 @@ namespace VulcanRTFuncs
 			}
 			finally
 			{
-				StaticLocalInitFlag VPtmp;
-				VPtmp = LiteralLoadedInitFlag;
-				{
-					VPtmp.State = 1;
-					Monitor.Exit(VPtmp);
-				}
+				LiteralLoadedInitFlag.State = 1;
+				Monitor.Exit(LiteralLoadedInitFlag);
 			}
-			switch ((!_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1111_9_lInit))
+			switch ((!LiteralTableLoaded))
 			{
 				case true :
 				{
-					__Usual[] __arrayinit1 = new __Usual[1];
-					__arrayinit1[0] = ((__Usual)(10));
-					_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral = ArrayNew(__arrayinit1);
-					_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_SHORT_TRUE),0);
-					_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_SHORT_FALSE),1);
-					_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_LONG_TRUE),2);
-					_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_LONG_FALSE),3);
-					_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_SHORT_YES),4);
-					_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_SHORT_NO),5);
-					_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_LONG_YES),6);
-					_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_LONG_NO),7);
-					_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1111_9_lInit = true;
+					LiteralTable = ArrayNew(new __Usual[] { 10 });
+					LiteralTable.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_SHORT_TRUE),0);
+					LiteralTable.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_SHORT_FALSE),1);
+					LiteralTable.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_LONG_TRUE),2);
+					LiteralTable.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_LONG_FALSE),3);
+					LiteralTable.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_SHORT_YES),4);
+					LiteralTable.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_SHORT_NO),5);
+					LiteralTable.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_LONG_YES),6);
+					LiteralTable.__SetElement(_GetStringDXAX(VOStringResources.RT_MSG_LONG_NO),7);
+					LiteralTableLoaded = true;
 					break;
 				}
 
@@ -862,7 +842,7 @@ namespace VulcanRTFuncs
 			{
 				case true :
 				{
-					cOld = (string)(_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral.__GetElement(nIndex-1));
+					cOld = (string)(LiteralTable.__GetElement(nIndex-1));
 					switch (IsNil(cNew))
 					{
 						case true :
@@ -871,7 +851,7 @@ namespace VulcanRTFuncs
 							{
 								case true :
 								{
-									_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral.__SetElement(_GetStringDXAX((VOStringResources)(int)nOrdinal),nIndex-1);
+									LiteralTable.__SetElement(_GetStringDXAX((VOStringResources)(int)nOrdinal),nIndex-1);
 									break;
 								}
 
@@ -881,7 +861,7 @@ namespace VulcanRTFuncs
 
 						case false :
 						{
-							_StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral.__SetElement(cNew,nIndex-1);
+							LiteralTable.__SetElement(cNew,nIndex-1);
 							break;
 						}
 
@@ -1098,16 +1078,14 @@ namespace VulcanRTFuncs
 			{
 				case true :
 				{
-					RDDBase VPobj;
-					Monitor.Enter(VPobj = rdd);
+					Monitor.Enter(rdd);
 					try
 					{
 						lResult = rdd.OrderCondition(ptrCondInfo);
 					}
 					finally
 					{
-						Monitor.Exit(VPobj);
-						VPobj = null;
+						Monitor.Exit(rdd);
 					}
 					break;
 				}
@@ -1536,7 +1514,7 @@ namespace VulcanRTFuncs
 
 				}
 			}
-			catch  when (1 != 0)
+			catch
 			{
 			}
 
@@ -1554,7 +1532,7 @@ namespace VulcanRTFuncs
 			{
 				Microsoft.Win32.Registry.SetValue(cKeyValue,cKeyName,cKeyVal);
 			}
-			catch  when (1 != 0)
+			catch
 			{
 			}
 

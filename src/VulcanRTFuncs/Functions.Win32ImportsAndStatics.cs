@@ -36,13 +36,12 @@ namespace VulcanRTFuncs
 		protected internal static Regex _ValRegex;
 		protected internal static bool ImplicitSymbolUppercase;
 
-		internal static bool _StaticLocal_VulcanRTFuncs_Functions_OleDateTimeAsDate_5_12_lAsDate;
+		internal static bool OleDateAsDate;
 		internal static Hashtable _StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache;
 		internal static Hashtable IVarCache;
 		internal static Hashtable MemberCache;
-		internal static __Array _StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1109_9_aLiteral;
-		internal static bool _StaticLocal_VulcanRTFuncs_Functions_SetLiteral_1111_9_lInit;
-		internal static bool _StaticLocal_VulcanRTFuncs_Functions_SetColor_316_17_exitHandlerInstalled;
+		internal static __Array LiteralTable;
+		internal static bool LiteralTableLoaded;
 		internal static NumberFormatInfo EnUsNumberFormat;
 
 		[DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true, ExactSpelling = true)]

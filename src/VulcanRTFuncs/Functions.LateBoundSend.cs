@@ -30,19 +30,19 @@ namespace VulcanRTFuncs
 		/// <returns>True indien de methode of eigenschap gevonden is, anders False</returns>
 		internal static bool LateBoundSend(object oObject, string cName, __Usual[] args, ref __Usual retval)
 		{
-			List<IntPtr> aTemp = null;
+			List<IntPtr> pszList = null;
 			__SendMethodInfo oMethod = default(__SendMethodInfo);
 			MethodInfo oMI = null;
 			bool bInfoClipperCallConv = false;
 			ParameterInfo[] aParas = null;
 			object[] parms = null;
 			Type oType;
-			bool bDebugInfo;
-			Hashtable ht;
+			bool lUseDelegates;
+			Hashtable typeMethods;
 
 			try
 			{
-				aTemp = new List<IntPtr>();
+				pszList = new List<IntPtr>();
 				#region Late bound access support initialization
                 lock (InitFlag)
                 {
@@ -70,15 +70,15 @@ namespace VulcanRTFuncs
 						"oObject", 1);
 				}
 				oType = oObject.GetType();
-				bDebugInfo = IsDisabled;
+				lUseDelegates = IsDisabled;
 				#region Late bound access
 				try
 				{
-					ht = (Hashtable)MemberCache[oType];
-					if ((ht != null) && ht.ContainsKey(cName))
+					typeMethods = (Hashtable)MemberCache[oType];
+					if ((typeMethods != null) && typeMethods.ContainsKey(cName))
 					{
 						// al eerder aangevraagde en gevonden CLR method of property op dit type...
-						oMethod = (__SendMethodInfo)ht[cName];
+						oMethod = (__SendMethodInfo)typeMethods[cName];
 						oMI = oMethod.oMethodInfo;
 						bInfoClipperCallConv = oMethod.lClipper;
 					}
@@ -108,17 +108,17 @@ namespace VulcanRTFuncs
 							{
 								bInfoClipperCallConv = false;
 							}
-							if (ht == null)
+							if (typeMethods == null)
 							{
-								ht = new Hashtable();
+								typeMethods = new Hashtable();
 								try
 								{
-									lock (MemberCache) MemberCache.Add(oType, ht);
+									lock (MemberCache) MemberCache.Add(oType, typeMethods);
 								}
 								catch { } // kan niet echt falen...
 							}
 							oMethod = new __SendMethodInfo(oMI, bInfoClipperCallConv);
-							if (bDebugInfo)
+							if (lUseDelegates)
 							{
 								if ((bInfoClipperCallConv && (!oMI.ReturnType.IsPointer))
 									|| (oMI.GetParameters().Length == 0)
@@ -178,14 +178,14 @@ namespace VulcanRTFuncs
 							}
 							try
 							{
-								lock (ht) ht.Add(cName, oMethod);
+								lock (typeMethods) typeMethods.Add(cName, oMethod);
 							}
 							catch { } // kan niet echt falen...
 						}
 					}
 					else
 					{
-						if ((oMethod.oDelegate == null) || (!bDebugInfo))
+						if ((oMethod.oDelegate == null) || (!lUseDelegates))
 						{
 							aParas = oMI.GetParameters();
 						}
@@ -199,7 +199,7 @@ namespace VulcanRTFuncs
 				#endregion
 				if (oMI != null)
 				{
-					if ((oMethod.oDelegate != null) && bDebugInfo)
+					if ((oMethod.oDelegate != null) && lUseDelegates)
 					{
 						// snelle delegate op basis van OpCodes.
 						if (bInfoClipperCallConv)
@@ -339,7 +339,7 @@ namespace VulcanRTFuncs
 												break;
 											case 4:
 												parms[i - 1] = new PszPointer(CompilerServices.String2Psz(
-													(string)((DefaultParameterValueAttribute)(oAttrs[0])).Value, aTemp));
+													(string)((DefaultParameterValueAttribute)(oAttrs[0])).Value, pszList));
 												break;
 											default:
 												break;
@@ -377,7 +377,7 @@ namespace VulcanRTFuncs
 			}
 			finally
 			{
-				CompilerServices.String2PszRelease(aTemp);
+				CompilerServices.String2PszRelease(pszList);
 			}
 		}
 		#endregion
