@@ -1381,7 +1381,7 @@ namespace VulcanRTFuncs
 					{
 						case true :
 						{
-							oInfo.uiFlags = oInfo.uiFlags | ((uint)(1));
+							oInfo.uiFlags = oInfo.uiFlags | (uint)DBTRANSINFO.DBTF_MATCH;
 							switch (rdd.Info(Vulcan.RDD.DBInfo.DBI_CANPUTREC,ref oValue))
 							{
 								case true :
@@ -1398,7 +1398,7 @@ namespace VulcanRTFuncs
 													{
 														case true :
 														{
-															oInfo.uiFlags = oInfo.uiFlags | ((uint)(2));
+															oInfo.uiFlags = oInfo.uiFlags | (uint)DBTRANSINFO.DBTF_PUTREC;
 															break;
 														}
 
@@ -1461,7 +1461,7 @@ namespace VulcanRTFuncs
 				{
 					Runtime.ErrorInfo oErrInfo = _VODBErrInfoPtr();
 					oErrInfo.SubSystem = "DBCMD";
-					oErrInfo.GenCode = 1;
+					oErrInfo.GenCode = EG_ARG;
 					oErrInfo.Severity = 2;
 					oErrInfo.CanDefault = false;
 					oErrInfo.CanRetry = true;
@@ -1561,11 +1561,11 @@ namespace VulcanRTFuncs
 
 		static public uint ProcLine(int activation)
 		{
-			var stackFrame = (new StackTrace(true));
+			var stackTrace = (new StackTrace(true));
 			uint line = 0;
 			
-			if (activation + 1 < stackFrame.FrameCount)
-				line = (uint) stackFrame.GetFrame(activation + 1).GetFileLineNumber();
+			if (activation + 1 < stackTrace.FrameCount)
+				line = (uint) stackTrace.GetFrame(activation + 1).GetFileLineNumber();
 			return line;
 		}
 	}
