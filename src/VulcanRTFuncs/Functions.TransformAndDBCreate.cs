@@ -21,28 +21,28 @@ namespace VulcanRTFuncs
             __Usual cName = default, aStru = default, cDriver = default, lNew = default, cAlias = default, cDelim = default, lJustOpen = default;
             if (a != null && a.Length > 0)
             {
-                cName = (__Usual) a[0];
+                cName = a[0];
                 if (a.Length > 1)
                 {
-                    aStru = (__Usual) a[1];
+                    aStru = a[1];
                     if (a.Length > 2)
                     {
-                        cDriver = (__Usual) a[2];
+                        cDriver = a[2];
                         if (a.Length > 3)
                         {
-                            lNew = (__Usual) a[3];
+                            lNew = a[3];
                             if (a.Length > 4)
                             {
-                                cAlias = (__Usual) a[4];
+                                cAlias = a[4];
                                 if (a.Length > 5)
                                 {
-                                    cDelim = (__Usual) a[5];
+                                    cDelim = a[5];
                                     if (a.Length > 6)
                                     {
-                                        lJustOpen = (__Usual) a[6];
+                                        lJustOpen = a[6];
                                         if (a.Length > 7)
                                         {
-                                            __Usual aHidden = (__Usual) a[7];
+                                            __Usual aHidden = a[7];
                                         }
                                     }
                                 }
@@ -53,7 +53,7 @@ namespace VulcanRTFuncs
             }
             if (__Usual.__InexactEquals(aStru, __Usual._NIL))
                 aStru = (__Usual) new __Array(new __Usual[] { });
-            if (!(IsArray((__Usual) aStru)))
+            if (!(IsArray(aStru)))
                 return false;
             bool lNewGiven;
             if (__Usual.__InexactEquals(lNew, __Usual._NIL))
@@ -66,22 +66,22 @@ namespace VulcanRTFuncs
 
             if (lJustOpen == __Usual._NIL)
                 lJustOpen = (__Usual) false;
-            if (IsNil((__Usual) cAlias))
+            if (IsNil(cAlias))
                 cAlias = (__Usual) "";
-            if (IsNil((__Usual) cDelim))
+            if (IsNil(cDelim))
                 cDelim = (__Usual) "";
-            if (IsNil((__Usual) cDriver))
+            if (IsNil(cDriver))
                 cDriver = (__Usual) RDDSetDefault();
             Boolean lResult;
-            if (IsString((__Usual) cDriver))
+            if (IsString(cDriver))
                 lResult = VODBCreate((String) cName, (__Array) aStru, (String) cDriver, (Boolean) lNew, (String) cAlias, (String) cDelim, lNewGiven,
                     (Boolean) lJustOpen);
-            else if (Vulcan.__Usual.ToObject((__Usual) cDriver).GetType() == typeof(System.Type))
-                lResult = VODBCreate((String) cName, (__Array) aStru, (System.Type) Vulcan.__Usual.ToObject((__Usual) cDriver),
+            else if (Vulcan.__Usual.ToObject(cDriver).GetType() == typeof(System.Type))
+                lResult = VODBCreate((String) cName, (__Array) aStru, (System.Type) Vulcan.__Usual.ToObject(cDriver),
                     (Boolean) lNew, (String) cAlias, (String) cDelim, lNewGiven, (Boolean) lJustOpen);
             else
                 throw Vulcan.Error.DataTypeError("VULCANRTFUNCS.FUNCTIONS:DBCREATE", "cDriver", 3u,
-                    new __Array((__Usual) cDriver));
+                    new __Array(cDriver));
             if (!(lResult))
                 lResult = (Boolean) DoError("DBCREATE");
             return lResult;
@@ -129,7 +129,7 @@ namespace VulcanRTFuncs
 
         public static Double Log(Double n)
         {
-            return (Double) Math.Log(n);
+            return Math.Log(n);
         }
 
         internal static Boolean ContainsValue(__Usual u, __Usual[] args, Boolean exact)
@@ -167,7 +167,7 @@ namespace VulcanRTFuncs
 
         public static String AllTrim(String c)
         {
-            return (String) c.Trim(TrimChars);
+            return c.Trim(TrimChars);
         }
 
         public static Boolean IsCodeBlock(__Usual u)
@@ -193,7 +193,7 @@ namespace VulcanRTFuncs
         public static Boolean DBAppend(Boolean lReleaseLocks)
         {
             Boolean result = VODBAppend(lReleaseLocks);
-            NetErr((Boolean) (!result));
+            NetErr(!result);
             return result;
         } // DBAppend
 
@@ -328,12 +328,12 @@ namespace VulcanRTFuncs
             __Usual hfFrom = default, cFile = default, cFullPath = default;
             if (a != null && a.Length > 0)
             {
-                hfFrom = (__Usual) a[0];
+                hfFrom = a[0];
                 if (a.Length > 1)
                 {
-                    cFile = (__Usual) a[1];
+                    cFile = a[1];
                     if (a.Length > 2)
-                        cFullPath = (__Usual) a[2];
+                        cFullPath = a[2];
                 }
             }
 
@@ -379,7 +379,7 @@ namespace VulcanRTFuncs
             Char lastCode = (Char) 0;
             String cRet = "";
             if (c.Length == 0)
-                return (String) ("0000");
+                return "0000";
             c = c.ToUpper();
             Int32 lastIndex = c.Length - 1;
             System.Text.StringBuilder sb;
@@ -405,7 +405,7 @@ namespace VulcanRTFuncs
             }
 
             cRet = sb.ToString();
-            return (String) cRet.PadRight(4, '0');
+            return cRet.PadRight(4, '0');
         }
 
 
@@ -462,7 +462,7 @@ namespace VulcanRTFuncs
 
         public static Boolean IsString(__Usual u)
         {
-            return (Boolean) (u.IsString);
+            return u.IsString;
         }
 
         [SuppressUnmanagedCodeSecurity]
@@ -491,7 +491,7 @@ namespace VulcanRTFuncs
 
         public static String _ExecName()
         {
-            return (String) (System.Windows.Forms.Application.ExecutablePath);
+            return System.Windows.Forms.Application.ExecutablePath;
         }
 
         public static void _Quit()
@@ -527,17 +527,17 @@ namespace VulcanRTFuncs
             __Usual oObject = default, cName = default, result = default;
             if (a != null && a.Length > 0)
             {
-                oObject = (__Usual) a[0];
+                oObject = a[0];
                 if (a.Length > 1)
-                    cName = (__Usual) a[1];
+                    cName = a[1];
             }
 
             String cMsg = "";
-            if (!(((__Usual) oObject).IsObject))
-                throw Vulcan.Error.VOError(33u, "Send", "oObject", 1u, new __Array((__Usual) oObject));
-            if (!(IsString((__Usual) cName) || IsSymbol((__Usual) cName)))
-                throw Vulcan.Error.VOError(33u, "Send", "cName", 2u, new __Array((__Usual) cName));
-            Object oSend = Vulcan.__Usual.ToObject((__Usual) oObject);
+            if (!(oObject.IsObject))
+                throw Vulcan.Error.VOError(33u, "Send", "oObject", 1u, new __Array(oObject));
+            if (!(IsString(cName) || IsSymbol(cName)))
+                throw Vulcan.Error.VOError(33u, "Send", "cName", 2u, new __Array(cName));
+            Object oSend = Vulcan.__Usual.ToObject(oObject);
             cMsg = (String) cName;
             Int32 argCount = ((a != null ? a.Length : 0) - 2);
             __Usual[] args = new __Usual[argCount];
@@ -557,7 +557,7 @@ namespace VulcanRTFuncs
                 State.NoMethod = cMsg;
                 noMethodArgs[0] = cMsg;
                 Array.Copy(args, 0, noMethodArgs, 1, args.Length);
-                if (!(LateBoundSend(Vulcan.__Usual.ToObject((__Usual) oObject), "NoMethod", noMethodArgs, ref result)))
+                if (!(LateBoundSend(Vulcan.__Usual.ToObject(oObject), "NoMethod", noMethodArgs, ref result)))
                     throw Vulcan.Error.VOError(13u, "Send", "cName", 2u,
                         new __Array((__Usual) cMsg));
             }
@@ -680,7 +680,7 @@ namespace VulcanRTFuncs
         public static unsafe Boolean FCommit(void* pHandle)
         {
             Boolean result = FlushFileBuffers((IntPtr) pHandle);
-            NetErr((Boolean) (!result));
+            NetErr(!result);
             return result;
         } // FCommit
 
@@ -696,12 +696,12 @@ namespace VulcanRTFuncs
             __Usual nFieldPos = default, cFileName = default, nMode = default;
             if (a != null && a.Length > 0)
             {
-                nFieldPos = (__Usual) a[0];
+                nFieldPos = a[0];
                 if (a.Length > 1)
                 {
-                    cFileName = (__Usual) a[1];
+                    cFileName = a[1];
                     if (a.Length > 2)
-                        nMode = (__Usual) a[2];
+                        nMode = a[2];
                 }
             }
 
@@ -719,12 +719,12 @@ namespace VulcanRTFuncs
             __Usual nOrdinal = default, uRecID = default, xNewVal = default;
             if (a != null && a.Length > 0)
             {
-                nOrdinal = (__Usual) a[0];
+                nOrdinal = a[0];
                 if (a.Length > 1)
                 {
-                    uRecID = (__Usual) a[1];
+                    uRecID = a[1];
                     if (a.Length > 2)
-                        xNewVal = (__Usual) a[2];
+                        xNewVal = a[2];
                 }
             }
 
@@ -734,7 +734,7 @@ namespace VulcanRTFuncs
 
         public static Double Exp(Double n)
         {
-            return (Double) Math.Exp(n);
+            return Math.Exp(n);
         }
 
         public static Boolean VODBZap()
