@@ -25,10 +25,10 @@ int nCopyPos = 0;
 int nFoundPos;
 
 if (a!=null && a.Length > 0) 
-{ uTarget = (__Usual) a[0]; if (a.Length > 1) 
-{ uSearch = (__Usual) a[1]; if (a.Length > 2) 
-{ uReplace = (__Usual) a[2]; if (a.Length > 3) 
-{ uStart = (__Usual) a[3]; if (a.Length > 4) uCount = (__Usual) a[4];
+{ uTarget = a[0]; if (a.Length > 1) 
+{ uSearch = a[1]; if (a.Length > 2) 
+{ uReplace = a[2]; if (a.Length > 3) 
+{ uStart = a[3]; if (a.Length > 4) uCount = a[4];
 } } } }
 
 string cTarget = "";
@@ -52,9 +52,9 @@ if ((a!=null?a.Length:0) > 3)
 { if (uStart.IsNumeric) nStart = (int) uStart; else if (uStart.IsNil ) nStart = 0; else throw Error.DataTypeError("StrTran", "nStart", 4, new __Array(new __Usual[] { uStart }));
 if ((a!=null?a.Length:0) > 4) if (uCount.IsNumeric) nCount = (int) uCount; else if (uCount.IsNil )  nCount = 65528; else throw Error.DataTypeError("StrTran", "nCount", 5, new __Array(new __Usual[] { uCount }));}
  
-int nTargetLen = (int) cTarget.Length ;
-int nSearchLen = (int) cSearch.Length;
-int nReplaceLen = (int) cReplace.Length;
+int nTargetLen = cTarget.Length ;
+int nSearchLen = cSearch.Length;
+int nReplaceLen = cReplace.Length;
      
 if (nSearchLen > nTargetLen)
 return cTarget;
@@ -62,13 +62,13 @@ return cTarget;
 nFoundPos = (int) Occurs3(cSearch, cTarget, 0);    // how many substrings cSearch in cTarget
 
 if (nCount > nFoundPos)   // we replace all occurrences
-nCount = (int) nFoundPos;
+nCount = nFoundPos;
 
 if (nStart > nFoundPos)  // less possible occurrences than  request
 return cTarget; // return original string
 
 // Resetting the endpoint       
-nCount = (int) (Math.Min(nCount, nFoundPos-nStart+1)); 
+nCount = Math.Min(nCount, nFoundPos-nStart+1); 
 
 int nDelta;
 int nNewTargetLen;
@@ -76,13 +76,13 @@ if (nReplaceLen > nSearchLen)  // we add chars in the new string
 { nDelta = nReplaceLen-nSearchLen;    
  if (nFoundPos == 0) // we don't need a new string
     return cTarget;
- nNewTargetLen =(int) (((nTargetLen)+(nCount * nDelta))); // required length 
+ nNewTargetLen = nTargetLen + nCount * nDelta; // required length 
 }	      
 else if (nSearchLen > nReplaceLen) // Here we remove chars
 { nDelta =  nSearchLen-nReplaceLen; 
   if (nFoundPos == 0) // we don't need a new string
     return cTarget;
-  nNewTargetLen =  (int) (((nTargetLen) -(nCount * nDelta)));       // required length 
+  nNewTargetLen = nTargetLen - nCount * nDelta;       // required length 
 } 
 else
 { nNewTargetLen = nTargetLen; // the new stringlenght is same as in original string
@@ -111,7 +111,7 @@ while(nCount!=0 && TargetPosPrev <= nNewTargetLen)
 			// *we can't replace the old string
 			for ( i=nCopyPos,j=LookupStartPos,k=1;k<=(TargetPosPrev+(nSearchLen));k++)
 				targetSb[i++] = cTarget[j++];
-			LookupStartPos+=(TargetPosPrev+(int) (nSearchLen));
+			LookupStartPos+=(TargetPosPrev+nSearchLen);
 		        nCopyPos = LookupStartPos ; 
 			}
 		else
@@ -119,13 +119,13 @@ while(nCount!=0 && TargetPosPrev <= nNewTargetLen)
 			for ( i=nCopyPos,j=LookupStartPos,k=1;k<=TargetPosPrev;k++)
 				targetSb[i++] = cTarget[j++];
 			   
-			LookupStartPos+=(TargetPosPrev+(int) (nSearchLen));    
+			LookupStartPos+=(TargetPosPrev+nSearchLen);    
 			nCopyPos+=TargetPosPrev;	
 			if (nReplaceLen > 0) 
 				{ 
 				for ( i=nCopyPos,l=0,k=1;k<=nReplaceLen;k++)
 					targetSb[i++] = cReplace[l++];
-				nCopyPos+=(int) nReplaceLen;            
+				nCopyPos+=nReplaceLen;            
 				} 
 			nCount = nCount - 1 ;
 			}	    
@@ -152,8 +152,8 @@ public __Usual DBBlobInfo( params __Usual[] a
 __Usual nOrdinal=default(__Usual); __Usual nPos=default(__Usual);
 __Usual xNewVal=default(__Usual);
 if (a!=null && a.Length > 0) 
-{ nOrdinal = (__Usual) a[0]; if (a.Length > 1) 
-{ nPos = (__Usual) a[1]; if (a.Length > 2) xNewVal = (__Usual) a[2];
+{ nOrdinal = a[0]; if (a.Length > 1) 
+{ nPos = a[1]; if (a.Length > 2) xNewVal = a[2];
 } } 
 if (!VODBBlobInfo((uint) nOrdinal, (uint) nPos, ref xNewVal) )
 	DoError ("DBBLOBINFO");
@@ -167,8 +167,8 @@ static
 public bool VODBUnlockAll()
 {
 bool rslt=true;
-for (uint ikx=1;ikx<=RDDBase.MaxWorkareas;ikx++){
-		RDDBase pArea = RDDBase.GetArea(ikx);
+for (uint nArea=1;nArea<=RDDBase.MaxWorkareas;nArea++){
+		RDDBase pArea = RDDBase.GetArea(nArea);
 		if (pArea != null)
 		{ lock (pArea) rslt = pArea.Unlock(0) && rslt;}
 	}
@@ -301,9 +301,9 @@ public uint AScanExact( params __Usual[] args
 __Usual a=default(__Usual); __Usual x=default(__Usual);
 __Usual nStart=default(__Usual); __Usual nCount=default(__Usual);
 if (args!=null && args.Length > 0) 
-{ a = (__Usual) args[0]; if (args.Length > 1) 
-{ x = (__Usual) args[1]; if (args.Length > 2) 
-{ nStart = (__Usual) args[2]; if (args.Length > 3) nCount = (__Usual) args[3];
+{ a = args[0]; if (args.Length > 1) 
+{ x = args[1]; if (args.Length > 2) 
+{ nStart = args[2]; if (args.Length > 3) nCount = args[3];
 } } } 
 uint lenArray;
 if (a.IsArray)
@@ -341,13 +341,13 @@ int nCount = cPicture.Length ;
 nPicFunc = 0 ;
 if ( nCount > 1  && cPicture[0] == '@')
 		{
-		for ( int ikx = 1; ikx <= (nCount - 1); ikx++)
+		for ( int i = 1; i <= (nCount - 1); i++)
 			{
-			char cLtr = cPicture[ikx] ;
+			char cLtr = cPicture[i] ;
 			if ( char.IsWhiteSpace(cLtr) )
 				{
-				if ( ((ikx + 1) < nCount) )
-					cOutPicture=cPicture.Substring(ikx+1);
+				if ( ((i + 1) < nCount) )
+					cOutPicture=cPicture.Substring(i+1);
 				break;
 				}
 			else if ( cLtr == 'B' || cLtr == 'b' )
@@ -433,7 +433,7 @@ return nOldFlag;
 static
 public __Usual IndexOrd()
 {
-__Usual n = DBOrderInfo(new __Usual[]{(__Usual) 6, (__Usual) "", __Usual._NIL});
+__Usual n = DBOrderInfo(new __Usual[]{(__Usual)(int)Vulcan.RDD.DBOrderInfo.DBOI_NUMBER, (__Usual) "", __Usual._NIL});
 Default( ref n,(__Usual) 0 );
 return n;
 }
@@ -451,13 +451,13 @@ __Usual rVal;
 try {
 	nFieldPos = Select(new __Usual[]{(__Usual)(string)symAlias});
 	if (nFieldPos == 0)
-		 throw Error.VODBError(1, 1010, new __Array(new __Usual[]{symField}));
+		 throw Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_BADALIAS, new __Array(new __Usual[]{symField}));
 	VODBSetSelect((int) nFieldPos);
 	nFieldPos = FieldPosSym(symField);
 	if (nFieldPos == 0)
 		{
 		VODBSetSelect((int) nSelect);
-		throw Error.VODBError(1, 1009, new __Array(new __Usual[]{symField}));
+		throw Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_WRONGFIELDNAME, new __Array(new __Usual[]{symField}));
 		}
 	rVal = FieldPut(new __Usual[]{nFieldPos, uValue});
 	}
@@ -573,12 +573,12 @@ __Usual cbForCondition=default(__Usual); __Usual cbWhileCondition=default(__Usua
 __Usual nNext=default(__Usual); __Usual nRecord=default(__Usual);
 __Usual lRest=default(__Usual);
 if (a!=null && a.Length > 0) 
-{ cFile = (__Usual) a[0]; if (a.Length > 1) 
-{ acFields = (__Usual) a[1]; if (a.Length > 2) 
-{ cbForCondition = (__Usual) a[2]; if (a.Length > 3) 
-{ cbWhileCondition = (__Usual) a[3]; if (a.Length > 4) 
-{ nNext = (__Usual) a[4]; if (a.Length > 5) 
-{ nRecord = (__Usual) a[5]; if (a.Length > 6) lRest = (__Usual) a[6];
+{ cFile = a[0]; if (a.Length > 1) 
+{ acFields = a[1]; if (a.Length > 2) 
+{ cbForCondition = a[2]; if (a.Length > 3) 
+{ cbWhileCondition = a[3]; if (a.Length > 4) 
+{ nNext = a[4]; if (a.Length > 5) 
+{ nRecord = a[5]; if (a.Length > 6) lRest = a[6];
 } } } } } }
 
 bool lOldAnsi = SetAnsi();
@@ -593,14 +593,14 @@ try {
 	var aToStruct = __DBFLEDIT(DBStruct(), (__Array) acFields, null);
 	if (Empty(aToStruct))
 		{
-		object oBreak = __Usual.ToObject(BuildArgError(5, 2));
+		object oBreak = __Usual.ToObject(BuildArgError((uint)Vulcan.UsualType.ARRAY, 2));
 		if (!(oBreak is System.Exception)) oBreak = new VulcanWrappedException(oBreak);
 		throw (System.Exception) oBreak;
 		}
 
 	if (Empty(cFile))
 		{
-		object oBreak = __Usual.ToObject(BuildArgError(7, 1));
+		object oBreak = __Usual.ToObject(BuildArgError((uint)Vulcan.UsualType.STRING, 1));
 		if (!(oBreak is System.Exception)) oBreak = new VulcanWrappedException(oBreak);
 		throw (System.Exception) oBreak;
 		}
@@ -610,13 +610,13 @@ try {
 	if (Empty(nFindDot))
 		cFile += ".TXT";
 
-	var lIsCodePage = (bool) DBInfo(new __Usual(25));
+	var lSourceAnsi = (bool) DBInfo(new __Usual((int)Vulcan.RDD.DBInfo.DBI_ISANSI));
 
 	DBCreate(cFile, aToStruct, "SDF", true, __UniqueAlias( (string) cFile), __Usual._NIL, true);
 
 	uint nToArea = VODBGetSelect();
 
-	if (!lOldAnsi && lIsCodePage)
+	if (!lOldAnsi && lSourceAnsi)
 		SetAnsi(true);
 
 	lRetVal = DBTrans(new __Usual(nFromArea), aToStruct, cbForCondition, cbWhileCondition, nNext, nRecord, lRest);
@@ -682,13 +682,13 @@ __Usual rVal;
 try {
 	nFieldPos = Select(new __Usual[]{(__Usual)(string)symAlias});
 	if (nFieldPos == 0)
-		 throw Error.VODBError(1, 1010, new __Array(new __Usual[]{symField}));
+		 throw Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_BADALIAS, new __Array(new __Usual[]{symField}));
 	VODBSetSelect((int)nFieldPos);
 	nFieldPos = FieldPosSym(symField);
 	if (nFieldPos == 0)
 		{
 		VODBSetSelect((int)nSelect);
-		throw Error.VODBError(1, 1009, new __Array(new __Usual[]{symField}));
+		throw Error.VODBError(EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_WRONGFIELDNAME, new __Array(new __Usual[]{symField}));
 		}
 	rVal = FieldGet(nFieldPos);
 	}
@@ -773,7 +773,7 @@ public uint DBSymSelect( params __Usual[] a
 )
 {
 __Usual sAlias=default(__Usual);
-if (a!=null && a.Length > 0) sAlias = (__Usual) a[0];
+if (a!=null && a.Length > 0) sAlias = a[0];
 Default( ref sAlias,(__Usual) Alias0Sym( ) );
 return VODBSymSelect((__Symbol) sAlias);
 }
@@ -786,10 +786,10 @@ public __Array DBStruct()
 {
 __Usual ux=default(__Usual);
 if (!Used( ))
-	throw Error.VODBError(35, 1050, "DBSTRUCT");
+	throw Error.VODBError(35, (uint)Vulcan.Runtime.SubCodes.EDB_NOTABLE, "DBSTRUCT");
 uint nfields = FCount( );
 __Array aStruct = ArrayNew((int) nfields);
-if (!VODBFieldInfo(999, 1, ref ux ))
+if (!VODBFieldInfo((uint)Vulcan.RDD.DBFieldInfo.DBS_PROPERTIES, 1, ref ux ))
 	DoError ("DBFIELDINFO");
 uint nmaxattribute = (uint) ux;
 for (uint nField = 1; nField <= nfields; nField++)
