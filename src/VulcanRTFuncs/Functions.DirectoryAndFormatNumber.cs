@@ -225,7 +225,7 @@ namespace VulcanRTFuncs
         {
             IntPtr hFile = IntPtr.Zero;
             string cText = "";
-            void* mRead_B = null;
+            void* pBuffer = null;
 
             try
             {
@@ -237,18 +237,18 @@ namespace VulcanRTFuncs
                 {
                     FSeek((void*)hFile, 0, 2u);                    //	--> move to end-of-file
                     uint dwFileSize = (uint)FTell((void*)hFile);   //	--> get filesize
-                    FSeek((void*)hFile, 0, 0u);                    //	--> move back to start of file
-                    mRead_B = MemAlloc(dwFileSize);                //	--> alloc buffer
-                    FRead3((void*)hFile, mRead_B, dwFileSize);
-                    cText = Mem2String(mRead_B, dwFileSize);
+                    FSeek((void*)hFile, 0, FS_SET);                    //	--> move back to start of file
+                    pBuffer = MemAlloc(dwFileSize);                //	--> alloc buffer
+                    FRead3((void*)hFile, pBuffer, dwFileSize);
+                    cText = Mem2String(pBuffer, dwFileSize);
                 }
             }
             finally
             {
                 if (hFile != IntPtr.Zero)
                     FClose((void*)hFile);
-                if (mRead_B != null)
-                    MemFree(mRead_B);
+                if (pBuffer != null)
+                    MemFree(pBuffer);
             }
 
             return cText;
@@ -448,18 +448,18 @@ namespace VulcanRTFuncs
 
         internal static __Array _AEvalHelper(__Array aArray, Codeblock cbBlock, int nStart, int nCount, bool bUpdateArray, bool bPassIndex)
         {
-            int nLenth;
+            int nLength;
             __Usual uVal;
-            nLenth = aArray.Length;
+            nLength = aArray.Length;
             if (nStart == 0)
                 throw Error.ArgumentError("VULCANRTFUNCS.FUNCTIONS:_AEVALHELPER", "nStart", 3u, SR.GetString("ArgCannotBeZero"), new __Array(new __Usual[] { (__Usual)nStart }));
             if (nCount != 0)
             {
                 if (nStart < 0)
-                    nStart = nLenth + 1 + nStart;
+                    nStart = nLength + 1 + nStart;
                 if (nCount > 0)
                 {
-                    int nEnd = Math.Min(nStart + (nCount - 1), nLenth);
+                    int nEnd = Math.Min(nStart + (nCount - 1), nLength);
                     for (int n = nStart; n <= nEnd; n++)
                     {
                         if (bPassIndex)
@@ -525,7 +525,7 @@ namespace VulcanRTFuncs
             else if (siNewArea == 0)
                 siNewArea = (int)RDDBase.FindEmptyArea(true);
             if (siNewArea == 0 || siNewArea > (int)RDDBase.MaxWorkareas)
-                RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSETSELECT", 1018u, "siNewArea", 1u);
+                RaiseDbError("VULCANRTFUNCS.FUNCTIONS:VODBSETSELECT", (uint)Vulcan.Runtime.SubCodes.EDB_SELECT, "siNewArea", 1u);
             else
                 Vulcan.Runtime.State.CurrentWorkarea = (uint)siNewArea;
             return (uint)siNewArea;
@@ -791,7 +791,7 @@ namespace VulcanRTFuncs
             if (IsNil(cKey))
                 cKey = (__Usual)"";
             uint xType = UsualType(xAlias);
-            if (xType == 7u)
+            if (xType == (uint)Vulcan.UsualType.STRING)
             {
                 uint nArea = (uint)Val((string)xAlias);
                 if (nArea == 0)
@@ -1040,7 +1040,7 @@ namespace VulcanRTFuncs
             }
             if (IsNil(cOrdBag))
                 cOrdBag = (__Usual)"";
-            retVal = (string)DBOrderInfo(new __Usual[] { (__Usual)5, cOrdBag, uOrder });
+            retVal = (string)DBOrderInfo(new __Usual[] { (__Usual)(int)Vulcan.RDD.DBOrderInfo.DBOI_NAME, cOrdBag, uOrder });
 
             return retVal;
         }
@@ -1113,10 +1113,10 @@ namespace VulcanRTFuncs
             nCrLf = 0;
             if (nPos + 1 < cMemo.Length && cMemo[nPos + 1] == '\n')
             {
-                int X = cMemo[nPos];
-                if (X == 13)
+                int nChar = cMemo[nPos];
+                if (nChar == 13)
                     nCrLf = 0x0D0A;
-                else if (X == 141)
+                else if (nChar == 141)
                     nCrLf = 0x8D0A;
             }
             return nCrLf != 0;
