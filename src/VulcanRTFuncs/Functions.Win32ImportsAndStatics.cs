@@ -291,25 +291,25 @@ namespace VulcanRTFuncs
 			string alias, 
 			string fieldName)
 		{
-			uint wa = Select(alias);
-			uint wa2 = Vulcan.Runtime.State.CurrentWorkarea;
+			uint newArea = Select(alias);
+			uint oldArea = Vulcan.Runtime.State.CurrentWorkarea;
 			__Usual value;
 			
-			if (wa != 0)
+			if (newArea != 0)
 			{
-				Vulcan.Runtime.State.CurrentWorkarea = wa;
+				Vulcan.Runtime.State.CurrentWorkarea = newArea;
 				try
 				{
 					value = __FieldGet(fieldName);
 				}
 				finally
 				{
-					Vulcan.Runtime.State.CurrentWorkarea = wa2;
+					Vulcan.Runtime.State.CurrentWorkarea = oldArea;
 				}
 			}
 			else
 				throw Error.VODBError(
-					1u, 1010u, new __Array(new __Usual[] {alias}));
+					EG_ARG, (uint)Vulcan.Runtime.SubCodes.EDB_BADALIAS, new __Array(new __Usual[] {alias}));
 
 			return value;
 		} // __FieldGetWa
@@ -341,7 +341,7 @@ namespace VulcanRTFuncs
 			uint nSourceCount, nDestCount;
 			uint nSrcPos = 0, nDstPos = 0;
 			bool fSuccess;
-			uint ui;
+			uint nItem;
 
 			src.Info(Vulcan.RDD.DBInfo.DBI_FCOUNT, ref oFCount);
 			nSourceCount = Convert.ToUInt32(oFCount);
@@ -350,21 +350,21 @@ namespace VulcanRTFuncs
 			nDestCount = Convert.ToUInt32(oFCount);
 
 			fSuccess = dbti.uiItemCount == nSourceCount && nSourceCount == nDestCount;
-			ui = 1;
+			nItem = 1;
 
-			for (uint uiTemp = 1; uiTemp <= (uint)lpfn.uiFieldCount; uiTemp++)
+			for (uint nField = 1; nField <= (uint)lpfn.uiFieldCount; nField++)
 			{
-				src.FieldIndex(lpfn.lpbName[uiTemp - 1], ref nSrcPos);
-				dst.FieldIndex(lpfn.lpbName[uiTemp - 1], ref nDstPos);
+				src.FieldIndex(lpfn.lpbName[nField - 1], ref nSrcPos);
+				dst.FieldIndex(lpfn.lpbName[nField - 1], ref nDstPos);
 
-				if (((uint) nSrcPos == 0) || ((uint) nDstPos == 0))
+				if ((nSrcPos == 0) || (nDstPos == 0))
 					fSuccess = false;
 				else 
 				{
-					dbti.lpTransItems[ui - 1].uiSource = nSrcPos - 1;
-					dbti.lpTransItems[ui - 1].uiDest   = nDstPos - 1;
+					dbti.lpTransItems[nItem - 1].uiSource = nSrcPos - 1;
+					dbti.lpTransItems[nItem - 1].uiDest   = nDstPos - 1;
 
-					ui++;
+					nItem++;
 
 					if (fSuccess)
 					{
@@ -378,7 +378,7 @@ namespace VulcanRTFuncs
 				}
 			}
 
-			dbti.uiItemCount = ui - 1;
+			dbti.uiItemCount = nItem - 1;
 			return fSuccess;
 		} // BuildFieldTransferMap
 
@@ -392,12 +392,7 @@ namespace VulcanRTFuncs
 			uint nLength, 
 			uint nDecimals)
 		{
-			string sVal;
-			__Usual value;
-
-			value = Str3(nNumber, nLength, nDecimals);
-			sVal = (string) value;
-            return ToScratchPsz(sVal);
+            return ToScratchPsz(Str3(nNumber, nLength, nDecimals));
         } // StrInt
 
 		public static __Array MethodListClass(string c)
