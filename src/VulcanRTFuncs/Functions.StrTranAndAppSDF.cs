@@ -629,7 +629,7 @@ try {
 	CompilerServices.ExitBeginSequence();
 	}
 	}
-	catch (System.Exception e1) { object e1Wrapped = e1 is System.Runtime.CompilerServices.RuntimeWrappedException?((System.Runtime.CompilerServices.RuntimeWrappedException)e1).WrappedException:e1; if (e1Wrapped is VulcanWrappedException) e1Wrapped = ((VulcanWrappedException)e1Wrapped).value;  else if (!(e1Wrapped is Error) && e1Wrapped is Exception) e1Wrapped = Error._WrapRawException((System.Exception) e1Wrapped);  var oErr = new __Usual(e1Wrapped);  
+	catch (System.Exception ex) { object oCaught = ex is System.Runtime.CompilerServices.RuntimeWrappedException?((System.Runtime.CompilerServices.RuntimeWrappedException)ex).WrappedException:ex; if (oCaught is VulcanWrappedException) oCaught = ((VulcanWrappedException)oCaught).value;  else if (!(oCaught is Error) && oCaught is Exception) oCaught = Error._WrapRawException((System.Exception) oCaught);  var oErr = new __Usual(oCaught);  
 	if (VODBGetSelect() != nFromArea)
 		{
 		DBCloseArea();

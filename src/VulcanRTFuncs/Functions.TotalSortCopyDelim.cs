@@ -252,11 +252,11 @@ namespace VulcanRTFuncs
 					CompilerServices.ExitBeginSequence();
 				}
 			}
-			catch (Exception __exE)
+			catch (Exception ex)
 			{
 				// Converts whatever was thrown back into a runtime value so it can be stamped with
 				// the function name and passed to the caller's previous error block.
-				__Usual e = UnwrapCaughtException(__exE);
+				__Usual e = UnwrapCaughtException(ex);
 				_freeFieldNames(fnTo);
 				if (targetWa != 0u)
 				{
@@ -1132,11 +1132,11 @@ namespace VulcanRTFuncs
 					CompilerServices.ExitBeginSequence();
 				}
 			}
-			catch (Exception __exE)
+			catch (Exception ex)
 			{
 				// Both name lists are freed, the target closed and the starting area reselected
 				// here as well, since the normal-path cleanup was skipped.
-				__Usual e = UnwrapCaughtException(__exE);
+				__Usual e = UnwrapCaughtException(ex);
 				_freeFieldNames(fnTarget);
 				_freeFieldNames(fnSort);
 				if (targetWa != 0)
@@ -1370,9 +1370,9 @@ namespace VulcanRTFuncs
 					CompilerServices.ExitBeginSequence();
 				}
 			}
-			catch (Exception __exE)
+			catch (Exception ex)
 			{
-				__Usual e = UnwrapCaughtException(__exE);
+				__Usual e = UnwrapCaughtException(ex);
 				if (targetWa != 0)
 				{
 					VODBSetSelect((int)targetWa);
