@@ -352,7 +352,7 @@ namespace VulcanRTFuncs
 			fSuccess = dbti.uiItemCount == nSourceCount && nSourceCount == nDestCount;
 			nItem = 1;
 
-			for (uint nField = 1; nField <= (uint)lpfn.uiFieldCount; nField++)
+			for (uint nField = 1; nField <= lpfn.uiFieldCount; nField++)
 			{
 				src.FieldIndex(lpfn.lpbName[nField - 1], ref nSrcPos);
 				dst.FieldIndex(lpfn.lpbName[nField - 1], ref nDstPos);
@@ -428,7 +428,7 @@ namespace VulcanRTFuncs
 
 			if (a != null)
 			{
-				int size = (int)a.Count;
+				int size = a.Count;
 
 				aNew = __Array.__ArrayNew(size);
 				for (int i = 1; i <= size; i++)
