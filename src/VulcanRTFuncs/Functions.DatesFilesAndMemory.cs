@@ -8,7 +8,8 @@ using Vulcan.Runtime;
 namespace VulcanRTFuncs
 {
 	/// <summary>
-	/// Functions that the other parts of the class call and that had no body of their own.
+	/// Small array, string and number functions, date reading, work-area commands, low-level
+	/// file reads and writes, memory blocks, showing a bitmap, and macro and environment helpers.
 	/// </summary>
 	public sealed partial class Functions
 	{
@@ -566,7 +567,7 @@ namespace VulcanRTFuncs
 		public static string _GetStringDXAX(VOStringResources id) => __CavoStr((uint)id);
 
 		/// <summary>Whether OLE date values come back as DATE (true) or as OleDateTime.</summary>
-		public static bool OleDateTimeAsDate() => _StaticLocal_VulcanRTFuncs_Functions_OleDateTimeAsDate_5_12_lAsDate;
+		public static bool OleDateTimeAsDate() => OleDateAsDate;
 
 		#endregion
 	}
