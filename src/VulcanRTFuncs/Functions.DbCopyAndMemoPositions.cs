@@ -34,7 +34,7 @@ namespace VulcanRTFuncs
 			internal static Vulcan.Internal.StaticLocalInitFlag IVarCacheInitFlag = new Vulcan.Internal.StaticLocalInitFlag();
 
 		[System.Runtime.CompilerServices.SpecialName]
-			internal static Vulcan.Internal.StaticLocalInitFlag InitFlag = new Vulcan.Internal.StaticLocalInitFlag();
+			internal static Vulcan.Internal.StaticLocalInitFlag MemberCacheInitFlag = new Vulcan.Internal.StaticLocalInitFlag();
 
 		[System.Runtime.CompilerServices.SpecialName]
 			internal static Vulcan.Internal.StaticLocalInitFlag FieldInitFlag = new Vulcan.Internal.StaticLocalInitFlag();

@@ -277,7 +277,7 @@ namespace VulcanRTFuncs
 				if (TypeCacheInitFlag.State == 0)
 				{
 					TypeCacheInitFlag.State = 2;
-					Functions._StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache = new Hashtable();
+					Functions.FindClassTypeCache = new Hashtable();
 				}
 				else
 				{
@@ -298,9 +298,9 @@ namespace VulcanRTFuncs
 				return null;
 			}
 			cName = cName.ToUpperInvariant();
-			if (Functions._StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache.ContainsKey(cName))
+			if (Functions.FindClassTypeCache.ContainsKey(cName))
 			{
-				return (Type)Functions._StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache[cName];
+				return (Type)Functions.FindClassTypeCache[cName];
 			}
 			Assembly[] assmArray = AppDomain.CurrentDomain.GetAssemblies();
 			for (int i = 1; i <= assmArray.Length; i++)
@@ -327,10 +327,10 @@ namespace VulcanRTFuncs
 			}
 			if (result != null)
 			{
-				Functions._StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache[result.Name.ToUpperInvariant()] = result;
+				Functions.FindClassTypeCache[result.Name.ToUpperInvariant()] = result;
 				if (string.Compare(result.Name, result.FullName, StringComparison.OrdinalIgnoreCase) != 0)
 				{
-					Functions._StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache[result.FullName.ToUpperInvariant()] = result;
+					Functions.FindClassTypeCache[result.FullName.ToUpperInvariant()] = result;
 				}
 			}
 			return result;

@@ -44,23 +44,23 @@ namespace VulcanRTFuncs
 			{
 				pszList = new List<IntPtr>();
 				#region Late bound access support initialization
-                lock (InitFlag)
+                lock (MemberCacheInitFlag)
                 {
                     try
                     {
-                        if (InitFlag.State == 0)
+                        if (MemberCacheInitFlag.State == 0)
                         {
-                            InitFlag.State = 2;
+                            MemberCacheInitFlag.State = 2;
                             MemberCache = new Hashtable();
                         }
-                        else if (InitFlag.State == 2)
+                        else if (MemberCacheInitFlag.State == 2)
                         {
                             throw new StaticLocalInitException();
                         }
                     }
                     finally
                     {
-                        InitFlag.State = 1;
+                        MemberCacheInitFlag.State = 1;
                     }
                 }
 				#endregion

@@ -37,7 +37,7 @@ namespace VulcanRTFuncs
 		protected internal static bool ImplicitSymbolUppercase;
 
 		internal static bool OleDateAsDate;
-		internal static Hashtable _StaticLocal_VulcanRTFuncs_Functions___FindClass_321_17_TypeCache;
+		internal static Hashtable FindClassTypeCache;
 		internal static Hashtable IVarCache;
 		internal static Hashtable MemberCache;
 		internal static __Array LiteralTable;
