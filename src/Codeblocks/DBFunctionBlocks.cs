@@ -1,9 +1,8 @@
 /*
- * Predefined code blocks for the DB functions, each named after the function that uses it, plus
- * a base object class. Each ...ErrorBlock (and BreakArgBlock) takes one argument and passes
- * it to the runtime's _Break. The ...ForBlock, ...WhileBlock and TrueBlock classes take no
- * argument and always return true. Within each kind the blocks differ only in name. VObject gives
- * subclasses a Destroy hook that its finalizer also calls.
+ * Predefined code blocks for the DB functions, each named after the function that uses it.
+ * Each ...ErrorBlock (and BreakArgBlock) takes one argument and passes it to the runtime's
+ * _Break. The ...ForBlock, ...WhileBlock and TrueBlock classes take no argument and always
+ * return true. Within each kind the blocks differ only in name.
  */
 namespace Codeblocks
 {
@@ -214,45 +213,6 @@ namespace Codeblocks
         [DebuggerNonUserCode]
         internal DBTotalForBlock() : base(0)
         {
-        }
-    }
-}
-
-namespace Vulcan
-{
-    /// <summary>
-    /// Base object with a free cargo slot and a Destroy hook. The finalizer calls Destroy, so
-    /// overrides also run on the finalizer thread once the object is unreachable.
-    /// </summary>
-    public class VObject
-    {
-        /// <summary>
-        /// Holds any object a caller attaches; this class never reads it.
-        /// </summary>
-        public object oCargo;
-
-        public VObject()
-        {
-            return;
-        }
-
-        /// <summary>
-        /// Runs Destroy when the garbage collector finalizes the object, so the cleanup in Destroy
-        /// happens even if no caller invokes it.
-        /// </summary>
-        ~VObject()
-        {
-            Destroy();
-        }
-
-        /// <summary>
-        /// Takes any number of arguments, which this base version ignores, and returns the object
-        /// wrapped in a __Usual; it is virtual so subclasses can add cleanup.
-        /// </summary>
-        [Vulcan.Internal.ClipperCallingConvention(new string[] { })]
-        public virtual __Usual Destroy(params __Usual[] args)
-        {
-            return new __Usual(this);
         }
     }
 }
